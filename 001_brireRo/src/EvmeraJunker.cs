@@ -1,0 +1,28 @@
+using System.Data.SQLite;
+using System.IO.IsolatedStorage;
+using System.Management;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using WpfAnimatedGif;
+
+namespace brireRo
+{
+    class EvmeraJunker
+    {
+        /// <summary>
+        /// Shared roots for the normal and deleted file trees; static, so one pair per process.
+        /// </summary>
+        public static EvmeraNODE Commontree, DeletedTree;
+
+        private EvmeraJunker()
+        {
+        }
+
+        ~EvmeraJunker()
+        {
+            Commontree = null;
+            DeletedTree = null;
+        }
+    }
+}
