@@ -21,8 +21,8 @@ namespace brireRo
 
         ~EvmeraJunker()
         {
-            Commontree = null;
-            DeletedTree = null;
+            Commontree = default(EvmeraNODE);
+            DeletedTree = default(EvmeraNODE);
         }
     }
 }

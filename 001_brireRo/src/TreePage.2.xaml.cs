@@ -1,5 +1,4 @@
 using brireRo.Dialogs;
-using brireRo.TreeView;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -24,7 +24,6 @@ using System.Data.SQLite;
 using System.Management;
 using brireRo.Dialogs;
 using System.Windows.Media.Animation;
-using brireRo.DataGridView;
 using RowDefinition = System.Windows.Controls.RowDefinition;
 using System.Windows.Resources;
 using System.Windows.Automation;

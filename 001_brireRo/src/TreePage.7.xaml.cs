@@ -11,9 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Windows.Foundation;
 using System.Windows.Documents;
-using Windows.System;
 using ListViewItem = System.Windows.Controls.ListViewItem;
 using Application = System.Windows.Application;
 using Button = System.Windows.Controls.Button;
@@ -33,8 +31,6 @@ using System.Windows.Shell;
 using Point = System.Windows.Point;
 using brireRo.Dialogs;
 using System.Security.Policy;
-using brireRo.Utils.Rec10;
-using brireRo.PreLoad;
 using System.Windows.Media.Animation;
 
 namespace brireRo

@@ -18,7 +18,6 @@ using Image = System.Windows.Controls.Image;
 using RadioButton = System.Windows.Controls.RadioButton;
 using MessageBox = System.Windows.MessageBox;
 using Label = System.Windows.Controls.Label;
-using brireRo.ProgramData;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 namespace brireRo
 {

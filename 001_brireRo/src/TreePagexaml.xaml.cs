@@ -1,9 +1,5 @@
 using Microsoft.Win32;
-using evmera.Common;
 using brireRo.Dialogs;
-using brireRo.Model;
-using brireRo.ResourceModel;
-using brireRo.Themes;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using WpfAnimatedGif;
-using Microsoft.Expression.Media.Imaging;
 using brireRo;
 using System.Windows;
 using System.Windows.Input;
@@ -22,7 +17,6 @@ using System.Windows.Threading;
 using System.Threading;
 using System.Data.SQLite;
 using System.Linq;
-using evmera.Src.Reports;
 
 namespace brireRo
 {

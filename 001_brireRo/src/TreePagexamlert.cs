@@ -10,7 +10,6 @@ using brireRo.Dialogs;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using System.Management;
-using RikReadDrives;
 
 namespace brireRo
 {

@@ -7,14 +7,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media.Animation;
-using DataConvertersGlobal;
-using NtfsAnalysis.Ntfs;
 using System.ComponentModel;
 using System.Threading;
 using System.Linq;
 using System.Collections.ObjectModel;
-using brireRo.Audio;
-using NtfsAnalysis.Network;
 
 
 namespace brireRo

@@ -12,6 +12,9 @@ namespace brireRo
     /// Progress is the scanned sector count over the total, e.g. 500 of 2000 is 25%.
     /// </summary>
     public delegate void GetScanSectorCallbackQS(UInt64 ullScannedCurrentLocation, UInt64 ullTotalSectors);
+    public delegate void GetScanSectorCallback(UInt64 ullScannedCurrentLocation);
+    public delegate void GetSavingBufferCallback(UInt64 sectorno, UInt64 nFilecount, [MarshalAs(UnmanagedType.I1)] bool nrenameDialog,
+        [MarshalAs(UnmanagedType.LPWStr)] string nfilename, [MarshalAs(UnmanagedType.I1)] bool dll_NodeSaved);
 
     /// <summary>
     /// Explicit offsets with Pack = 1 must match the native node byte for byte, so a field cannot

@@ -26,10 +26,10 @@ namespace brireRo
         static public ImageSource CommonFolderImage;
         static public ImageSource CommonLostParitionImage;
         static public SearchViewModel _SearchViewModel;
-        static public EvmeraNODE Commontree = null;
-        static public EvmeraNODE DeletedTree = null;
-        static public EvmeraNODE ms2 = null;
-        static public EvmeraNODE ds_ms2 = null;
+        static public EvmeraNODE Commontree;
+        static public EvmeraNODE DeletedTree;
+        static public EvmeraNODE ms2;
+        static public EvmeraNODE ds_ms2;
         static public string PathDriveName;
         static public MainWindow mv;
         static public string cltPath;

@@ -1,5 +1,4 @@
 using brireRo.Dialogs;
-using brireRo.Globals;
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;

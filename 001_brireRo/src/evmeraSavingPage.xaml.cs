@@ -1,6 +1,4 @@
 using brireRo.Dialogs;
-using brireRo.Globals;
-using brireRo.xaml;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;

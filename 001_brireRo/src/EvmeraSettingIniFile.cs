@@ -1,0 +1,9 @@
+namespace brireRo
+{
+    /// <summary>
+    /// Type of Scan.objSettingIniFile, which nothing reads or writes.
+    /// </summary>
+    public class EvmeraSettingIniFile
+    {
+    }
+}
