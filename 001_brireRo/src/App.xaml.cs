@@ -44,7 +44,7 @@ namespace brireRo
         public void PerSplash()
         {
             EvmeraSplashScreen splashScreen = null;
-            Dispatcher.Invoke(() => { splashScreen = new EvmeraSplashScreen(); });
+            Dispatcher.Invoke(() => { splashScreen = new EvmeraSplashScreen(); splashScreen.Show(); });
 
             Application.Current.Dispatcher.Invoke(() =>
             {
@@ -58,6 +58,7 @@ namespace brireRo
                  
                 }
 
+                splashScreen.Close();
                 splashScreen = null;
                 EvmeraGlobal.mainWindow.Show();
 
@@ -125,6 +126,7 @@ namespace brireRo
             else
             {
                 EvmeraSplashScreen splashScreen = new EvmeraSplashScreen();
+                splashScreen.Show();
                 string args = "";
 
                 EvmeraGlobal.b_LoadingSession = true;
@@ -146,6 +148,7 @@ namespace brireRo
                     Dispatcher.Invoke(() =>
                     {
                         EvmeraGlobal.mainWindow = new MainWindow();
+                        splashScreen.Close();
                         EvmeraGlobal.mainWindow.Show();
 
                         if (EvmeraGlobal.mainWindow != null)

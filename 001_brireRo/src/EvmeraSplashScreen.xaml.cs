@@ -21,6 +21,7 @@ namespace brireRo
             InitializeComponent();
             EvmeraDefaultfiletypeadd();
             EvmeraSltDataRead();
+            EvmeraFilterListAdd();
             EvmeraAppdataPath();
             EvmeraReviewReadng();
 
@@ -92,6 +93,31 @@ namespace brireRo
             EvmeraGlobal.FileTypeDefault.Add(".divx");
             EvmeraGlobal.FileTypeDefault.Add(".xvid");
             EvmeraGlobal.FileTypeDefault.Add(".cr3");
+        }
+        /// <summary>
+        /// The extensions behind the file-type filters, the Office and PDF previews and the
+        /// thumbnails (the images WPF decodes), and the shared folder images of the trees. The
+        /// filters match by substring, so no entry is part of another list's extension.
+        /// </summary>
+        public void EvmeraFilterListAdd()
+        {
+            EvmeraGlobal.ImagesFilter.AddRange(new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".psd", ".ico",
+                ".arw", ".sr2", ".srf", ".cr2", ".cr3", ".crw", ".nef", ".nrw", ".orf", ".pef", ".mrw", ".x3f", ".raf", ".kdc", ".dcr", ".dng", ".raw", ".k2g" });
+            EvmeraGlobal.AudioFilter.AddRange(new[] { ".mp3", ".wav", ".wma", ".m4a", ".m4b", ".aiff", ".amr", ".mid", ".midi", ".ram", ".flac", ".ogg" });
+            EvmeraGlobal.VideoFilter.AddRange(new[] { ".avi", ".divx", ".xvid", ".asf", ".wmv", ".mov", ".qt", ".mp4", ".m4v", ".3gp", ".mpg", ".mpeg", ".mkv", ".flv", ".rm" });
+            EvmeraGlobal.DocumentFilter.AddRange(new[] { ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".pdf", ".rtf", ".odt", ".wpd", ".txt" });
+            EvmeraGlobal.EmailFilter.AddRange(new[] { ".pst", ".ost", ".msg", ".dbx", ".eml" });
+            EvmeraGlobal.OtherFilter.AddRange(new[] { ".swf", ".fli", ".flc", ".ani", ".exe", ".dll", ".msi", ".mny", ".zip", ".7z", ".arj", ".rar", ".gz",
+                ".cab", ".bz2", ".tar", ".mdb", ".accdb", ".dbf", ".sqlite", ".iso", ".vhd", ".vhdx", ".vmdk", ".vdi", ".class", ".jar", ".xml", ".php",
+                ".lnk", ".chm", ".hlp", ".sys", ".wmf", ".dmp", ".evtx", ".m3d" });
+            EvmeraGlobal.Word.AddRange(new[] { ".doc", ".docx", ".rtf" });
+            EvmeraGlobal.Excel.AddRange(new[] { ".xls", ".xlsx" });
+            EvmeraGlobal.PPT.AddRange(new[] { ".ppt", ".pptx" });
+            EvmeraGlobal.PDF.Add(".pdf");
+            EvmeraGlobal.ImagesFilterSupported.AddRange(new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".ico" });
+
+            EvmeraGlobal.CommonFolderImage = EvmeraDatabase.ListImage();
+            EvmeraGlobal.CommonLostParitionImage = EvmeraDatabase.LostPartiton();
         }
         /// <summary>
         /// Same DRS folder as in EvmeraSltDataRead. The trailing backslash lets file names be

@@ -999,6 +999,41 @@ namespace brireRo
             }
         }
 
+        /// <summary>
+        /// Returns the image scaled to fit width x height with its proportions kept, encoded as
+        /// PNG. Bytes that are not an image give null.
+        /// </summary>
+        public static byte[] MakeThumbnail(byte[] image, int width, int height)
+        {
+            try
+            {
+                using (MemoryStream input = new MemoryStream(image))
+                using (System.Drawing.Image source = System.Drawing.Image.FromStream(input))
+                {
+                    double scale = Math.Min((double)width / source.Width, (double)height / source.Height);
+                    int thumbWidth = Math.Max(1, (int)(source.Width * scale));
+                    int thumbHeight = Math.Max(1, (int)(source.Height * scale));
+                    using (Bitmap thumb = new Bitmap(thumbWidth, thumbHeight))
+                    {
+                        using (Graphics graphics = Graphics.FromImage(thumb))
+                        {
+                            graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                            graphics.DrawImage(source, 0, 0, thumbWidth, thumbHeight);
+                        }
+                        using (MemoryStream output = new MemoryStream())
+                        {
+                            thumb.Save(output, ImageFormat.Png);
+                            return output.ToArray();
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         public static BitmapImage ImageFromBuffer(Byte[] bytes)
         {
             // The stream is not disposed here because, without OnLoad, the BitmapImage may read

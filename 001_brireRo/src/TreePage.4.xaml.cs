@@ -28,6 +28,7 @@ using RowDefinition = System.Windows.Controls.RowDefinition;
 using System.Windows.Resources;
 using System.Windows.Automation;
 using System.Windows.Media.Effects;
+using rikvrcommon;
 
 
 namespace brireRo

@@ -486,11 +486,9 @@ namespace brireRo
                         var thumbNailBuffer = default(Scan.RawImage);
                         Scan.GetThumbnail(ref thumbNailBuffer);
 
-                        // The copy length is the file size cast to int, so sizes above
-                        // int.MaxValue overflow, and the unmanaged buffer must hold at least
-                        // ullSize bytes.
-                        var array = new byte[NodeDetails.ullSize];
-                        Marshal.Copy(thumbNailBuffer.pBitmap, array, 0, (int)NodeDetails.ullSize);
+                        // Copy the nsize bytes the thumbnail buffer holds, as TakeMemory does.
+                        var array = new byte[thumbNailBuffer.nsize];
+                        Marshal.Copy(thumbNailBuffer.pBitmap, array, 0, (int)thumbNailBuffer.nsize);
                         // The thumbnail is scaled for a 127 x 88 preview area.
                         var thumbNailByte = Scan.MakeThumbnail(array, 127, 88);
                         var imageSource = ByteToImage(thumbNailByte);
@@ -574,8 +572,8 @@ namespace brireRo
                         var thumbNailBuffer = default(Scan.RawImage);
                         Scan.GetThumbnail(ref thumbNailBuffer);
 
-                        var array = new byte[NodeDetails.ullSize];
-                        Marshal.Copy(thumbNailBuffer.pBitmap, array, 0, (int)NodeDetails.ullSize);
+                        var array = new byte[thumbNailBuffer.nsize];
+                        Marshal.Copy(thumbNailBuffer.pBitmap, array, 0, (int)thumbNailBuffer.nsize);
                         var thumbNailByte = Scan.MakeThumbnail(array, 127, 88);
                         var imageSource = ByteToImage(thumbNailByte);
                         if (imageSource != null)

@@ -76,6 +76,53 @@ namespace brireRo
 			callreturninggif.Start();
 		}
 
+		/// <summary>
+		/// Runs on its own thread once StartTreepage sees a loaded recovery session: the engine
+		/// already holds the session that Scan.ReadRecoverySession read, so the quick-scan tree is
+		/// built from its quick and deleted roots and the deep-scan tree from its deep root. A
+		/// session with no scanned disk gives the no-disk message and returns home.
+		/// </summary>
+		public void LoadSessionTreePage()
+		{
+			try
+			{
+				System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => loadingsessionsui()));
+				if (Scan.GetScannedPath() == "")
+				{
+					System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => loadingsessionspleasewaitclose()));
+					return;
+				}
+				EvmeraNODE QuickRoot = new EvmeraNODE();
+				EvmeraNODE DeletedRoot = new EvmeraNODE();
+				EvmeraNODE DeepRoot = new EvmeraNODE();
+				Scan.GetQuickRootNode(ref QuickRoot);
+				Scan.GetDeletedRootNode(ref DeletedRoot);
+				EvmeraGlobal.Commontree = QuickRoot;
+				EvmeraGlobal.DeletedTree = DeletedRoot;
+				setQuickscanStaticTree();
+
+				Scan.GetDeepRootNode(ref DeepRoot);
+				db.initialize();
+				ds_TemprootPerson = db.GetDeepScanTree(DeepRoot, null);
+				db.Deinitialize();
+				EvmeraGlobal.TreePagexaml._familyTreeDeepSCan = new DeepScanFamilyModel(ds_TemprootPerson);
+				ds_TemprootPerson = null;
+				CallFileCalculation();
+				System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+				{
+					loadingPathText();
+					loadingsessionsloadingready();
+					EvmeraGlobal.DriveView = true;
+					EvmeraGlobal.DeepScanView = false;
+					EvmeraGlobal.QuickScanView = false;
+					DriveSelectionview();
+				}));
+			}
+			catch (Exception)
+			{
+			}
+		}
+
 		private void sctreenworkquit()
 		{
 			StopScan();

@@ -423,6 +423,11 @@ namespace brireRo
                     // the collection.
                     TreeViewD.FirstTree.DataContext = _familyTree._quickscan;
                 });
+                // The worker runs callbackQS alongside the scan and takes the live quick-scan
+                // nodes while QuicKScan below holds this thread, as the deep scan does.
+                BackgroundWorker m_oWorkerQS = new BackgroundWorker();
+                m_oWorkerQS.DoWork += new DoWorkEventHandler(CallBackgroundQS);
+                m_oWorkerQS.RunWorkerAsync();
                 // Blocks until the quick scan finishes.
                 Scan.QuicKScan(EvmeraGlobal.PathDriveName);
                 Scan.MinimizeFootprint();

@@ -275,6 +275,14 @@ namespace brireRo.Dialogs
             Hide();
         }
 
+        // The title bar's close button hides the window too, so the one instance built at start
+        // can be shown again.
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = true;
+            Hide();
+        }
+
         public void uncheck()
         {
            

@@ -1,0 +1,271 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using WpfAnimatedGif;
+
+namespace brireRo.Dialogs
+{
+    /// <summary>
+    /// Interaction logic for Previewer.xaml
+    /// </summary>
+    public partial class Previewer : Window
+    {
+        /// <summary>
+        /// Path of the saved media file; Play_Media plays it.
+        /// </summary>
+        public string MediaFileName = "";
+
+        public Previewer()
+        {
+            InitializeComponent();
+            try
+            {
+                BitmapImage image = new BitmapImage();
+                image.BeginInit();
+                image.UriSource = new Uri(EvmeraGlobal.imagePath + @"\1-Loading-please-wait.gif");
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.EndInit();
+                ImageBehavior.SetAnimatedSource(PreviewerGif, image);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Office is not driven here: the three Office previews write the received bytes to the
+        /// preview folder and point the document browser at that file. No bytes mark the file as
+        /// corrupted through bCorruptedfile, which the caller reads after the call.
+        /// </summary>
+        public void MsWordPreview(byte[] data, string ext, string name)
+        {
+            OfficePreview(data, ext, name);
+        }
+
+        public void MsPointPreview(byte[] data, string ext, string name)
+        {
+            OfficePreview(data, ext, name);
+        }
+
+        public void MsExcelPreview(byte[] data, string ext, string name)
+        {
+            OfficePreview(data, ext, name);
+        }
+
+        /// <summary>
+        /// Called from the preview thread, so the browser is reached through the dispatcher.
+        /// </summary>
+        private void OfficePreview(byte[] data, string ext, string name)
+        {
+            try
+            {
+                if (data == null || data.Length == 0)
+                {
+                    EvmeraGlobal.bCorruptedfile = true;
+                    return;
+                }
+                EvmeraGlobal.pathSource1 = Path.Combine(EvmeraGlobal.SavingPath, name + ext);
+                File.WriteAllBytes(EvmeraGlobal.pathSource1, data);
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    DocumentPreview.Navigate(new Uri(EvmeraGlobal.pathSource1));
+                });
+            }
+            catch (Exception)
+            {
+                EvmeraGlobal.bCorruptedfile = true;
+            }
+        }
+
+        /// <summary>
+        /// Writes the received bytes to the preview folder and points PDFPreviewer at them; a
+        /// failure is reported through bPDFError, which the caller reads afterwards.
+        /// </summary>
+        public void PDFPreview(byte[] data)
+        {
+            try
+            {
+                if (data == null || data.Length == 0)
+                {
+                    EvmeraGlobal.bPDFError = true;
+                    return;
+                }
+                EvmeraGlobal.pathSource1 = Path.Combine(EvmeraGlobal.SavingPath, "Preview.pdf");
+                File.WriteAllBytes(EvmeraGlobal.pathSource1, data);
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    PDFPreviewer.PdfPath = EvmeraGlobal.pathSource1;
+                });
+            }
+            catch (Exception)
+            {
+                EvmeraGlobal.bPDFError = true;
+            }
+        }
+
+        private void Play_Media_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (MediaFileName != "")
+                {
+                    if (mePlayer.Source == null || mePlayer.Source.OriginalString != MediaFileName)
+                        mePlayer.Source = new Uri(MediaFileName);
+                    mePlayer.Play();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void Stop_Media_Click(object sender, RoutedEventArgs e)
+        {
+            mePlayer.Stop();
+        }
+
+        /// <summary>
+        /// Files that can be recovered, by the rules the results page counts them with.
+        /// </summary>
+        private bool IsRecoverable(object item)
+        {
+            if (item is ViewModelDeep)
+                return ((ViewModelDeep)item).Size != "0.00 bytes" && ((ViewModelDeep)item).Size != "";
+            if (item is ViewModel)
+                return ((ViewModel)item).Status == 0 || ((ViewModel)item).Status == 1;
+            if (item is SearchViewModel)
+                return ((SearchViewModel)item).Size != "0.00 bytes" && ((SearchViewModel)item).Size != "";
+            return false;
+        }
+
+        private bool? ItemChecked(object item)
+        {
+            if (item is ViewModelDeep)
+                return ((ViewModelDeep)item).IsChecked;
+            if (item is ViewModel)
+                return ((ViewModel)item).IsChecked;
+            if (item is SearchViewModel)
+                return ((SearchViewModel)item).IsChecked;
+            return false;
+        }
+
+        /// <summary>
+        /// Checks or unchecks every recoverable file of the list; each item's IsChecked carries
+        /// the check into the results tree and its selection.
+        /// </summary>
+        private void MarkallCheck_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                bool value = MarkallCheck.IsChecked == true;
+                foreach (object item in ImageListbox.Items.Cast<object>().ToList())
+                {
+                    if (!IsRecoverable(item) || ItemChecked(item) == value)
+                        continue;
+                    if (item is ViewModelDeep)
+                        ((ViewModelDeep)item).IsChecked = value;
+                    else if (item is ViewModel)
+                        ((ViewModel)item).IsChecked = value;
+                    else if (item is SearchViewModel)
+                        ((SearchViewModel)item).IsChecked = value;
+                }
+                MarkallCheck.IsChecked = value;
+                RecoverButton.IsEnabled = value;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Mark all and Recover start from the list's check state, as UpdateCheckListValue keeps
+        /// them afterwards: all checked gives true, none false with Recover off, a mix null.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int count = 0;
+                int checkcount = 0;
+                foreach (object item in ImageListbox.Items)
+                {
+                    if (IsRecoverable(item))
+                    {
+                        checkcount = checkcount + 1;
+                        if (ItemChecked(item) == true)
+                            count = count + 1;
+                    }
+                }
+                if (checkcount == count)
+                {
+                    MarkallCheck.IsChecked = true;
+                    RecoverButton.IsEnabled = true;
+                }
+                else if (count == 0)
+                {
+                    MarkallCheck.IsChecked = false;
+                    RecoverButton.IsEnabled = false;
+                }
+                else
+                {
+                    MarkallCheck.IsChecked = null;
+                    RecoverButton.IsEnabled = true;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Recovers through the results page's own Recover button; its save flow closes this
+        /// window once the destination is accepted.
+        /// </summary>
+        private void RecoverButton_Click(object sender, RoutedEventArgs e)
+        {
+            EvmeraGlobal.TreePagexaml.RecoverSaveOriginal.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        }
+
+        /// <summary>
+        /// Releases the media file so the next preview can delete it; selection in the lists no
+        /// longer routes to this window.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            EvmeraGlobal.PreviewLaunched = false;
+            mePlayer.Stop();
+            mePlayer.Source = null;
+        }
+    }
+
+    /// <summary>
+    /// PDF preview without a PDF renderer of its own: a browser control pointed at PdfPath. An
+    /// empty path shows a blank page, which lets go of the previous file.
+    /// </summary>
+    public class PdfPreviewBox : ContentControl
+    {
+        private WebBrowser browser = new WebBrowser();
+        private string pdfPath = "";
+
+        public PdfPreviewBox()
+        {
+            Content = browser;
+        }
+
+        public string PdfPath
+        {
+            get { return pdfPath; }
+            set
+            {
+                pdfPath = value;
+                if (string.IsNullOrEmpty(value))
+                    browser.Navigate("about:blank");
+                else
+                    browser.Navigate(new Uri(value));
+            }
+        }
+    }
+}
