@@ -67,7 +67,7 @@ namespace brireRo
                         Heading = Heading,
                         Cover = LoadImage(Cover),
                         Drivetype = Drivetype,
-                        Drivespace = FormatBytes(free) + " free of " + FormatBytes(total),
+                        Drivespace = Scan.SizeSuffix((long)free) + " free of " + Scan.SizeSuffix((long)total),
                         progressvalue = used,
                         ProgressColor = used >= 90 ? "#C64A4A" : "#1E6FD9"
                     });
@@ -499,16 +499,6 @@ namespace brireRo
             {
                 return null;
             }
-        }
-
-        private static string FormatBytes(ulong bytes)
-        {
-            string[] Suffix = { "Bytes", "KB", "MB", "GB", "TB", "PB" };
-            int i = 0;
-            double dblSByte = bytes;
-            for (; i < Suffix.Length - 1 && dblSByte >= 1024; i++)
-                dblSByte = dblSByte / 1024.0;
-            return String.Format("{0:0.##} {1}", dblSByte, Suffix[i]);
         }
     }
 }
