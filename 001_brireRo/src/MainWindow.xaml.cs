@@ -318,6 +318,7 @@ namespace brireRo
             if (selected.Name == "Physical Disk" && selected.Drivetype == null)
             {
                 // FindDrive's own Scan button starts the physical disk scan.
+                EvmeraGlobal.SelectedSpecialFolder = "";
                 EvmeraGlobal.findDrive = new FindDrive();
                 NoTreePage.Content = EvmeraGlobal.findDrive;
                 TreePageFrame.Visibility = Visibility.Collapsed;
@@ -392,6 +393,7 @@ namespace brireRo
             Scan.DeepScanFileSize = 0;
             Scan.QuickScanFileSize = 0;
             EvmeraGlobal.bOrgShow = false;
+            EvmeraGlobal.QuickScanper = 0;
         }
 
         private void Setting_Click(object sender, RoutedEventArgs e)

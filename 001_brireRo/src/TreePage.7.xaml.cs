@@ -86,12 +86,13 @@ namespace brireRo
             {
             }
 
-            // When bRetryBorder is false the scan is aborted straight away without asking.
-            // Otherwise the modal dialog blocks here and is expected to set bAbortScan from the
-            // user's choice before the check below.
+            // When bRetryBorder is false the scan is aborted straight away without asking, and
+            // the flag is set back for the next prompt. Otherwise the modal dialog blocks here and
+            // is expected to set bAbortScan from the user's choice before the check below.
             if (!bRetryBorder)
             {
                 bAbortScan = true;
+                bRetryBorder = true;
             }
             else
             {

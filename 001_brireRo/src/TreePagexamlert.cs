@@ -181,10 +181,8 @@ namespace brireRo
                                 EvmeraGlobal.ScanningPageObj.ScanningPageProgress.EndAngle = tempperdeep * 3.6;
                             }
                             TreePageProgress.EndAngle = tempperdeep * 3.6;
-                            // tempperdeep is integer-typed here, so tempperdeep / 100 is integer
-                            // division and stays 0 for every value below 100; the taskbar only
-                            // moves when it is set to 1 explicitly elsewhere.
-                            EvmeraGlobal.mainWindow.TaskBarProgress.ProgressValue = tempperdeep / 100;
+                            // The taskbar progress is a fraction from 0 to 1.
+                            EvmeraGlobal.mainWindow.TaskBarProgress.ProgressValue = tempperdeep / 100d;
 							percentage.Text = tempperdeep.ToString() + "%";
 
 							if (percentage.Text == "100%")
