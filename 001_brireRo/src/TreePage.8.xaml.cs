@@ -111,6 +111,9 @@ namespace brireRo
 				System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
 				{
 					loadingPathText();
+					// As ProcessStart does for a scan: all files shown, and the drive list's model.
+					AllFiles.IsChecked = true;
+					_driveSelectionViewModel = new DriveSelectionViewModel(new DriveSelectionNodes());
 					loadingsessionsloadingready();
 					EvmeraGlobal.DriveView = true;
 					EvmeraGlobal.DeepScanView = false;

@@ -262,6 +262,8 @@ namespace brireRo {
                             catch (Exception ex)
                             { }
                             EvmeraGlobal.bSavingRS = false;
+                            // StopScan then shows the save's completion message.
+                            EvmeraGlobal.szMessage = "Saving_Recovery_Session";
 
 
                         }

@@ -141,6 +141,10 @@ namespace brireRo.Dialogs
             EvmeraSettingsNode _root = db.SettingsList(EvmeraGlobal.SettingsList);
             _settingsViewModel = new SettingsViewModel(_root);
             FileTypeTree.ItemsSource = _settingsViewModel.ChildrenList;
+            // The snapshots of the applied state follow the rebuilt tree, so Apply and the Apply
+            // state still line up after Add File Type.
+            _OldsettingsViewModel = _settingsViewModel.ChildrenList.SelectMany(c => c.ChildrenList).Select(c => c.IsChecked).ToList();
+            _ClearOldsettingsViewModel = new List<Nullable<bool>>(_OldsettingsViewModel);
         }
         public String FileCategory(long CatoegoryNo)
         {
