@@ -34,6 +34,10 @@ namespace brireRo
         {
             _DeepScanNodes = DeepScanNodes;
             _parent = parent;
+            // Trees read back from the engine carry no path: it is the folder that holds the node,
+            // in the form the live scan gives it.
+            if (_DeepScanNodes.path == null && parent != null)
+                _DeepScanNodes.path = parent._parent == null ? EvmeraGlobal.PathDriveName + "\\" : parent.path + parent.Name + "\\";
             _ChildrenDeep = new ObservableCollection<DeepScanViewModel>(
                 (from child in _DeepScanNodes.ChildrenDeep
                  select new DeepScanViewModel(child, this)).ToList());

@@ -34,6 +34,10 @@ namespace brireRo
         {
             _person = person;
             _parent = parent;
+            // Trees read back from the engine carry no path: it is the folder that holds the node,
+            // in the form the live scan gives it.
+            if (_person.path == null && parent != null)
+                _person.path = parent._parent == null ? EvmeraGlobal.PathDriveName + "\\" : parent.path + parent.Name + "\\";
             _children = new ObservableCollection<EvmeraPersonViewModel>(
                 (from child in _person.Children
                  select new EvmeraPersonViewModel(child, this)).ToList<EvmeraPersonViewModel>());

@@ -523,7 +523,7 @@ namespace brireRo
         {
             try
             {
-                EvmeraPerson person = new EvmeraPerson { Name = temp.Name, ullSize = temp.ullSize, dwSelfNum = temp.dwSelfNum, dwParentNum = temp.dwParentNum, IsChecked = temp.IsChecked, SystemIcon = temp.SystemIcon, ModifiedDate = temp.ModifiedDate, ActualDate = temp.ActualDate, identity = 1, path = temp.path };
+                EvmeraPerson person = new EvmeraPerson { Name = temp.Name, ullSize = temp.ullSize, dwSelfNum = temp.dwSelfNum, dwParentNum = temp.dwParentNum, IsChecked = temp.IsChecked, SystemIcon = temp.SystemIcon, ModifiedDate = temp.ModifiedDate, ActualDate = temp.ActualDate, identity = 1, path = temp.path, CurrentAddress = temp.CurrentAddress, bStatus = temp.bStatus };
                 var viewModel = new ViewModel(person);
                 Application.Current.Dispatcher.Invoke(delegate ()
                 {

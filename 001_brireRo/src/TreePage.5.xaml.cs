@@ -285,6 +285,7 @@ namespace brireRo
                 EvmeraGlobal.BorderLogoDB.ShowDialog();
                 EvmeraGlobal.SavingPath = "";
                 EvmeraGlobal.bSaveDialogRunning = false;
+                EvmeraGlobal.CalledSaveComp = false;
             }
             );
         }

@@ -259,7 +259,7 @@ namespace brireRo {
                         if (items.dwSelfNum == pNode.dwSelfNum) {
                             System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => {
                                 Temp2._parent = items;
-                                Temp2.path = items.path + "\\" + items.Name;
+                                Temp2.path = items.path + items.Name + "\\";
                                 items.Children.Add(Temp2);
                                 int cnt = items.Children.Count;
                                 items._person.Count = cnt;
@@ -389,6 +389,7 @@ namespace brireRo {
                 DriveSelectionViewModel drive_view_model = new DriveSelectionViewModel(add);
                 System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => {
                     _driveSelectionViewModel.ChildrenList.Add(drive_view_model);
+                    QuickScanLargeView.DataContext = _driveSelectionViewModel;
                 }));
                 // In preview view, if nothing is selected and the first entry is "Deleted Files",
                 // that entry is selected. The list is never empty here because an item was just

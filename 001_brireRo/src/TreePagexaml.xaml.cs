@@ -604,6 +604,16 @@ namespace brireRo
             EvmeraGlobal.bSkipDoubleClick = true;
         }
 
+        // A double-clicked row opens its folder or previews its file.
+        private void List_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            object item = ((ListView)sender).SelectedItem;
+            if (item is ViewModel)
+                ((ViewModel)item).DoubleClickMethod();
+            else if (item is ViewModelDeep)
+                ((ViewModelDeep)item).DoubleClickMethod();
+        }
+
         /// <summary>
         /// Starting a splitter drag sets bStopDAT.
         /// </summary>
