@@ -49,41 +49,12 @@ namespace brireRo
         /// </summary>
         public string Size
         {
-            get
-            {
-                if (_DriveSelectionNodes.bStatus == 2 || _DriveSelectionNodes.bStatus == 3)
-                    return "";
-                else
-                    return Scan.SizeSuffix((long)_DriveSelectionNodes.ullSize, 2);
-            }
+            get { return ViewModel.SizeText(_DriveSelectionNodes.bStatus, _DriveSelectionNodes.ullSize); }
         }
 
         public string Type
         {
-            get
-            {
-                string type = "";
-                if (_DriveSelectionNodes.bStatus == 0 || _DriveSelectionNodes.bStatus == 1)
-                {
-                    try
-                    {
-                        if (_DriveSelectionNodes.Name.Contains("."))
-                            type = System.IO.Path.GetExtension(_DriveSelectionNodes.Name);
-                        if (type.Length > 1)
-                            type = type.Remove(0, 1);
-                    }
-                    catch (Exception temp)
-                    {
-
-                    }
-                }
-                else
-                {
-                    type = "Folder";
-                }
-
-                return type;
-            }
+            get { return ViewModel.TypeText(_DriveSelectionNodes.bStatus, _DriveSelectionNodes.Name); }
         }
 
         /// <summary>

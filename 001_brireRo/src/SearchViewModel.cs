@@ -71,13 +71,7 @@ namespace brireRo
         /// </summary>
         public string Size
         {
-            get
-            {
-                if (_SearchNodes.bStatus == 2 || _SearchNodes.bStatus == 3)
-                    return "";
-                else
-                    return Scan.SizeSuffix((long)_SearchNodes.ullSize, 2);
-            }
+            get { return ViewModel.SizeText(_SearchNodes.bStatus, _SearchNodes.ullSize); }
         }
 
         public string ModifiedDate
@@ -90,30 +84,7 @@ namespace brireRo
 
         public string Type
         {
-            get
-            {
-                string type = "";
-                if (_SearchNodes.bStatus == 0 || _SearchNodes.bStatus == 1)
-                {
-                    try
-                    {
-                        if (_SearchNodes.Name.Contains("."))
-                            type = System.IO.Path.GetExtension(_SearchNodes.Name);
-                        if (type.Length > 1)
-                            type = type.Remove(0, 1);
-                    }
-                    catch (Exception temp)
-                    {
-
-                    }
-                }
-                else
-                {
-                    type = "Folder";
-                }
-
-                return type;
-            }
+            get { return ViewModel.TypeText(_SearchNodes.bStatus, _SearchNodes.Name); }
         }
 
         public SearchViewModel(EvmeraSearchNodes SearchNodes)

@@ -141,13 +141,16 @@ namespace brireRo
         /// </summary>
         public string Size
         {
-            get
-            {
-                if (_person.bStatus == 2 || _person.bStatus == 3)
-                    return "";
-                else
-                    return Scan.SizeSuffix((long)_person.ullSize, 2);
-            }
+            get { return SizeText(_person.bStatus, _person.ullSize); }
+        }
+
+        // The size cell of a list row, shared by the quick, search and drive-selection rows.
+        internal static string SizeText(byte bStatus, ulong ullSize)
+        {
+            if (bStatus == 2 || bStatus == 3)
+                return "";
+            else
+                return Scan.SizeSuffix((long)ullSize, 2);
         }
 
         /// <summary>
@@ -174,30 +177,31 @@ namespace brireRo
         /// </summary>
         public string Type
         {
-            get
+            get { return TypeText(_person.bStatus, _person.Name); }
+        }
+
+        // The type cell of a list row, shared by the quick, search and drive-selection rows.
+        internal static string TypeText(byte bStatus, string Name)
+        {
+            string type = "";
+            if (bStatus == 0 || bStatus == 1)
             {
-                string type = "";
-                if (_person.bStatus == 0 || _person.bStatus == 1)
+                try
                 {
-                    try
-                    {
-                        if (_person.Name.Contains("."))
-                            type = System.IO.Path.GetExtension(_person.Name);
-                        if (type.Length > 1)
-                            type = type.Remove(0, 1);
-                    }
-                    catch (Exception temp)
-                    {
-
-                    }
+                    if (Name.Contains("."))
+                        type = System.IO.Path.GetExtension(Name);
+                    if (type.Length > 1)
+                        type = type.Remove(0, 1);
                 }
-                else
+                catch (Exception)
                 {
-                    type = "Folder";
                 }
-
-                return type;
             }
+            else
+            {
+                type = "Folder";
+            }
+            return type;
         }
 
         public string Path
