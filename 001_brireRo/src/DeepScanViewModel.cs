@@ -84,7 +84,7 @@ namespace brireRo
                 return;
 
             _DeepScanNodes.IsChecked = value;
-            EvmeraPersonViewModel.SavingSelection(_DeepScanNodes.bStatus, _DeepScanNodes.CurrentAddress, _DeepScanNodes.ullSize, value);
+            EvmeraPersonViewModel.SavingSelection(_DeepScanNodes.CurrentAddress, _DeepScanNodes.ullSize, value);
 
             if (updateChildren && value.HasValue)
             {

@@ -88,7 +88,7 @@ namespace brireRo
                 return;
 
             _person.IsChecked = value;
-            SavingSelection(_person.bStatus, _person.CurrentAddress, _person.ullSize, value);
+            SavingSelection(_person.CurrentAddress, _person.ullSize, value);
 
             if (updateChildren && value.HasValue)
             {
@@ -125,15 +125,11 @@ namespace brireRo
         }
 
         /// <summary>
-        /// Only files (status 0 or 1) with an engine address are saved. The hash set keeps an
-        /// address from being listed or counted twice, for example when a rebuilt tree is checked
-        /// again from the stored selection.
+        /// The hash set keeps an address from being listed or counted twice, for example when a
+        /// rebuilt tree is checked again from the stored selection.
         /// </summary>
-        internal static void SavingSelection(byte bStatus, IntPtr CurrentAddress, ulong ullSize, bool? value)
+        internal static void SavingSelection(IntPtr CurrentAddress, ulong ullSize, bool? value)
         {
-            if ((bStatus != 0 && bStatus != 1) || CurrentAddress == IntPtr.Zero)
-                return;
-
             if (value == true)
             {
                 if (EvmeraGlobal.SavingNodesHashSet.Add(CurrentAddress))
@@ -143,12 +139,7 @@ namespace brireRo
                 }
             }
             else if (EvmeraGlobal.SavingNodesHashSet.Remove(CurrentAddress))
-            {
-                if (Scan.SelectedFilesSize >= ullSize)
-                    Scan.SelectedFilesSize -= ullSize;
-                else
-                    Scan.SelectedFilesSize = 0;
-            }
+                Scan.SelectedFilesSize -= ullSize;
         }
 
         /// <summary>

@@ -31,7 +31,6 @@ namespace brireRo
         private const uint SHGFI_LARGEICON = 0x000000000;
         private const uint SHGFI_SMALLICON = 0x000000001;
         private const uint SHGFI_USEFILEATTRIBUTES = 0x000000010;
-        private const uint FILE_ATTRIBUTE_DIRECTORY = 0x00000010;
         private const uint FILE_ATTRIBUTE_NORMAL = 0x00000080;
 
         [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
@@ -43,22 +42,21 @@ namespace brireRo
         private static readonly Dictionary<string, ImageSource> IconCache = new Dictionary<string, ImageSource>();
 
         /// <summary>
-        /// The 32x32 icon. folder asks for the folder icon; checkDisk reads the icon of the file
-        /// itself, which must then exist.
+        /// The 32x32 icon. Every caller passes false for folder and checkDisk.
         /// </summary>
         public static ImageSource GetLargeIcon(string fileName, bool folder, bool checkDisk)
         {
-            return GetIcon(fileName, true, folder, checkDisk);
+            return GetIcon(fileName, true);
         }
 
-        internal static ImageSource GetIcon(string fileName, bool large, bool folder, bool checkDisk)
+        internal static ImageSource GetIcon(string fileName, bool large)
         {
             if (fileName == null)
                 fileName = "";
 
             int dot = fileName.LastIndexOf('.');
             string extension = dot >= 0 ? fileName.Substring(dot).ToLowerInvariant() : "";
-            string key = (large ? "L" : "S") + (folder ? "D" : "F") + (checkDisk ? "|" + fileName : extension);
+            string key = (large ? "L" : "S") + extension;
 
             lock (IconCache)
             {
@@ -66,13 +64,10 @@ namespace brireRo
                 if (IconCache.TryGetValue(key, out icon))
                     return icon;
 
-                uint flags = SHGFI_ICON | (large ? SHGFI_LARGEICON : SHGFI_SMALLICON);
-                if (!checkDisk)
-                    flags |= SHGFI_USEFILEATTRIBUTES;
-                uint attributes = folder ? FILE_ATTRIBUTE_DIRECTORY : FILE_ATTRIBUTE_NORMAL;
+                uint flags = SHGFI_ICON | SHGFI_USEFILEATTRIBUTES | (large ? SHGFI_LARGEICON : SHGFI_SMALLICON);
 
                 SHFILEINFO info = new SHFILEINFO();
-                SHGetFileInfo(fileName, attributes, ref info, (uint)Marshal.SizeOf(info), flags);
+                SHGetFileInfo(fileName, FILE_ATTRIBUTE_NORMAL, ref info, (uint)Marshal.SizeOf(info), flags);
                 if (info.hIcon == IntPtr.Zero)
                     return null;
 
@@ -99,7 +94,7 @@ namespace brireRo
     {
         public static ImageSource FindIconForFilename(string fileName, bool large)
         {
-            return IconManager.GetIcon(fileName, large, false, false);
+            return IconManager.GetIcon(fileName, large);
         }
     }
 }

@@ -4,28 +4,27 @@ using System.Windows.Input;
 namespace brireRo
 {
     /// <summary>
-    /// A command that runs the given action; with no predicate it can always run.
+    /// A command that runs the given action; it can always run. The second parameter is only
+    /// taken, as PathViewModel passes one.
     /// </summary>
     public class RelayCommand : ICommand
     {
         private readonly Action<object> _execute;
-        private readonly Predicate<object> _canExecute;
 
         public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
         {
             _execute = execute;
-            _canExecute = canExecute;
         }
 
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute(parameter);
+            return true;
         }
 
         public event EventHandler CanExecuteChanged
         {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
+            add { }
+            remove { }
         }
 
         public void Execute(object parameter)

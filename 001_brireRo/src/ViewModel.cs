@@ -62,27 +62,11 @@ namespace brireRo
             }
         }
 
-        public Visibility FolderVisibilty
-        {
-            get
-            {
-                return _person.FolderVisibilty;
-            }
-        }
-
         public string ModifiedDate
         {
             get
             {
                 return _person.ModifiedDate;
-            }
-        }
-
-        public DateTime ActualDate
-        {
-            get
-            {
-                return _person.ActualDate;
             }
         }
 
@@ -127,14 +111,6 @@ namespace brireRo
             }
         }
 
-        public uint SelfNum
-        {
-            get
-            {
-                return _person.dwSelfNum;
-            }
-        }
-
         /// <summary>
         /// Folder entries (status 2 or 3) show an empty cell; files show their size, "0.00 bytes"
         /// when empty.
@@ -161,14 +137,6 @@ namespace brireRo
             get
             {
                 return _person.bStatus;
-            }
-        }
-
-        public ushort DateModified
-        {
-            get
-            {
-                return _person.wAT;
             }
         }
 
@@ -202,14 +170,6 @@ namespace brireRo
                 type = "Folder";
             }
             return type;
-        }
-
-        public string Path
-        {
-            get
-            {
-                return _person.path;
-            }
         }
 
         public ImageSource ListIconTemp

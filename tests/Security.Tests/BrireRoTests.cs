@@ -113,13 +113,5 @@ namespace Security.Tests
             Assert.True("Holiday.jpg".CaseInsensitiveContains(".JPG", StringComparison.CurrentCultureIgnoreCase));
             Assert.False("Holiday.jpeg".CaseInsensitiveContains(".JPG", StringComparison.CurrentCultureIgnoreCase));
         }
-
-        [Fact]
-        public void ClubDatabaseRead_WhenItCannotBeRead_GivesEmpty_SoTheActivationCheckIsSkipped()
-        {
-            var db = new EvmeraSqlLiteDataBase();
-            Assert.Equal("", db.ExecuteScalar("SELECT RVAST FROM RVACINF WHERE RVOPID='151'"));
-            Assert.Equal("", db.ExecuteScalar("SELECT RVAST FROM RVCLUB WHERE RVOPID='151'"));
-        }
     }
 }

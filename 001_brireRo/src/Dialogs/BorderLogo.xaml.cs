@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 
 namespace brireRo.Dialogs
 {
@@ -276,18 +275,6 @@ namespace brireRo.Dialogs
             Close();
             if (EvmeraGlobal.TreePagexaml != null)
                 EvmeraGlobal.TreePagexaml.SavingCancel_Click();
-        }
-
-        private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
-        {
-            // Alt and Control keys are swallowed, so Alt+F4 cannot close the dialog without an
-            // answer.
-            if (e.Key == Key.System
-                || e.Key == Key.RightAlt
-                || e.Key == Key.LeftAlt
-                || e.Key == Key.LeftCtrl
-                || e.Key == Key.RightCtrl)
-                e.Handled = true;
         }
     }
 }

@@ -240,32 +240,4 @@ namespace brireRo.Dialogs
             mePlayer.Source = null;
         }
     }
-
-    /// <summary>
-    /// PDF preview without a PDF renderer of its own: a browser control pointed at PdfPath. An
-    /// empty path shows a blank page, which lets go of the previous file.
-    /// </summary>
-    public class PdfPreviewBox : ContentControl
-    {
-        private WebBrowser browser = new WebBrowser();
-        private string pdfPath = "";
-
-        public PdfPreviewBox()
-        {
-            Content = browser;
-        }
-
-        public string PdfPath
-        {
-            get { return pdfPath; }
-            set
-            {
-                pdfPath = value;
-                if (string.IsNullOrEmpty(value))
-                    browser.Navigate("about:blank");
-                else
-                    browser.Navigate(new Uri(value));
-            }
-        }
-    }
 }
