@@ -35,9 +35,11 @@ namespace brireRo
             _DeepScanNodes = DeepScanNodes;
             _parent = parent;
             // Trees read back from the engine carry no path: it is the folder that holds the node,
-            // in the form the live scan gives it.
+            // in the form the live scan gives it. A reopened session has no drive name, so the
+            // root is the scanned path, as Locate takes it.
             if (_DeepScanNodes.path == null && parent != null)
-                _DeepScanNodes.path = parent._parent == null ? EvmeraGlobal.PathDriveName + "\\" : parent.path + parent.Name + "\\";
+                _DeepScanNodes.path = parent._parent != null ? parent.path + parent.Name + "\\"
+                    : (string.IsNullOrEmpty(EvmeraGlobal.PathDriveName) ? Scan.GetScannedPath() : EvmeraGlobal.PathDriveName) + "\\";
             _ChildrenDeep = new ObservableCollection<DeepScanViewModel>(
                 (from child in _DeepScanNodes.ChildrenDeep
                  select new DeepScanViewModel(child, this)).ToList());
@@ -69,6 +71,7 @@ namespace brireRo
                     SetIsChecked(value, true, true);
                     EvmeraPersonViewModel.SelectionUpdated();
                     ShownRowsUpdate();
+                    EvmeraPersonViewModel.OtherRowsUpdate();
                 }
                 finally
                 {
@@ -242,6 +245,10 @@ namespace brireRo
                     _DeepScanNodes.IsExpanded = value;
                     NotifyPropertyChanged("IsExpanded");
                 }
+                // Expanding a node opens its parents, so the tree item that shows it exists and
+                // takes the selection.
+                if (value && _parent != null)
+                    _parent.IsExpanded = true;
             }
         }
 

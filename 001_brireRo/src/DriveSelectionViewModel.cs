@@ -112,6 +112,18 @@ namespace brireRo
         }
 
         /// <summary>
+        /// Opens the entry as a row of its own tree's list does, the way the preview pane's Open
+        /// button does.
+        /// </summary>
+        public void DoubleClickMethod()
+        {
+            if (_DriveSelectionNodes.Identity == 1)
+                new ViewModel(QuickNode()).DoubleClickMethod();
+            else
+                new ViewModelDeep(_DriveSelectionNodes).DoubleClickMethod();
+        }
+
+        /// <summary>
         /// The quick-scan form of this entry, carrying what the tree search and the preview pane
         /// read.
         /// </summary>

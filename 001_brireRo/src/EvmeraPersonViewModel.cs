@@ -35,9 +35,11 @@ namespace brireRo
             _person = person;
             _parent = parent;
             // Trees read back from the engine carry no path: it is the folder that holds the node,
-            // in the form the live scan gives it.
+            // in the form the live scan gives it. A reopened session has no drive name, so the
+            // root is the scanned path, as Locate takes it.
             if (_person.path == null && parent != null)
-                _person.path = parent._parent == null ? EvmeraGlobal.PathDriveName + "\\" : parent.path + parent.Name + "\\";
+                _person.path = parent._parent != null ? parent.path + parent.Name + "\\"
+                    : (string.IsNullOrEmpty(EvmeraGlobal.PathDriveName) ? Scan.GetScannedPath() : EvmeraGlobal.PathDriveName) + "\\";
             _children = new ObservableCollection<EvmeraPersonViewModel>(
                 (from child in _person.Children
                  select new EvmeraPersonViewModel(child, this)).ToList<EvmeraPersonViewModel>());
@@ -69,6 +71,7 @@ namespace brireRo
                     SetIsChecked(value, true, true);
                     SelectionUpdated();
                     ShownRowsUpdate();
+                    OtherRowsUpdate();
                 }
                 finally
                 {
@@ -172,6 +175,42 @@ namespace brireRo
                         EvmeraGlobal.TreePagexaml.RecoverSaveOriginal.IsEnabled = (Scan.SelectedFileCount != 0);
                 }));
                 EvmeraGlobal.TreePagexaml.DriveCheckBoxSecond();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// After the shown rows: the drive list's rows, copies of the trees' top folders, take
+        /// their folder's check (their setter then finds the tree in step), and the shown list's
+        /// header box and an open preview window follow.
+        /// </summary>
+        internal static void OtherRowsUpdate()
+        {
+            try
+            {
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    TreePagexaml page = EvmeraGlobal.TreePagexaml;
+                    foreach (DriveSelectionViewModel row in page._driveSelectionViewModel.ChildrenList.ToList())
+                    {
+                        DriveSelectionNodes copy = row._DriveSelectionNodes;
+                        if (copy.Identity == 1 && page._familyTree != null)
+                        {
+                            foreach (EvmeraPersonViewModel node in page._familyTree._quickscan[0]._children)
+                                if (node.dwSelfNum == copy.dwSelfNum && node.CurrentAddress == copy.CurrentAddress && row.IsChecked != node.IsChecked)
+                                    row.IsChecked = node.IsChecked;
+                        }
+                        else if (copy.Identity == 2 && page._familyTreeDeepSCan != null)
+                        {
+                            foreach (DeepScanViewModel node in page._familyTreeDeepSCan._quickscan[0]._ChildrenDeep)
+                                if (node.dwSelfNum == copy.dwSelfNum && node.CurrentAddress == copy.CurrentAddress && row.IsChecked != node.IsChecked)
+                                    row.IsChecked = node.IsChecked;
+                        }
+                    }
+                    page.UpdateCheckListValue();
+                }));
             }
             catch (Exception)
             {
@@ -298,6 +337,10 @@ namespace brireRo
                     _person.IsExpanded = value;
                     NotifyPropertyChanged("IsExpanded");
                 }
+                // Expanding a node opens its parents, so the tree item that shows it exists and
+                // takes the selection.
+                if (value && _parent != null)
+                    _parent.IsExpanded = true;
             }
         }
 

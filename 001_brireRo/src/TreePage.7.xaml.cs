@@ -509,10 +509,7 @@ namespace brireRo
                     }
 
                     PreviewName.Text = NodeDetails.Name;
-                    // The size is converted to a 32-bit unsigned value here, so Convert throws an
-                    // OverflowException for files of 4 GiB or more and the empty catch leaves the
-                    // pane partly filled.
-                    PreviewSize.Content = Scan.SizeSuffix(Convert.ToUInt32(NodeDetails.ullSize), 2);
+                    PreviewSize.Content = Scan.SizeSuffix((long)NodeDetails.ullSize, 2);
                     PreviewDM.Content = NodeDetails.ModifiedDate;
                     PreviewTextSize.Visibility = Visibility.Visible;
                     PreviewDMText.Visibility = Visibility.Visible;
@@ -591,7 +588,7 @@ namespace brireRo
                     }
 
                     PreviewName.Text = NodeDetails.Name;
-                    PreviewSize.Content = Scan.SizeSuffix(Convert.ToUInt32(NodeDetails.ullSize), 2);
+                    PreviewSize.Content = Scan.SizeSuffix((long)NodeDetails.ullSize, 2);
                     PreviewDM.Content = NodeDetails.ModifiedDate;
                     PreviewTextSize.Visibility = Visibility.Visible;
                     PreviewDMText.Visibility = Visibility.Visible;

@@ -249,21 +249,20 @@ namespace brireRo {
                             string filename = dlg.FileName;
                             EvmeraGlobal.szRSCurrentFile = filename;
                             EvmeraGlobal.bSavingRS = true;
+                            bool bSaved = false;
                             try
                             {
                                 // The save runs on the thread pool so the window keeps responding.
-                                // Any failure is swallowed, and bSavingRS is cleared either way so
-                                // no later step waits on a save that has ended.
-                                await Task.Run(() =>
-                                {
-                                    Scan.SaveRecoverySession(dlg.FileName);
-                                });
+                                // bSavingRS is cleared either way so no later step waits on a save
+                                // that has ended.
+                                bSaved = await Task.Run(() => Scan.SaveRecoverySession(dlg.FileName));
                             }
                             catch (Exception ex)
                             { }
                             EvmeraGlobal.bSavingRS = false;
-                            // StopScan then shows the save's completion message.
-                            EvmeraGlobal.szMessage = "Saving_Recovery_Session";
+                            // StopScan then shows the completion message of a save that succeeded.
+                            if (bSaved)
+                                EvmeraGlobal.szMessage = "Saving_Recovery_Session";
 
 
                         }
@@ -376,9 +375,11 @@ namespace brireRo {
                             EvmeraGlobal.pleasewaitDialog = null;
                         }
                         // A stop that follows a session save shows the completion dialog, unless
-                        // the save was cancelled. In that case only the cancel flag is reset.
+                        // the save was cancelled. In that case only the cancel flag is reset. The
+                        // message is taken once.
                         if (EvmeraGlobal.szMessage == "Saving_Recovery_Session")
                         {
+                            EvmeraGlobal.szMessage = "";
                             if (EvmeraGlobal.BorderLogoDB != null)
                                 EvmeraGlobal.BorderLogoDB.Close();
                             if (!EvmeraGlobal.bSRSCancelled)

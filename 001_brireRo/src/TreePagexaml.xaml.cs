@@ -29,6 +29,20 @@ namespace brireRo
         /// how many recoverable items are checked. Only one branch runs, picked by visibility in
         /// the order search, quick, deep, drive selection, large view.
         /// </summary>
+        /// <summary>
+        /// The header box of the shown list takes its folder's check; the drive list and the
+        /// search list take the drive's.
+        /// </summary>
+        public void UpdateCheckListValue()
+        {
+            if (SearchView.Visibility == Visibility.Visible || ListViewDriveSelection.Visibility == Visibility.Visible)
+                UpdateCheckListValue(TreeViewD.DriveCheckBox.IsChecked);
+            else if (ListViewQuick.Visibility == Visibility.Visible)
+                UpdateCheckListValue(q_ChildrenDeep[0].Parent.IsChecked);
+            else if (ListViewDeep.Visibility == Visibility.Visible)
+                UpdateCheckListValue(_ChildrenDeep[0].Parent.IsChecked);
+        }
+
         public void UpdateCheckListValue(bool? UpdatedValue)
         {
             // The search view's header box lives in the drive-selection column header
@@ -604,7 +618,8 @@ namespace brireRo
             EvmeraGlobal.bSkipDoubleClick = true;
         }
 
-        // A double-clicked row opens its folder or previews its file.
+        // A double-clicked row opens its folder or previews its file. With no row selected a
+        // header's double-click has no row to skip, so its flag is cleared.
         private void List_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             object item = ((ListView)sender).SelectedItem;
@@ -612,6 +627,10 @@ namespace brireRo
                 ((ViewModel)item).DoubleClickMethod();
             else if (item is ViewModelDeep)
                 ((ViewModelDeep)item).DoubleClickMethod();
+            else if (item is DriveSelectionViewModel)
+                ((DriveSelectionViewModel)item).DoubleClickMethod();
+            else
+                EvmeraGlobal.bSkipDoubleClick = false;
         }
 
         /// <summary>

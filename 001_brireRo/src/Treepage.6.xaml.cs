@@ -1030,9 +1030,8 @@ namespace brireRo
                     EvmeraGlobal.advancefiltertab.Others.IsChecked = false;
                     EvmeraGlobal.advancefiltertab.filterboolvalueUpdate();
 
-                    // When All Files is checked, the lists refresh only while q_ChildrenDeep is
-                    // set. Unchecking it always refreshes.
-                    if (q_ChildrenDeep != null)
+                    // The shown quick or deep folder is listed again, as when unchecking.
+                    if (q_ChildrenDeep != null || this.DeepScanNodes != null)
                     {
                         if (q_DeepScanNodes != null)
                             updateIsselectedQuick(q_DeepScanNodes, q_parent.Children);

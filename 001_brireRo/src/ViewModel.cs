@@ -34,18 +34,13 @@ namespace brireRo
                 NotifyPropertyChanged("IsChecked");
 
                 // As in ViewModelDeep, only a definite true or false is pushed to the matching
-                // node of the folder shown in the tree.
+                // node of the folder shown in the tree, whose pass then brings the header box and
+                // an open preview window.
                 if (_person.IsChecked == true || _person.IsChecked == false)
                 {
                     EvmeraGlobal.TreePagexaml.GotNode = false;
                     EvmeraGlobal.TreePagexaml.QuickScanCheckBox(EvmeraGlobal.TreePagexaml.q_ChildrenDeep, _person);
                 }
-
-                // Keeps the "check all" box in the Name column header in step with the folder
-                // whose files the list shows.
-                CheckBox HeaderNameCheckBox = (CheckBox)EvmeraGlobal.TreePagexaml.HeaderNameGridView.Template.FindName("CheckallName", EvmeraGlobal.TreePagexaml.HeaderNameGridView);
-                if (HeaderNameCheckBox.IsChecked != EvmeraGlobal.TreePagexaml.q_ChildrenDeep[0].Parent.IsChecked)
-                    HeaderNameCheckBox.IsChecked = EvmeraGlobal.TreePagexaml.q_ChildrenDeep[0].Parent.IsChecked;
             }
         }
 

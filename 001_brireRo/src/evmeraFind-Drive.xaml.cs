@@ -488,6 +488,10 @@ namespace brireRo
             InitializeComponent();
 
             FindDeviceadd();
+            // Device changes reach the main window; the list follows them while the page is shown.
+            HwndSource source = HwndSource.FromHwnd(new WindowInteropHelper(EvmeraGlobal.mainWindow).Handle);
+            Loaded += (s, e) => source.AddHook(HwndHandler);
+            Unloaded += (s, e) => source.RemoveHook(HwndHandler);
         }
 
         /// <summary>

@@ -128,33 +128,8 @@ namespace brireRo.Dialogs
         }
 
         /// <summary>
-        /// Files that can be recovered, by the rules the results page counts them with.
-        /// </summary>
-        private bool IsRecoverable(object item)
-        {
-            if (item is ViewModelDeep)
-                return ((ViewModelDeep)item).Size != "0.00 bytes" && ((ViewModelDeep)item).Size != "";
-            if (item is ViewModel)
-                return ((ViewModel)item).Status == 0 || ((ViewModel)item).Status == 1;
-            if (item is SearchViewModel)
-                return ((SearchViewModel)item).Size != "0.00 bytes" && ((SearchViewModel)item).Size != "";
-            return false;
-        }
-
-        private bool? ItemChecked(object item)
-        {
-            if (item is ViewModelDeep)
-                return ((ViewModelDeep)item).IsChecked;
-            if (item is ViewModel)
-                return ((ViewModel)item).IsChecked;
-            if (item is SearchViewModel)
-                return ((SearchViewModel)item).IsChecked;
-            return false;
-        }
-
-        /// <summary>
-        /// Checks or unchecks every recoverable file of the list; each item's IsChecked carries
-        /// the check into the results tree and its selection.
+        /// Checks or unchecks every entry of the list; each item's IsChecked carries the check
+        /// into the results tree and its selection, whose pass brings this box and Recover.
         /// </summary>
         private void MarkallCheck_Click(object sender, RoutedEventArgs e)
         {
@@ -163,8 +138,6 @@ namespace brireRo.Dialogs
                 bool value = MarkallCheck.IsChecked == true;
                 foreach (object item in ImageListbox.Items.Cast<object>().ToList())
                 {
-                    if (!IsRecoverable(item) || ItemChecked(item) == value)
-                        continue;
                     if (item is ViewModelDeep)
                         ((ViewModelDeep)item).IsChecked = value;
                     else if (item is ViewModel)
@@ -172,8 +145,7 @@ namespace brireRo.Dialogs
                     else if (item is SearchViewModel)
                         ((SearchViewModel)item).IsChecked = value;
                 }
-                MarkallCheck.IsChecked = value;
-                RecoverButton.IsEnabled = value;
+                EvmeraGlobal.TreePagexaml.UpdateCheckListValue();
             }
             catch (Exception)
             {
@@ -181,39 +153,14 @@ namespace brireRo.Dialogs
         }
 
         /// <summary>
-        /// Mark all and Recover start from the list's check state, as UpdateCheckListValue keeps
-        /// them afterwards: all checked gives true, none false with Recover off, a mix null.
+        /// Mark all and Recover start from the list's check state, as the results page keeps them
+        /// afterwards.
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
-                int count = 0;
-                int checkcount = 0;
-                foreach (object item in ImageListbox.Items)
-                {
-                    if (IsRecoverable(item))
-                    {
-                        checkcount = checkcount + 1;
-                        if (ItemChecked(item) == true)
-                            count = count + 1;
-                    }
-                }
-                if (checkcount == count)
-                {
-                    MarkallCheck.IsChecked = true;
-                    RecoverButton.IsEnabled = true;
-                }
-                else if (count == 0)
-                {
-                    MarkallCheck.IsChecked = false;
-                    RecoverButton.IsEnabled = false;
-                }
-                else
-                {
-                    MarkallCheck.IsChecked = null;
-                    RecoverButton.IsEnabled = true;
-                }
+                EvmeraGlobal.TreePagexaml.UpdateCheckListValue();
             }
             catch (Exception)
             {

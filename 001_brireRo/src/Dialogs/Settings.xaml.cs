@@ -37,26 +37,6 @@ namespace brireRo.Dialogs
         {
             InitializeComponent();
             SignatureAdding();
-            //The old value is stored in the checkbox value for the user changed the values
-            int i = 0;
-            // The constructor assumes exactly 12 top-level categories; fewer throws
-            // ArgumentOutOfRangeException, more leaves the extra categories out of every saved
-            // snapshot.
-            for (int j = 0; j < 12; j++)
-            {
-                for (int k = 0; k < _settingsViewModel.ChildrenList[j].ChildrenList.Count; k++)
-                {
-
-                    //Auto clear button
-                    _ClearOldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[k].IsChecked);
-                    // Both snapshot lists are flat, walked category by category then child by
-                    // child; every later loop must visit the tree in this same order or the
-                    // indices point at the wrong file type.
-                    _OldsettingsViewModel.Add(_settingsViewModel.ChildrenList[j].ChildrenList[k].IsChecked);
-                    i++;
-
-                }
-            }
             //For first load
             if (!File.Exists(EvmeraGlobal.sltWritePath))
             {
@@ -99,7 +79,13 @@ namespace brireRo.Dialogs
                     SettingsViewModel tempSelected = _settingsViewModel._childrenList.Single(X => X.FileName == _parent.FileTitle);
                     // The entry leaves both the file-type list and the tree node of its category,
                     // found by title, before the config file is rewritten.
-                    tempSelected._childrenList.Remove(tempSelected._childrenList.Single(S => S.Sno == _parent.Sno));
+                    // The applied-state snapshots drop the entry's place too, so they stay in the
+                    // tree's order.
+                    SettingsViewModel removed = tempSelected._childrenList.Single(S => S.Sno == _parent.Sno);
+                    int place = _settingsViewModel.ChildrenList.SelectMany(c => c.ChildrenList).ToList().IndexOf(removed);
+                    tempSelected._childrenList.Remove(removed);
+                    _OldsettingsViewModel.RemoveAt(place);
+                    _ClearOldsettingsViewModel.RemoveAt(place);
                     EvmeraFileReading.WriteSltDat(dataFileName);
                 }
                 catch (Exception)
@@ -141,8 +127,9 @@ namespace brireRo.Dialogs
             EvmeraSettingsNode _root = db.SettingsList(EvmeraGlobal.SettingsList);
             _settingsViewModel = new SettingsViewModel(_root);
             FileTypeTree.ItemsSource = _settingsViewModel.ChildrenList;
-            // The snapshots of the applied state follow the rebuilt tree, so Apply and the Apply
-            // state still line up after Add File Type.
+            // The snapshots of the applied state, taken from the tree category by category then
+            // child by child; every later loop visits the tree in this same order. They follow the
+            // rebuilt tree after Add File Type.
             _OldsettingsViewModel = _settingsViewModel.ChildrenList.SelectMany(c => c.ChildrenList).Select(c => c.IsChecked).ToList();
             _ClearOldsettingsViewModel = new List<Nullable<bool>>(_OldsettingsViewModel);
         }
