@@ -106,21 +106,7 @@ namespace brireRo
 
         private void VerifyCheckState()
         {
-            bool? state = null;
-            for (int i = 0; i < _ChildrenDeep.Count; i++)
-            {
-                bool? current = _ChildrenDeep[i].IsChecked;
-                if (i == 0)
-                {
-                    state = current;
-                }
-                else if (state != current)
-                {
-                    state = null;
-                    break;
-                }
-            }
-            SetIsChecked(state, false, true);
+            SetIsChecked(EvmeraPersonViewModel.CommonState(_ChildrenDeep.Select(c => c.IsChecked)), false, true);
         }
 
         /// <summary>

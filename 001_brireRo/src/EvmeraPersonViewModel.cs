@@ -110,21 +110,30 @@ namespace brireRo
 
         private void VerifyCheckState()
         {
+            SetIsChecked(CommonState(_children.Select(c => c.IsChecked)), false, true);
+        }
+
+        /// <summary>
+        /// The state a parent takes from its children, in every tree: their common state when all
+        /// agree, null for a mix or for no children.
+        /// </summary>
+        internal static bool? CommonState(IEnumerable<bool?> states)
+        {
             bool? state = null;
-            for (int i = 0; i < _children.Count; i++)
+            bool first = true;
+            foreach (bool? current in states)
             {
-                bool? current = _children[i].IsChecked;
-                if (i == 0)
+                if (first)
                 {
                     state = current;
+                    first = false;
                 }
                 else if (state != current)
                 {
-                    state = null;
-                    break;
+                    return null;
                 }
             }
-            SetIsChecked(state, false, true);
+            return state;
         }
 
         /// <summary>

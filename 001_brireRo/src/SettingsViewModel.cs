@@ -90,21 +90,7 @@ namespace brireRo
         /// </summary>
         private void CheckFromChildren()
         {
-            bool? state = null;
-            for (int i = 0; i < _childrenList.Count; i++)
-            {
-                bool? current = _childrenList[i].IsChecked;
-                if (i == 0)
-                {
-                    state = current;
-                }
-                else if (state != current)
-                {
-                    state = null;
-                    break;
-                }
-            }
-            SetIsChecked(state, false, true);
+            SetIsChecked(EvmeraPersonViewModel.CommonState(_childrenList.Select(c => c.IsChecked)), false, true);
         }
 
         public bool IsExpanded

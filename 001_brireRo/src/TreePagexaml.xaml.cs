@@ -24,12 +24,6 @@ namespace brireRo
     {
         #region Small/Large view button
         /// <summary>
-        /// Brings the "select all" header box of whichever list is visible in line with
-        /// UpdatedValue, then recomputes the preview window's mark-all box and Recover button from
-        /// how many recoverable items are checked. Only one branch runs, picked by visibility in
-        /// the order search, quick, deep, drive selection, large view.
-        /// </summary>
-        /// <summary>
         /// The header box of the shown list takes its folder's check; the drive list and the
         /// search list take the drive's.
         /// </summary>
@@ -43,6 +37,12 @@ namespace brireRo
                 UpdateCheckListValue(_ChildrenDeep[0].Parent.IsChecked);
         }
 
+        /// <summary>
+        /// Brings the "select all" header box of whichever list is visible in line with
+        /// UpdatedValue, then recomputes the preview window's mark-all box and Recover button from
+        /// how many recoverable items are checked. Only one branch runs, picked by visibility in
+        /// the order search, quick, deep, drive selection, large view.
+        /// </summary>
         public void UpdateCheckListValue(bool? UpdatedValue)
         {
             // The search view's header box lives in the drive-selection column header
