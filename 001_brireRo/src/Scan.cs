@@ -402,6 +402,9 @@ namespace brireRo
                     }
                 }
             };
+            // The engine keeps this callback and calls it later while saving, so a static field
+            // holds it and the collector cannot free it first.
+            savingBufferCallback = SBBcallback;
             BufferCalculation(SBBcallback);
         }
 
@@ -415,6 +418,8 @@ namespace brireRo
             {
                 b_CurrentSecotrsize = ullScannedCurrentLocation;
             };
+            // The engine calls it after this thread has returned: a static field keeps it alive.
+            sectorCallback = SBbcallback;
             SectorCalculation(SBbcallback);
         }
 
@@ -424,8 +429,13 @@ namespace brireRo
             {
                 b_CurrentSecotrsize = ullScannedCurrentLocation;
             };
+            sectorCallbackQS = SBbcallback;
             SectorCalculationQS(SBbcallback);
         }
+
+        static GetSavingBufferCallback savingBufferCallback;
+        static GetScanSectorCallback sectorCallback;
+        static GetScanSectorCallbackQS sectorCallbackQS;
 
         /* Quick Scan Method of Dll call back */
         public static void QuickScanCallBackUpdate()
@@ -527,7 +537,7 @@ namespace brireRo
                         {
                             if (EvmeraGlobal.bAbortScan || EvmeraGlobal.bDeepCompleted)
                             {
-                                pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
+                                lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
                                 break;
                             }
                             Thread.Sleep(50);
@@ -538,7 +548,9 @@ namespace brireRo
                             tempNode = strNode;
                             if (tempNode != IntPtr.Zero && tempNode != null)
                             {
-                                pListOfNodeVectors.Add(strNode);
+                                // The consumer thread reads and removes entries at the same time,
+                                // so every use of the list takes its lock.
+                                lock (pListOfNodeVectors) pListOfNodeVectors.Add(strNode);
                             }
                         }
                         // The node is acknowledged on every path, including exceptions, so the
@@ -575,7 +587,7 @@ namespace brireRo
                     {
                         if (EvmeraGlobal.bAbortScan || EvmeraGlobal.bDeepCompleted)
                         {
-                            pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
+                            lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
                             break;
                         }
                         Thread.Sleep(50);
@@ -601,7 +613,9 @@ namespace brireRo
                             bNodeVectorProcessCompleted = false;
                             for (int i = 0; i < (int)threadCount; i++)
                             {
-                                ProcessNodeVector(pListOfNodeVectors[i]);
+                                IntPtr queued;
+                                lock (pListOfNodeVectors) queued = pListOfNodeVectors[i];
+                                ProcessNodeVector(queued);
                                 Count++;
                                 if (EvmeraGlobal.PauseClick)
                                 {
@@ -613,7 +627,7 @@ namespace brireRo
                             }
                             if (Count != 0)
                             {
-                                pListOfNodeVectors.RemoveRange(0, Count);
+                                lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, Count);
                                 // bFlag makes this block run once, after the first batch. It
                                 // resets the abort, pause and home state and starts the deep-scan
                                 // percentage timer with a 10 s tick.
@@ -937,7 +951,7 @@ namespace brireRo
                 // Start with at most one chunk and grow as data arrives, so a large announced
                 // count does not allocate its whole size up front.
                 bufferState.ImageBuffer = new char[Math.Min(bufferLength, 16384)];
-                for (int i = 0; i < no + 1; i++)
+                for (int i = 0; i < bufferLength / 16384; i++)
                 {
                     Array.Clear(imageBuffer, 0, imageBuffer.Length);
                     if (iOffset + 16384 > bufferState.ImageBuffer.Length && bufferState.ImageBuffer.Length < bufferLength)
@@ -974,6 +988,7 @@ namespace brireRo
                     // nsize bytes are copied out of native memory, so the managed array no longer
                     // depends on the engine's buffer.
                     Marshal.Copy(Thumbnail.pBitmap, imageBytes, 0, (int)Thumbnail.nsize);
+                    DeleteThumbnail(ref Thumbnail);
                     byte[] Temp1 = MakeThumbnail(imageBytes, 200, 200);
 
                     // The preview Image element belongs to the UI thread, so its Source is set
@@ -991,12 +1006,10 @@ namespace brireRo
 
         public static System.Drawing.Image byteArrayToImage(byte[] bytesArr)
         {
-            using (MemoryStream memstr = new MemoryStream(bytesArr))
-            {
-                System.Drawing.Image img = System.Drawing.Image.FromStream(memstr);
-                return img;
-
-            }
+            // GDI+ reads the stream for the image's whole life, so it is not disposed here.
+            MemoryStream memstr = new MemoryStream(bytesArr);
+            System.Drawing.Image img = System.Drawing.Image.FromStream(memstr);
+            return img;
         }
 
         /// <summary>

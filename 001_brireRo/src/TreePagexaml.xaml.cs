@@ -726,6 +726,8 @@ namespace brireRo
                                 newBuffer = null;
                                 tmpBrush = null;
                             }
+                            // The engine's thumbnail buffer is released once it has been read.
+                            Scan.DeleteThumbnail(ref rawImage);
                             // A fresh RawImage is used for each file so that one file's result
                             // does not carry over to the next.
                             rawImage = new Scan.RawImage();
@@ -970,6 +972,7 @@ namespace brireRo
                                     item[i].ListIconTemp = imgS;
                                 }
                             }
+                            Scan.DeleteThumbnail(ref rawImage);
                         }
                     }
                 }

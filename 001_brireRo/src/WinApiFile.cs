@@ -56,7 +56,7 @@ namespace brireRo
 
         /// <summary>
         /// Writes count bytes at the current position and returns count: the buffer, then zeros
-        /// where count runs past its end (WriteSltDat writes 4-byte values into 8-byte fields).
+        /// where count runs past its end.
         /// </summary>
         public uint Write(byte[] buffer, uint count)
         {

@@ -69,6 +69,7 @@ namespace brireRo
             String Header = System.Text.Encoding.UTF8.GetString(bufWDR3).ToString();
             if (Header != "WDR3")
             {
+                file.Close();
                 return;
             }
             m_dwBytesIfRead = file.Read(bufWDR3, 4);
@@ -194,6 +195,7 @@ namespace brireRo
             String Header = System.Text.Encoding.UTF8.GetString(bufWDR3).ToString();
             if (Header != "WDR3")
             {
+                file.Close();
                 return;
             }
             m_dwBytesIfRead = file.Read(bufWDR3, 4);
@@ -369,13 +371,13 @@ namespace brireRo
                 // bytes are written and readers use the length to find the next field. For ASCII
                 // text the string length is that count.
                 int x = tagFTNList[i].m_NfBytesFileSign;
-                b8 = System.BitConverter.GetBytes(x);
+                b8 = System.BitConverter.GetBytes((long)x);
                 m_dwBytesIfRead = file.Write(b8, 8);
                 bufString = new byte[x];
                 bufString = tagFTNList[i].m_FileSign;
                 m_dwBytesIfRead = file.Write(bufString, Convert.ToUInt32(x));
                 x = tagFTNList[i].m_NfBytesFileExtension;
-                b8 = System.BitConverter.GetBytes(x);
+                b8 = System.BitConverter.GetBytes((long)x);
                 m_dwBytesIfRead = file.Write(b8, 8);
                 bufString = new byte[x];
                 bufString = Encoding.ASCII.GetBytes(tagFTNList[i].m_szExtension);
@@ -394,7 +396,7 @@ namespace brireRo
                 m_dwBytesIfRead = file.Write(b8, 8);
                 w = tagFTNList[i].m_NfBytesFileDescription;
                 b8 = new byte[8];
-                b8 = System.BitConverter.GetBytes(w);
+                b8 = System.BitConverter.GetBytes((long)w);
                 m_dwBytesIfRead = file.Write(b8, 8);
                 bufString = Encoding.ASCII.GetBytes(tagFTNList[i].m_szFileTypeDescription);
                 m_dwBytesIfRead = file.Write(bufString, Convert.ToUInt32(w));
