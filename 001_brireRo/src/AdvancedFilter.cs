@@ -710,6 +710,7 @@ namespace brireRo
 			b_HundrMb_checked = EvmeraGlobal.OldBoolValue[18];
 			b_OneGb_checked = EvmeraGlobal.OldBoolValue[19];
 			b_Range_checked = EvmeraGlobal.OldBoolValue[20];
+			EvmeraGlobal.FilterBoolValue.Clear();
 			EvmeraGlobal.FilterBoolValue.Add(b_Images_checked);
 			EvmeraGlobal.FilterBoolValue.Add(b_Audio_checked);
 			EvmeraGlobal.FilterBoolValue.Add(b_Video_checked);
@@ -722,11 +723,13 @@ namespace brireRo
 			EvmeraGlobal.FilterBoolValue.Add(b_Email_checked);
 			EvmeraGlobal.FilterBoolValue.Add(b_DeletedFIles_checked);
 			EvmeraGlobal.FilterBoolValue.Add(b_ExistingFiles_checked);
+			EvmeraGlobal.DateFilters.Clear();
 			EvmeraGlobal.DateFilters.Add(b_Today_checked);
 			EvmeraGlobal.DateFilters.Add(b_Yesterday_checked);
 			EvmeraGlobal.DateFilters.Add(b_Onemnth_checked);
 			EvmeraGlobal.DateFilters.Add(b_LastSvnDays_checked);
 			EvmeraGlobal.DateFilters.Add(b_CustomDays_checked);
+			EvmeraGlobal.FilesizeFilter.Clear();
 			EvmeraGlobal.FilesizeFilter.Add(b_Onemb_checked);
 			EvmeraGlobal.FilesizeFilter.Add(b_HundrMb_checked);
 			EvmeraGlobal.FilesizeFilter.Add(b_OneGb_checked);

@@ -249,6 +249,12 @@ namespace brireRo
                 EvmeraPerson _node = new EvmeraPerson();
                 while (true)
                 {
+                    // A folder with no children cannot hold the next segment either.
+                    if (_treeNode.Count == 0)
+                    {
+                        EvmeraGlobal.TreePagexaml.GotNode = false;
+                        return;
+                    }
                     foreach (EvmeraPersonViewModel item in _treeNode)
                     {
                         if (item.Name == arr[level])
@@ -269,9 +275,7 @@ namespace brireRo
                         }
 
                         // Reaching the last sibling without a name match means the path is not in
-                        // the tree, so the locate gives up without changing the selection. If
-                        // _treeNode is empty, the foreach never runs and the while loop has no
-                        // exit unless the level condition below already holds.
+                        // the tree, so the locate gives up without changing the selection.
                         if (item.CurrentAddress == _treeNode[_treeNode.Count - 1].CurrentAddress && item.Name == _treeNode[_treeNode.Count - 1].Name && item.Name != arr[level])
                         {
                             EvmeraGlobal.TreePagexaml.GotNode = false;
@@ -287,15 +291,14 @@ namespace brireRo
                         break;
                 }
                 EvmeraGlobal.qs_nodeDetails.Clear();
-                // index is the position of the matching name among the parent's children. j only
-                // counts non-matching items, so when names repeat, index lands on the last match
-                // minus the earlier matches. If nothing matches, index stays 0 and the first child
-                // is selected.
+                // index is the position of the first child with the matching name. If nothing
+                // matches, index stays 0 and the first child is selected.
                 foreach (EvmeraPersonViewModel item in _treeNode)
                 {
                     if (item.Name == name)
                     {
                         index = j;
+                        break;
                     }
                     else
                     {
@@ -335,6 +338,11 @@ namespace brireRo
                     level = 2;
                 while (true)
                 {
+                    if (_treeNode1.Count == 0)
+                    {
+                        EvmeraGlobal.TreePagexaml.GotNode = false;
+                        return;
+                    }
                     foreach (DeepScanViewModel item in _treeNode1)
                     {
                         if (item.Name == arr[level])
@@ -367,6 +375,7 @@ namespace brireRo
                     if (item.Name == name)
                     {
                         index = j;
+                        break;
                     }
                     else
                     {

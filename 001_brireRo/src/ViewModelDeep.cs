@@ -425,9 +425,9 @@ namespace brireRo
                 {
                     DateTime till_date = DateTime.Today.AddMonths(-1);
                     DateTime now = DateTime.Now;
-                    // Convert.ToDateTime parses with the current culture, so ModifiedDate must be
-                    // readable in it. A date it cannot parse throws.
-                    DateTime fileDate = Convert.ToDateTime(person.ModifiedDate);
+                    // ModifiedDate is read in the same "dd-MM-yyyy" form it is written in, whatever
+                    // the culture's day and month order. A date it cannot parse throws.
+                    DateTime fileDate = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", null);
                     // The window runs from midnight on the same day last month up to now. Dates in
                     // the future are excluded.
                     if (fileDate <= now && fileDate >= till_date)
@@ -442,7 +442,7 @@ namespace brireRo
                 {
                     DateTime till_date = DateTime.Today.AddDays(-7);
                     DateTime now = DateTime.Now;
-                    DateTime fileDate = Convert.ToDateTime(person.ModifiedDate);
+                    DateTime fileDate = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", null);
                     if (fileDate <= now && fileDate >= till_date)
                     {
                         return b_is_contained = true;
@@ -453,7 +453,7 @@ namespace brireRo
 
                 if (EvmeraGlobal.advancefiltertab.b_CustomDays_checked)
                 {
-                    DateTime filedt = Convert.ToDateTime(person.ModifiedDate);
+                    DateTime filedt = DateTime.ParseExact(person.ModifiedDate, "dd-MM-yyyy", null);
                     // FromDays and ToDays are both inclusive bounds.
                     if (EvmeraGlobal.advancefiltertab.FromDays <= filedt && EvmeraGlobal.advancefiltertab.ToDays >= filedt)
                     {

@@ -121,6 +121,12 @@ namespace brireRo.Dialogs
         public void datafillstructure()
         {
             EvmeraFileReading.tagFTN st = new EvmeraFileReading.tagFTN();
+            int nOffset;
+            UInt64 nSize;
+            // Pasted text skips the digit filter, so a box that holds no number in range keeps
+            // the dialog open without adding anything.
+            if (!Int32.TryParse(FileOffset.Text, out nOffset) || !UInt64.TryParse(FileSize.Text, out nSize))
+                return;
             
             st.m_NfBytesFileExtension = FileExtension.Text.Length;
             st.m_szExtension = FileExtension.Text;
@@ -131,11 +137,11 @@ namespace brireRo.Dialogs
             // count set above.
             st.m_FileSign = System.Text.Encoding.ASCII.GetBytes(FileSiganture.Text);
             
-            st.m_nSigOffset = Convert.ToInt32(FileOffset.Text);
+            st.m_nSigOffset = nOffset;
             // The stored category number is one more than the combo box position.
             st.m_nCategory = Category.SelectedIndex + 1;
             
-            st.m_ullFileSize_DFL = Convert.ToUInt64(FileSize.Text);
+            st.m_ullFileSize_DFL = nSize;
             
             st.m_NfBytesFileDescription = Description.Text.Length;
             st.m_szFileTypeDescription = Description.Text;
@@ -144,9 +150,9 @@ namespace brireRo.Dialogs
             st.m_blFallsInCat = 1;
             st.m_bIsSelected = 1;
             st.m_dwScanner = 0;
-            // Count is taken before Add, so the new entry's Sno is its zero-based position in the
-            // list.
-            st.Sno = EvmeraFileReading.tagFTNList.Count();
+            // The new entry's Sno is one past the highest in the list, so it stays unique after
+            // entries have been deleted.
+            st.Sno = EvmeraFileReading.tagFTNList.Select(S => S.Sno + 1).DefaultIfEmpty(0).Max();
             EvmeraFileReading.tagFTNList.Add(st);
             // The list is written to disk before the settings window reloads its signature list.
             // The dialog closes only after both have run.

@@ -116,16 +116,15 @@ namespace brireRo.Dialogs
             EvmeraGlobal.SettingsList.Clear();
             for (int i = 0; i < nTotalItems; i++)
             {
-                // Sno is the position in tagFTNList at load time; once an entry is removed, later
-                // Sno values no longer match list positions until this runs again.
-                EvmeraGlobal.SettingsList.Add(new EvmeraSettingsNode { FileCategory = EvmeraFileReading.tagFTNList[i].m_nCategory, FileExtension = EvmeraFileReading.tagFTNList[i].m_szExtension, FileFallsinCat = EvmeraFileReading.tagFTNList[i].m_blFallsInCat, IsChecked = ConversionforCheckValue(EvmeraFileReading.tagFTNList[i].m_bIsSelected), FileName = EvmeraFileReading.tagFTNList[i].m_szFileTypeDescription, FileDescription = EvmeraFileReading.tagFTNList[i].m_szFileTypeDescription, FileOffset = EvmeraFileReading.tagFTNList[i].m_nSigOffset, FileScanner = EvmeraFileReading.tagFTNList[i].m_dwScanner, FileSize = EvmeraFileReading.tagFTNList[i].m_ullFileSize_DFL, FileTitle = FileCategory(EvmeraFileReading.tagFTNList[i].m_nCategory), FileUserType = EvmeraFileReading.tagFTNList[i].m_bIsUserType, IsCheck = false, Sno = i });
+                // Sno is the entry's own serial in tagFTNList, so a tree node and its entry keep
+                // one Sno however many entries are deleted or added before this runs again.
+                EvmeraGlobal.SettingsList.Add(new EvmeraSettingsNode { FileCategory = EvmeraFileReading.tagFTNList[i].m_nCategory, FileExtension = EvmeraFileReading.tagFTNList[i].m_szExtension, FileFallsinCat = EvmeraFileReading.tagFTNList[i].m_blFallsInCat, IsChecked = ConversionforCheckValue(EvmeraFileReading.tagFTNList[i].m_bIsSelected), FileName = EvmeraFileReading.tagFTNList[i].m_szFileTypeDescription, FileDescription = EvmeraFileReading.tagFTNList[i].m_szFileTypeDescription, FileOffset = EvmeraFileReading.tagFTNList[i].m_nSigOffset, FileScanner = EvmeraFileReading.tagFTNList[i].m_dwScanner, FileSize = EvmeraFileReading.tagFTNList[i].m_ullFileSize_DFL, FileTitle = FileCategory(EvmeraFileReading.tagFTNList[i].m_nCategory), FileUserType = EvmeraFileReading.tagFTNList[i].m_bIsUserType, IsCheck = false, Sno = EvmeraFileReading.tagFTNList[i].Sno });
             }
-            // nOldCount starts as the number of file types, while parentcheckStatus later puts a
-            // count of checked categories in it, so the first comparison compares different
-            // quantities.
-            nOldCount = nTotalItems;
             EvmeraSettingsNode _root = db.SettingsList(EvmeraGlobal.SettingsList);
             _settingsViewModel = new SettingsViewModel(_root);
+            // nOldCount starts as the number of checked categories, the count parentcheckStatus
+            // compares it with.
+            nOldCount = _settingsViewModel.ChildrenList.Count(c => c.IsChecked == true);
             FileTypeTree.ItemsSource = _settingsViewModel.ChildrenList;
             // The snapshots of the applied state, taken from the tree category by category then
             // child by child; every later loop visits the tree in this same order. They follow the
@@ -599,11 +598,13 @@ namespace brireRo.Dialogs
         {
             String sTempSearch = "";
             sTempSearch = SearchtextBox.Text;
+            // An empty box, as left by focusing it, searches nothing.
+            if (sTempSearch == "")
+                return;
             if (sTempSearch.Contains("*"))
             {
-                // Only the first character is removed when a '*' appears, so "*jpg" becomes "jpg"
-                // but "jp*g" becomes "p*g".
-                sTempSearch = sTempSearch.Substring(1);
+                // The '*' wildcards are removed, so "*jpg" and "jpg*" both become "jpg".
+                sTempSearch = sTempSearch.Replace("*", "");
             }
             foreach (SettingsViewModel set in _settingsViewModel.ChildrenList)
             {
