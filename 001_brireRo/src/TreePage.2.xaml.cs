@@ -97,9 +97,9 @@ namespace brireRo
                         // second. Two saves within the same second would produce the same name.
                         ScanInfoSavepath = ScanInfoSavepath + @"\Rikvr Recovery Scan Information" + DateTime.Now.ToString(" # ddd, dd-MMM-yyyy[HH mm ss]") + ".rif";
                         // Records the path of the saved session, so later actions can refer to the
-                        // same file.
-                        EvmeraGlobal.szRSCurrentFile = ScanInfoSavepath;
-                        Scan.SaveRecoverySession(ScanInfoSavepath);
+                        // same file. A failed save leaves the path as it was.
+                        if (Scan.SaveRecoverySession(ScanInfoSavepath))
+                            EvmeraGlobal.szRSCurrentFile = ScanInfoSavepath;
                     }
                 }
                 catch (Exception)
@@ -362,8 +362,8 @@ namespace brireRo
                     if (Directory.Exists(ScanInfoSavepath))
                     {
                         ScanInfoSavepath = ScanInfoSavepath + @"\Rikvr Recovery Scan Information" + DateTime.Now.ToString(" # ddd, dd-MMM-yyyy[HH mm ss]") + ".rif";
-                        EvmeraGlobal.szRSCurrentFile = ScanInfoSavepath;
-                        Scan.SaveRecoverySession(ScanInfoSavepath);
+                        if (Scan.SaveRecoverySession(ScanInfoSavepath))
+                            EvmeraGlobal.szRSCurrentFile = ScanInfoSavepath;
                     }
                 }
                 catch (Exception)
@@ -580,15 +580,15 @@ namespace brireRo
             // right only if j is reset whenever a scan starts.
             totSecRemain = (j * 10) / Convert.ToDouble(Scan.b_CurrentSecotrsize) * (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize));
 
-            // TimeSpan.FromSeconds throws on NaN or on values beyond the TimeSpan range. The "hh"
-            // format below wraps at 24 hours, so an estimate of 25 hours shows as 01:00:00.
+            // TimeSpan.FromSeconds throws on NaN or on values beyond the TimeSpan range. The hours
+            // below are the total hours, so an estimate of 25 hours shows as 25:00:00.
             timertRemain = TimeSpan.FromSeconds(totSecRemain);
             Application.Current.Dispatcher.Invoke((Action)(() =>
             {
-                RemainingTime.Text = timertRemain.ToString(@"hh\:mm\:ss");
+                RemainingTime.Text = ((int)timertRemain.TotalHours).ToString("00") + timertRemain.ToString(@"\:mm\:ss");
 
                 if(EvmeraGlobal.ScanningPageObj != null)
-                    EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = timertRemain.ToString(@"hh\:mm\:ss");
+                    EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = ((int)timertRemain.TotalHours).ToString("00") + timertRemain.ToString(@"\:mm\:ss");
             }));
 
         }
@@ -639,15 +639,14 @@ namespace brireRo
             {
                 Scan.GotNode(true);
                 Scan.initialize();
-                // Searches at most the first 100 logical-to-physical entries. The first character
-                // of the matching entry is parsed as the disk number, so only a single-digit disk
-                // is read. If the entry does not start with a digit, Convert throws and the update
-                // loop is skipped.
+                // Searches at most the first 100 logical-to-physical entries. The text before the
+                // first space of the matching entry is parsed as the disk number, so "10 E:" gives
+                // 10. If that text is not a number, Convert throws and the update loop is skipped.
                 for (int i = 0; i < 100; i++)
                 {
                     if (EvmeraGlobal.szDriveLogPhy[i].Contains(EvmeraGlobal.PathDriveName))
                     {
-                        string aba = EvmeraGlobal.szDriveLogPhy[i].Substring(0, 1);
+                        string aba = EvmeraGlobal.szDriveLogPhy[i].Split(' ')[0];
                         Scan.SetPhysicalDiskNumber(Convert.ToUInt16(aba));
                         break;
                     }

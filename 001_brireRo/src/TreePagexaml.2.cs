@@ -260,9 +260,22 @@ namespace brireRo {
                             catch (Exception ex)
                             { }
                             EvmeraGlobal.bSavingRS = false;
-                            // StopScan then shows the completion message of a save that succeeded.
-                            if (bSaved)
-                                EvmeraGlobal.szMessage = "Saving_Recovery_Session";
+                            // A failed save is reported and the page stays open, so the scan
+                            // results are not released unsaved.
+                            if (!bSaved)
+                            {
+                                if (EvmeraGlobal.pleasewaitDialog != null)
+                                {
+                                    EvmeraGlobal.pleasewaitDialog.Close();
+                                    EvmeraGlobal.pleasewaitDialog = null;
+                                }
+                                EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo(Convert.ToString("Not_Accessible_Destination"));
+                                EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;
+                                EvmeraGlobal.BorderLogoDB.ShowDialog();
+                                return;
+                            }
+                            // StopScan then shows the completion message of the save.
+                            EvmeraGlobal.szMessage = "Saving_Recovery_Session";
 
 
                         }

@@ -689,7 +689,7 @@ namespace brireRo
                         {
                             // The media player must drop its Source before the video file it plays
                             // can be deleted.
-                            if (EvmeraGlobal.Preview_Window.mePlayer.Source != null)
+                            if (EvmeraGlobal.Preview_Window != null && EvmeraGlobal.Preview_Window.mePlayer.Source != null)
                             {
                                 EvmeraGlobal.Preview_Window.mePlayer.Stop();
                                 EvmeraGlobal.Preview_Window.mePlayer.Source = null;
@@ -748,7 +748,7 @@ namespace brireRo
                         {
                             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                if (EvmeraGlobal.Preview_Window.mePlayer.Source != null)
+                                if (EvmeraGlobal.Preview_Window != null && EvmeraGlobal.Preview_Window.mePlayer.Source != null)
                                 {
                                     EvmeraGlobal.Preview_Window.mePlayer.Stop();
                                     EvmeraGlobal.Preview_Window.mePlayer.Source = null;

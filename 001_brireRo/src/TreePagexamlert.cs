@@ -93,9 +93,10 @@ namespace brireRo
 						WaitLabel.Visibility = Visibility.Hidden;
 						if (!EvmeraGlobal.bAbortScan && !EvmeraGlobal.bDeepCompleted)
 						{
-							// Each refresh here adds another ChangeProgressText handler to the
-							// same timer, so the handler count grows with every percentage step.
+							// The handler is removed before it is added, so the timer keeps one
+							// ChangeProgressText handler however many percentage steps there are.
 							EvmeraGlobal.TreePagexaml.ChangeText.Interval = TimeSpan.FromMinutes(5);
+							EvmeraGlobal.TreePagexaml.ChangeText.Tick -= new EventHandler(EvmeraGlobal.TreePagexaml.ChangeProgressText);
 							EvmeraGlobal.TreePagexaml.ChangeText.Tick += new EventHandler(EvmeraGlobal.TreePagexaml.ChangeProgressText);
 							EvmeraGlobal.TreePagexaml.ChangeText.Start();
 						}
@@ -275,6 +276,10 @@ namespace brireRo
 						EvmeraGlobal.nTempCalculate = Convert.ToDouble(Scan.b_CurrentSecotrsize);
 					else
 						EvmeraGlobal.nTempCalculate = Convert.ToDouble(Scan.b_CurrentSecotrsize) / 200000.0;
+					// The unit value drops when the raw count gives way to blocks past 10000, so
+					// the steps are then counted from the lower value.
+					if (EvmeraGlobal.nTempOldCalculate > EvmeraGlobal.nTempCalculate)
+						EvmeraGlobal.nTempOldCalculate = EvmeraGlobal.nTempCalculate;
 					// The flag is raised only when the unit value has grown by at least one whole
 					// step, which is what ends the wait loop in TimeshowingRemaining.
 					if (EvmeraGlobal.nTempOldCalculate + 1.0 <= EvmeraGlobal.nTempCalculate)
@@ -290,7 +295,7 @@ namespace brireRo
 		}
 
         /// <summary>
-        /// This runs on a worker thread and recurses once per measured step until the scan ends. It
+        /// This runs on a worker thread and loops once per measured step until the scan ends. It
         /// times how long one 200000-sector step takes and multiplies that by the number of steps
         /// left.
         /// </summary>
@@ -298,93 +303,93 @@ namespace brireRo
 		{
 			try
 			{
-				Thread.Sleep(10);
-				if (Scan.b_TotalSectorSize != 0)
+				for (; ; )
 				{
-					SectorStarttime = DateTime.Now;
-					// The loop polls once a second, so each measured gap is a whole number of
-					// seconds, with a little slack on top.
-					while (!EvmeraGlobal.bCurSecequal)
+					Thread.Sleep(10);
+					if (Scan.b_TotalSectorSize != 0)
 					{
-						CalculationRemaining();
-						if (EvmeraGlobal.bCurSecequal)
+						SectorStarttime = DateTime.Now;
+						// The loop polls once a second, so each measured gap is a whole number of
+						// seconds, with a little slack on top.
+						while (!EvmeraGlobal.bCurSecequal)
 						{
-							break;
+							CalculationRemaining();
+							if (EvmeraGlobal.bCurSecequal)
+							{
+								break;
+							}
+							if (EvmeraGlobal.bAbortScan || EvmeraGlobal.bDeepCompleted)
+							{
+								break;
+							}
+							if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1UL) 
+								&& Scan.b_TotalSectorSize != 0)
+							{
+								break;
+							}
+							Thread.Sleep(1000);
 						}
-						if (EvmeraGlobal.bAbortScan || EvmeraGlobal.bDeepCompleted)
+						EvmeraGlobal.bCurSecequal = false;
+						SectorEndtime = DateTime.Now;
+						Sectortimegap = (SectorEndtime - SectorStarttime);
+						// The gap is taken in whole seconds of its total length. A gap under one
+						// second, or one more than a second longer than the last gap, is replaced
+						// with the previous gap so the estimate does not jump.
+						if ((int)Sectortimegap.TotalSeconds < 1 || ((int)OldSectortimegap.TotalSeconds != 0 && (int)Sectortimegap.TotalSeconds > (int)OldSectortimegap.TotalSeconds + 1))
 						{
-							break;
+							temprtRemain = OldSectortimegap;
+							Sectortimegap = OldSectortimegap;
 						}
-						if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1UL) 
-							&& Scan.b_TotalSectorSize != 0)
+						if (Scan.b_CurrentSecotrsize != 0UL)
 						{
-							break;
+							if ((int)Sectortimegap.TotalSeconds != 0)
+							{
+                                // Example: 1000000 sectors left at 3 s per step gives 1000000 / 200000
+                                // * 3 = 15 s.
+                                totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000.0 * (int)Sectortimegap.TotalSeconds;
+                            }
+							else
+							{
+                                // With no usable gap, one second per step is assumed.
+                                totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000.0 * 1;
+                                Sectortimegap = temprtRemain;
+							}
+							OldSectortimegap = Sectortimegap;
 						}
-						Thread.Sleep(1000);
+						timertRemain = TimeSpan.FromSeconds(totSecRemain);
+						System.Windows.Application.Current.Dispatcher.Invoke(() =>
+						{
+							// The hours are the total hours, so an estimate of a day or more keeps
+							// its days, e.g. 26:00:00.
+							RemainingTime.Text = ((int)timertRemain.TotalHours).ToString("00") + timertRemain.ToString("\\:mm\\:ss");
+                            if (EvmeraGlobal.ScanningPageObj != null)
+                                EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = ((int)timertRemain.TotalHours).ToString("00") + timertRemain.ToString("\\:mm\\:ss");
+                        });
 					}
-					EvmeraGlobal.bCurSecequal = false;
-					SectorEndtime = DateTime.Now;
-					Sectortimegap = (SectorEndtime - SectorStarttime);
-					// TimeSpan.Seconds is only the seconds field (0..59), not the total length. A
-					// gap under one second, or one more than a second longer than the last gap, is
-					// replaced with the previous gap so the estimate does not jump.
-					if (Sectortimegap.Seconds < 1 || (OldSectortimegap.Seconds != 0 && Sectortimegap.Seconds > OldSectortimegap.Seconds + 1))
+					// Total equal to current, or one more than current, counts as finished; this
+					// allows for a last sector that is never reported.
+					if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || 
+						 Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1UL) && Scan.b_TotalSectorSize != 0)
 					{
-						temprtRemain = OldSectortimegap;
-						Sectortimegap = OldSectortimegap;
-					}
-					if (Scan.b_CurrentSecotrsize != 0UL)
-					{
-						if (Sectortimegap.Seconds != 0)
+						System.Windows.Application.Current.Dispatcher.Invoke(() =>
 						{
-                            // Example: 1000000 sectors left at 3 s per step gives 1000000 / 200000
-                            // * 3 = 15 s.
-                            totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000.0 * Sectortimegap.Seconds;
-                        }
-						else
-						{
-                            // With no usable gap, one second per step is assumed.
-                            totSecRemain = (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize)) / 200000.0 * 1;
-                            Sectortimegap = temprtRemain;
-						}
-						OldSectortimegap = Sectortimegap;
+							RemainingTime.Text = "00:00:00";
+                            if (EvmeraGlobal.ScanningPageObj != null)
+                                EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
+                        });
+						return;
 					}
-					timertRemain = TimeSpan.FromSeconds(totSecRemain);
-					System.Windows.Application.Current.Dispatcher.Invoke(() =>
+					if (EvmeraGlobal.bAbortScan || EvmeraGlobal.bDeepCompleted)
 					{
-						// The "hh" format shows only the hours field, so an estimate of a day or
-						// more wraps and loses the days.
-						RemainingTime.Text = timertRemain.ToString("hh\\:mm\\:ss");
-                        if (EvmeraGlobal.ScanningPageObj != null)
-                            EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = timertRemain.ToString("hh\\:mm\\:ss");
-                    });
+						System.Windows.Application.Current.Dispatcher.Invoke(() =>
+						{
+							RemainingTime.Text = "00:00:00";
+                            if (EvmeraGlobal.ScanningPageObj != null)
+                                EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
+                        });
+						return;
+					}
 				}
-				// Total equal to current, or one more than current, counts as finished; this
-				// allows for a last sector that is never reported.
-				if ((Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize || 
-					 Scan.b_TotalSectorSize == Scan.b_CurrentSecotrsize + 1UL) && Scan.b_TotalSectorSize != 0)
-				{
-					System.Windows.Application.Current.Dispatcher.Invoke(() =>
-					{
-						RemainingTime.Text = "00:00:00";
-                        if (EvmeraGlobal.ScanningPageObj != null)
-                            EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
-                    });
-					return;
-				}
-				if (EvmeraGlobal.bAbortScan || EvmeraGlobal.bDeepCompleted)
-				{
-					System.Windows.Application.Current.Dispatcher.Invoke(() =>
-					{
-						RemainingTime.Text = "00:00:00";
-                        if (EvmeraGlobal.ScanningPageObj != null)
-                            EvmeraGlobal.ScanningPageObj.ScanningRemainingTime.Text = "00:00:00";
-                    });
-					return;
-				}
-				// Each pass adds a stack frame, so a very long scan deepens the recursion by one
-				// frame for every measured step.
-				TimeshowingRemaining();
 			}
 			catch (Exception)
 			{
@@ -417,15 +422,15 @@ namespace brireRo
 						SectortimegapSave = (SectorEndtime - SectorStarttime);
 						// This is the same smoothing as the scan estimate: gaps under one second,
 						// or ones that jump by more than a second, fall back to the previous gap.
-						if (SectortimegapSave.Seconds < 1 || (OldSectortimegapSave.Seconds != 0 && SectortimegapSave.Seconds > OldSectortimegapSave.Seconds + 1))
+						if ((int)SectortimegapSave.TotalSeconds < 1 || ((int)OldSectortimegapSave.TotalSeconds != 0 && (int)SectortimegapSave.TotalSeconds > (int)OldSectortimegapSave.TotalSeconds + 1))
 						{
 							temprt = OldSectortimegapSave;
 							SectortimegapSave = OldSectortimegapSave;
 						}
 						if (EvmeraGlobal.CurrentSaveSize != 0UL)
 						{
-							if (SectortimegapSave.Seconds != 0)
-								reming = (Convert.ToDouble(Scan.SelectedFilesSize) - Convert.ToDouble(EvmeraGlobal.CurrentSaveSize)) / 1048576.0 * (double)SectortimegapSave.Seconds;
+							if ((int)SectortimegapSave.TotalSeconds != 0)
+								reming = (Convert.ToDouble(Scan.SelectedFilesSize) - Convert.ToDouble(EvmeraGlobal.CurrentSaveSize)) / 1048576.0 * (int)SectortimegapSave.TotalSeconds;
 							else
 							{
 								reming = (Convert.ToDouble(Scan.SelectedFilesSize) - Convert.ToDouble(EvmeraGlobal.CurrentSaveSize)) / 1048576.0 * 1;
@@ -434,7 +439,7 @@ namespace brireRo
 							OldSectortimegapSave = SectortimegapSave;
 						}
 						timerrt = TimeSpan.FromSeconds(reming);
-						strrt = timerrt.ToString("hh\\:mm\\:ss");
+						strrt = ((int)timerrt.TotalHours).ToString("00") + timerrt.ToString("\\:mm\\:ss");
 						System.Windows.Application.Current.Dispatcher.Invoke(() =>
 						{
 							if (EvmeraGlobal.bSaveDialogRunning)
