@@ -47,9 +47,10 @@ namespace ClubDownloader
 
         public void InstallFile()
         {
+            bool installed = false;
             try
             {
-                Process proc = new Process()
+                using (Process proc = new Process()
                 {
                     StartInfo = new ProcessStartInfo()
                     {
@@ -59,15 +60,20 @@ namespace ClubDownloader
                         FileName = downloadPath,
                         UseShellExecute = false
                     }
-                };
-                proc.Start();
-                proc.WaitForExit();
+                })
+                {
+                    proc.Start();
+                    proc.WaitForExit();
+                }
+                installed = true;
                 if (File.Exists(downloadPath))
                 {
                     File.Delete(downloadPath);
                 }
             }
-            catch (Exception)
+            // A failed start reaches the callers, which show the page's error panel instead of
+            // shutting down; only a failed clean-up of the installer after the run is ignored.
+            catch (Exception) when (installed)
             {
                 
             }
