@@ -206,6 +206,7 @@ namespace brireRo
                                     process.Start();
                                     EvmeraGlobal.bCheckReport = true;
                                 }
+                                process.Dispose();
                             }
                             catch (Exception)
                             {
@@ -282,6 +283,7 @@ namespace brireRo
         void Current_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             Exception ex = e.Exception;
+            EvmeraGlobal.LogFile(ex.Message, ExceptionHelper.LineNumber(ex), "Current_DispatcherUnhandledException");
             // Marking the exception handled keeps the application running after an exception on
             // the UI thread.
             e.Handled = true;

@@ -197,9 +197,8 @@ namespace brireRo
         public void EvmeraReviewReadng()
         {
 
-            // Any failure, such as a missing file, a line without '=', a duplicate key or a key no
-            // longer in user-reviews.txt, is swallowed. The splash then opens with an empty
-            // ReviewBlock.
+            // Any failure, such as a missing file, a line without '=' or a duplicate key, is
+            // swallowed. The splash then opens with an empty ReviewBlock.
             try
             {
                 Dictionary<string, string> d = new Dictionary<string, string>();
@@ -237,9 +236,12 @@ namespace brireRo
                 foreach (var t in temp)
                 {
 
-                    // Keys whose text is empty are never shown but stay in the file. Only the
-                    // first usable key in the pass is consumed.
-                    if (d[t].Length > 0 && PassCount == 0)
+                    // Keys whose text is empty, or that user-reviews.txt no longer holds, are
+                    // never shown and are dropped from the file. Only the first usable key in the
+                    // pass is consumed.
+                    if (!d.ContainsKey(t) || d[t].Length == 0)
+                        continue;
+                    if (PassCount == 0)
                     {
                         ReviewBlock.Text = d[t];
                         PassCount++;

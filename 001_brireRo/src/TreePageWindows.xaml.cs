@@ -12,8 +12,8 @@ namespace brireRo
     {
         /// <summary>
         /// Shows the recovered file in the preview window according to FileType; any other FileType
-        /// only reads the bytes and clears the busy flag. Exceptions are swallowed, so a failed
-        /// preview leaves whatever the preview window last showed.
+        /// only reads the bytes and clears the busy flag. A preview that throws is shown as
+        /// corrupted.
         /// </summary>
         public void fileUpdate(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
         {
@@ -157,7 +157,7 @@ namespace brireRo
                         {
                             // The whole buffer is decoded as UTF-8 on the calling thread; invalid
                             // byte sequences become replacement characters rather than throwing. A
-                            // null array would throw here and be swallowed by the outer catch.
+                            // null array would throw here and reach the outer catch.
                             string filecontent = System.Text.Encoding.UTF8.GetString(managedArray);
                             try
                             {
@@ -337,12 +337,26 @@ namespace brireRo
                     default:
                         break;
                 }
-                // Cleared after every branch, including unknown file types, but skipped if
-                // anything above throws, since the outer catch only swallows the exception.
+                // Cleared after every branch, including unknown file types, and by the catch
+                // below when anything above throws.
                 EvmeraGlobal.bSavingPreviewing = false;
 
             }
-            catch (Exception ) { }
+            // An aborted preview leaves the flag and the panes to the preview that replaces it.
+            catch (System.Threading.ThreadAbortException) { }
+            catch (Exception )
+            {
+                // A failed read or decode shows the file as corrupted, as the image case does.
+                EvmeraGlobal.bSavingPreviewing = false;
+                Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    if (EvmeraGlobal.Preview_Window != null)
+                    {
+                        EvmeraGlobal.Preview_Window.PreviewerGif.Visibility = Visibility.Hidden;
+                        EvmeraGlobal.Preview_Window.CorruptedStack.Visibility = Visibility.Visible;
+                    }
+                }));
+            }
         }
         void QuickScanWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -360,8 +374,9 @@ namespace brireRo
                 // The timer is driven by the dispatcher, so CollectingGCFunc runs on the UI thread
                 // every 5 seconds.
                 EvmeraGlobal.TreePagexaml.CollectingGCTimer.Interval = TimeSpan.FromSeconds(5);
-                // A handler is added on every call, so running the quick scan twice makes
-                // CollectingGCFunc fire twice per tick.
+                // The page is reused for later scans, so the handler is removed before it is
+                // added and CollectingGCFunc fires once per tick.
+                EvmeraGlobal.TreePagexaml.CollectingGCTimer.Tick -= new EventHandler(EvmeraGlobal.TreePagexaml.CollectingGCFunc);
                 EvmeraGlobal.TreePagexaml.CollectingGCTimer.Tick += new EventHandler(EvmeraGlobal.TreePagexaml.CollectingGCFunc);
                 EvmeraGlobal.TreePagexaml.CollectingGCTimer.Start();
 
@@ -409,10 +424,9 @@ namespace brireRo
                 {
                     if (EvmeraGlobal.szDriveLogPhy[i].Contains(EvmeraGlobal.PathDriveName))
                     {
-                        // The first character of the matching entry is taken as the physical disk
-                        // number, so only single-digit disk numbers 0 to 9 fit; a non-digit makes
-                        // Convert throw.
-                        string currLogicalPartition1 = EvmeraGlobal.szDriveLogPhy[i].Substring(0, 1);
+                        // The text before the first space of the matching entry ("10 C:") is the
+                        // physical disk number.
+                        string currLogicalPartition1 = EvmeraGlobal.szDriveLogPhy[i].Split(' ')[0];
                         Scan.SetPhysicalDiskNumber(Convert.ToUInt16(currLogicalPartition1));
                         break;
                     }
@@ -447,8 +461,9 @@ namespace brireRo
                         if (EvmeraGlobal.bAbortScan == false && EvmeraGlobal.bDeepCompleted == false)
                         {
                             EvmeraGlobal.TreePagexaml.ChangeText.Interval = TimeSpan.FromMinutes(5);
-                            // Another handler is added on each pass, so repeated quick scans make
-                            // ChangeProgressText fire more than once per tick.
+                            // Removed before it is added, so repeated quick scans still make
+                            // ChangeProgressText fire once per tick.
+                            EvmeraGlobal.TreePagexaml.ChangeText.Tick -= new EventHandler(EvmeraGlobal.TreePagexaml.ChangeProgressText);
                             EvmeraGlobal.TreePagexaml.ChangeText.Tick += new EventHandler(EvmeraGlobal.TreePagexaml.ChangeProgressText);
                             EvmeraGlobal.TreePagexaml.ChangeText.Start();
                         }

@@ -404,7 +404,8 @@ namespace brireRo {
                         if (EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0] != null) {
                             for (int i = 0; i < EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep.Count; i++) {
                                 this.tmpcheck = EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[i].Name + " (" + EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0].ChildrenDeep[i].Count.ToString() + ")";
-                                this.NewSize = this.graphicsK.MeasureString(this.tmpcheck, new System.Drawing.Font(this.ff, 14, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel));
+                                using (System.Drawing.Font font = new System.Drawing.Font(this.ff, 14, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel))
+                                    this.NewSize = this.graphicsK.MeasureString(this.tmpcheck, font);
                                 // OldBigsize is never reset, so the column only tracks the widest
                                 // label seen so far and never shrinks back.
                                 if (this.NewSize.Width > this.OldBigsize.Width)
