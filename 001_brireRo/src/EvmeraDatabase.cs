@@ -172,7 +172,7 @@ namespace brireRo
 
         /// <summary>
         /// Same conversion as setdatetime, but nothing is caught here, so a failure reaches the
-        /// caller. Callers call it even when wCT is 0.
+        /// caller. Callers call it even when the date word is 0.
         /// </summary>
         public static DateTime setActualdatetime(UInt16 ct)
         {
@@ -380,9 +380,9 @@ namespace brireRo
                                 tempPerson_diff.SystemIcon = EvmeraGlobal.CommonFolderImage;
 
                             // Zero-size entries whose native status is 2 or 3 take their date from
-                            // wCT, and every other entry takes it from wAT. In both cases a wCT of
-                            // 0 makes ModifiedDate today's date, but ActualDate is still computed
-                            // from the chosen word.
+                            // wCT, and every other entry takes it from wAT. In both cases a chosen
+                            // word of 0 makes ModifiedDate today's date, but ActualDate is still
+                            // computed from that word.
                             if (SystemEvmeraTreeDetails.ullSize == 0 && (SystemEvmeraTreeDetails.bStatus == 2 || SystemEvmeraTreeDetails.bStatus == 3))
                             {
                                 if (SystemEvmeraTreeDetails.wCT == 0)
@@ -395,7 +395,7 @@ namespace brireRo
                             }
                             else
                             {
-                                if (SystemEvmeraTreeDetails.wCT == 0)
+                                if (SystemEvmeraTreeDetails.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -479,7 +479,7 @@ namespace brireRo
                             }
                             else
                             {
-                                if (SystemEvmeraTreeDetails.wCT == 0)
+                                if (SystemEvmeraTreeDetails.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -641,7 +641,7 @@ namespace brireRo
                             }
                             else
                             {
-                                if (SystemEvmeraTreeDetails.wCT == 0)
+                                if (SystemEvmeraTreeDetails.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -825,7 +825,7 @@ namespace brireRo
                             }
                             else
                             {
-                                if (EvmeraGlobal.ms2.wCT == 0)
+                                if (EvmeraGlobal.ms2.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -918,7 +918,7 @@ namespace brireRo
                             }
                             else
                             {
-                                if (EvmeraGlobal.ms2.wCT == 0)
+                                if (EvmeraGlobal.ms2.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -1056,7 +1056,7 @@ namespace brireRo
                         {
                             // A leaf is only added when the status test here holds. Otherwise the
                             // leaf produces no tree node and no change to the totals.
-                            if ((EvmeraGlobal.ms2.bStatus == 0) && (EvmeraGlobal.ms2.bStatus == 1))
+                            if ((EvmeraGlobal.ms2.bStatus == 0) || (EvmeraGlobal.ms2.bStatus == 1))
                             {
                                 EvmeraPerson tempPerson_diff = new EvmeraPerson();
 
@@ -1164,7 +1164,7 @@ namespace brireRo
                             }
                             else
                             {
-                                if (EvmeraGlobal.ms2.wCT == 0)
+                                if (EvmeraGlobal.ms2.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
@@ -1321,7 +1321,7 @@ namespace brireRo
                                 }
                                 else
                                 {
-                                    if (EvmeraGlobal.ds_ms2.wCT == 0)
+                                    if (EvmeraGlobal.ds_ms2.wAT == 0)
                                     {
                                         tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
@@ -1399,7 +1399,7 @@ namespace brireRo
                                 }
                                 else
                                 {
-                                    if (EvmeraGlobal.ds_ms2.wCT == 0)
+                                    if (EvmeraGlobal.ds_ms2.wAT == 0)
                                     {
                                         tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }

@@ -87,8 +87,8 @@ namespace brireRo
                         person.SystemIcon = EvmeraGlobal.CommonFolderImage;
                 }
                 // Zero-size entries with status 2/3 take their date from wCT, and all others take
-                // it from wAT. Whenever wCT is 0, the shown modified date falls back to today in
-                // dd-MM-yyyy.
+                // it from wAT. Whenever that word is 0, the shown modified date falls back to today
+                // in dd-MM-yyyy.
                 if (person.ullSize == 0 && (person.bStatus == 2 || person.bStatus == 3))
                 {
                     if (_DynamicNode.wCT == 0)
@@ -103,7 +103,7 @@ namespace brireRo
                 }
                 else
                 {
-                    if (_DynamicNode.wCT == 0)
+                    if (_DynamicNode.wAT == 0)
                     {
                         person.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
 

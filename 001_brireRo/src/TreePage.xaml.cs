@@ -11,7 +11,10 @@ namespace brireRo {
                     else
                         ScannedDriveName = Scan.GetScannedPath();
                     // Only the first two characters are kept, for example "C:\Users" becomes "C:".
-                    if (ScannedDriveName.Length > 2)
+                    // A recycle bin path keeps its folder name, which is labelled below.
+                    if (ScannedDriveName.EndsWith("$Recycle.Bin"))
+                        ScannedDriveName = "$Recycle.Bin";
+                    else if (ScannedDriveName.Length > 2)
                         ScannedDriveName = ScannedDriveName.Substring(0, 2);
                     System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => {
                         if (!EvmeraGlobal.PhysicalDriveScan) {
@@ -70,8 +73,9 @@ namespace brireRo {
                         // been aborted and whose deep scan has not finished.
                         if (!EvmeraGlobal.bAbortScan && !EvmeraGlobal.bDeepCompleted) {
                             EvmeraGlobal.TreePagexaml.ChangeText.Interval = System.TimeSpan.FromMinutes(5);
-                            // Each call adds the handler again. Calling this more than once gives
-                            // more than one handler per tick.
+                            // The handler is removed before it is added, so a later call still
+                            // gives one handler per tick.
+                            EvmeraGlobal.TreePagexaml.ChangeText.Tick -= new System.EventHandler(EvmeraGlobal.TreePagexaml.ChangeProgressText);
                             EvmeraGlobal.TreePagexaml.ChangeText.Tick += new System.EventHandler(EvmeraGlobal.TreePagexaml.ChangeProgressText);
                             EvmeraGlobal.TreePagexaml.ChangeText.Start();
                         }

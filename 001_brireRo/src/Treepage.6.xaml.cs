@@ -954,8 +954,7 @@ namespace brireRo
         }
 
         /// <summary>
-        /// Same pattern, for other types. When this one is checked, the deep scan check is a
-        /// separate if and not an else-if, so both refreshes run when both nodes are set.
+        /// Same pattern, for other types.
         /// </summary>
         private void Other_Checked(object sender, RoutedEventArgs e)
         {
@@ -971,7 +970,7 @@ namespace brireRo
 
                     if (q_DeepScanNodes != null)
                         updateIsselectedQuick(q_DeepScanNodes, q_parent.Children);
-                    if (this.DeepScanNodes != null)
+                    else if (this.DeepScanNodes != null)
                     {
                         updateIsselectedDeep(parent.ChildrenDeep, this.DeepScanNodes);
 

@@ -409,30 +409,33 @@ namespace brireRo
                         log = File.AppendText(logfilepath);
                     }
 
-                    // An empty name writes a version line. A single space writes an INFO line. Any
-                    // other text is logged as an EXCEPTION.
-                    if (sExceptionName != "")
+                    // Closes the writer, also when a write throws, so the next call can open the
+                    // file again.
+                    using (log)
                     {
-                        if (sExceptionName == " ")
+                        // An empty name writes a version line. A single space writes an INFO
+                        // line. Any other text is logged as an EXCEPTION.
+                        if (sExceptionName != "")
                         {
-                            log.WriteLine(DateTime.Now.ToString() + " INFO " + nErrorLineNo.ToString() + " " + methodname);
+                            if (sExceptionName == " ")
+                            {
+                                log.WriteLine(DateTime.Now.ToString() + " INFO " + nErrorLineNo.ToString() + " " + methodname);
+                            }
+                            else
+                            {
+                                // Newlines are replaced so every entry stays on one line of the log.
+                                if (sExceptionName.Contains("\n"))
+                                    sExceptionName = sExceptionName.Replace("\n", " ");
+                                log.WriteLine(DateTime.Now.ToString() + " EXCEPTION " + sExceptionName + " " + nErrorLineNo.ToString() + " " + methodname);
+                            }
                         }
                         else
                         {
-                            // Newlines are replaced so every entry stays on one line of the log.
-                            if (sExceptionName.Contains("\n"))
-                                sExceptionName = sExceptionName.Replace("\n", " ");
-                            log.WriteLine(DateTime.Now.ToString() + " EXCEPTION " + sExceptionName + " " + nErrorLineNo.ToString() + " " + methodname);
+                            //Get file version from res.rc (VERSIONINFO)
+                            FileVersionInfo appVersion = FileVersionInfo.GetVersionInfo(filePathNearExe + "evmera.exe");
+                            log.WriteLine("Version:" + appVersion.FileVersion + ", Data Time:" + DateTime.Now.ToString());
                         }
                     }
-                    else
-                    {
-                        //Get file version from res.rc (VERSIONINFO)
-                        FileVersionInfo appVersion = FileVersionInfo.GetVersionInfo(filePathNearExe + "evmera.exe");
-                        log.WriteLine("Version:" + appVersion.FileVersion + ", Data Time:" + DateTime.Now.ToString());
-                    }
-                    // Closes the writer so the next call can open the file again.
-                    log.Dispose();
                 }
             }
             catch (Exception)
@@ -501,19 +504,20 @@ namespace brireRo
         void FindDeviceadd()
         {
             List<Disk> disk = new List<Disk>();
-            var CaptionLookup = new ManagementClass("Win32_DiskDrive");
-            var moCollection = CaptionLookup.GetInstances();
+            using (var CaptionLookup = new ManagementClass("Win32_DiskDrive"))
+            using (var moCollection = CaptionLookup.GetInstances())
             foreach (ManagementObject mo in moCollection)
             {
                 foreach (PropertyData propertyData in mo.Properties)
                 {
 
                 }
+                mo.Dispose();
             }
-            ManagementObjectSearcher searcher = new
-            ManagementObjectSearcher("select * from Win32_DiskDrive");
-
-            foreach (ManagementObject queryObj in searcher.Get())
+            using (ManagementObjectSearcher searcher = new
+            ManagementObjectSearcher("select * from Win32_DiskDrive"))
+            using (ManagementObjectCollection queryCollection = searcher.Get())
+            foreach (ManagementObject queryObj in queryCollection)
             {
                 
                 try
@@ -583,6 +587,7 @@ namespace brireRo
                         }
                     }
 
+                    string MediaType = DriveType;
                     // Reduces DriveType to one of SSD, HDD, SD Card or USB. A spindle speed of 0
                     // means SSD and any positive speed means HDD. Media types not listed here,
                     // including an empty one, become USB.
@@ -608,9 +613,10 @@ namespace brireRo
                             break;
                     }
 
-                    // This switch sees the reduced DriveType from above. So "SD Card" gets its own
-                    // icon and every other value takes the default USB icon.
-                    switch (DriveType)
+                    // The icon follows the media type as it was before that reduction: fixed disks
+                    // get the hard disk icon, SD cards their own, and every other value the USB
+                    // icon.
+                    switch (MediaType)
                     {
                         case "Fixed hard disk media":
                             Drivehdd = "Hard Disk.png";
@@ -642,7 +648,8 @@ namespace brireRo
                         });
 
                         // Appends one line per listed disk to the same logfile.log that LogFile
-                        // writes. This write does not take EvmeraGlobal.tLock.
+                        // writes, under the same EvmeraGlobal.tLock.
+                        lock (EvmeraGlobal.tLock)
                         using (StreamWriter w = new StreamWriter(EvmeraGlobal.filePathNearExe + "logfile.log", true))
                         {
                             w.WriteLine(DateTime.Now.ToString() + " | DriveList: Physical Disk-" + mydeviceId.ToString() + "|" + DriveModel + "|" +  DriveSize + "|" + DriveType);
@@ -654,6 +661,7 @@ namespace brireRo
                 catch (Exception)
                 {
                 }
+                queryObj.Dispose();
 
                 LostDevices.ItemsSource = disk;
             }
