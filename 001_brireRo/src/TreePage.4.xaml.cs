@@ -126,8 +126,8 @@ namespace brireRo
         /// <summary>
         /// Starts a fresh name search. Any visible results are dropped, searchstop halts a running
         /// tree walk, and a new Search_DoWork worker is queued. Because the worker runs
-        /// ResetSearch, which waits on SearchStatus, an old walk and a new one never fill the list
-        /// at the same time.
+        /// ResetSearch under searchwalklock, an old walk and a new one never fill the list at the
+        /// same time.
         /// </summary>
         private void Search_Click(object sender, RoutedEventArgs e)
         {
@@ -166,12 +166,12 @@ namespace brireRo
                     SearchtextBox.Text = " Search files or folders";
                     return;
                 }
-                // Wildcard input such as "*report*" is cut down to a plain substring. The leading
-                // character is dropped and the text is cut at the next '*', giving "report". This
-                // assumes the '*' comes first: for "rep*" the result is "ep".
+                // Wildcard input such as "*report*" is cut down to a plain substring. Leading '*'
+                // characters are dropped and the text is cut at the next '*', giving "report"; for
+                // "rep*" the result is "rep".
                 if (searchtext.Contains("*"))
                 {
-                    searchtext = searchtext.Substring(1);
+                    searchtext = searchtext.TrimStart('*');
                     searchtext = searchtext.Split(new[] { '*' }).First();
                 }
                 
@@ -195,8 +195,7 @@ namespace brireRo
                 if (SearchWrk != null)
                 {
                     // CancelAsync only raises a request, and Search_DoWork never checks it.
-                    // Stopping the old walk relies on searchstop and the SearchStatus wait
-                    // instead.
+                    // Stopping the old walk relies on searchstop and searchwalklock instead.
                     SearchWrk.CancelAsync();
                     SearchWrk = new BackgroundWorker();
                     SearchWrk.WorkerReportsProgress = true;
@@ -224,6 +223,12 @@ namespace brireRo
         }
 
         /// <summary>
+        /// Held by the running walk, so a new search waits until the old walk has seen searchstop
+        /// and returned.
+        /// </summary>
+        private readonly object searchwalklock = new object();
+
+        /// <summary>
         /// This runs on a worker thread. Exceptions are swallowed, so the worker always completes
         /// without an error result.
         /// </summary>
@@ -231,7 +236,8 @@ namespace brireRo
         {
             try
             {
-                ResetSearch();
+                lock (searchwalklock)
+                    ResetSearch();
             }
             catch (Exception ex)
             {
@@ -304,7 +310,8 @@ namespace brireRo
                 // SearchStatus can go on.
                 EvmeraGlobal.SearchStatus = false;
 
-                if (EvmeraGlobal._SearchViewModel != null)
+                // A walk stopped by a newer search leaves the page to that search.
+                if (EvmeraGlobal._SearchViewModel != null && !searchstop)
                 {
                     if (EvmeraGlobal._SearchViewModel.ChildrenList.Count > 0)
                     {

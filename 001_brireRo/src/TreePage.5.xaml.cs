@@ -294,8 +294,8 @@ namespace brireRo
         {
             SavingElapsedTimer.Interval = TimeSpan.FromSeconds(1); // Set the timer to tick every second
 
-            // Each call adds another Tick handler. After several saves, each second runs the
-            // handler once per earlier call.
+            // The handler is removed before it is added, so a later save does not attach it twice.
+            SavingElapsedTimer.Tick -= new EventHandler(SavingElapsedTimerTicker);
             SavingElapsedTimer.Tick += new EventHandler(SavingElapsedTimerTicker);
             SavingElapsedTimer.Start();
 
@@ -377,7 +377,7 @@ namespace brireRo
 
         /// <summary>
         /// The two parameters are only starting values and are overwritten from the globals on
-        /// every pass. CurrentSaveSize therefore equals the selection size until the second poll.
+        /// every pass.
         /// </summary>
         public void Savingprocessrunning(ulong ullTotalFilesSavedfromDLL, ulong ullTotalBufferSavedfromDLL)
         {
@@ -399,11 +399,9 @@ namespace brireRo
                 if (Scan.g_bCloseWindow || EvmeraGlobal.HomeButtonClicked || EvmeraGlobal.CalledSaveComp)
                     return;
                 countcheck++;
-                // CurrentSaveSize takes the byte count from the previous pass before it is
-                // refreshed below, so on a cancel it reports the value one poll behind.
-                EvmeraGlobal.CurrentSaveSize = ullTotalBufferSavedfromDLL;
                 ullTotalFilesSavedfromDLL = EvmeraGlobal.nCurSaveFile;
                 ullTotalBufferSavedfromDLL = Scan.Dll_UI_sectorno;
+                EvmeraGlobal.CurrentSaveSize = ullTotalBufferSavedfromDLL;
 
                 // The check against 1048576 bytes (1 MiB) means nTempCalculateSave is in MiB.
                 // bCurSecequalSave is raised each time at least one more MiB has been written
@@ -426,8 +424,8 @@ namespace brireRo
                 }
 
                 // Only selections above 1 MiB get real progress. Smaller ones take the else
-                // branch, which walks the dialog through 0, 25, 50, 75 and 100% one second apart,
-                // whatever the save has actually done.
+                // branch, which walks the dialog through 0, 25, 50 and 75% one second apart, and
+                // shows 100% once the save has finished or been cancelled.
                 if (Scan.SelectedFilesSize > 1048576)
                 {
                     System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
@@ -613,6 +611,13 @@ namespace brireRo
                     }
                     );
                     System.Threading.Thread.Sleep(1000);
+                    while (!EvmeraGlobal.bSaveCompleted && !b_SavingCancel)
+                    {
+                        if (Scan.g_bCloseWindow || EvmeraGlobal.HomeButtonClicked || EvmeraGlobal.CalledSaveComp)
+                            return;
+                        EvmeraGlobal.CurrentSaveSize = Scan.Dll_UI_sectorno;
+                        System.Threading.Thread.Sleep(100);
+                    }
                     System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
                     {
                         percentageV = 100;
@@ -767,6 +772,9 @@ namespace brireRo
         {
             try
             {
+                // A failure before the main loop resumes from the first selected node, not from
+                // where an earlier save stopped.
+                EvmeraGlobal.ncurerrorfile = 0;
                 ulong count = Convert.ToUInt64(EvmeraGlobal.SavingPreviewNodesList.Count());
                 if (count != 0)
                 {
@@ -846,9 +854,12 @@ namespace brireRo
                     }
 
                     EvmeraGlobal.ncurerrorfile = i + 1;
-                    Scan.CurrentFileSizetoSave = ((EvmeraNODE)Marshal.PtrToStructure(EvmeraGlobal.SavingNodesList[Convert.ToInt32(i)], typeof(EvmeraNODE))).ullSize;
+                    EvmeraNODE SavingRow = (EvmeraNODE)Marshal.PtrToStructure(EvmeraGlobal.SavingNodesList[Convert.ToInt32(i)], typeof(EvmeraNODE));
+                    Scan.CurrentFileSizetoSave = SavingRow.ullSize;
                     Scan.eachnodesaved = false;
                     Scan.SavingNodePath(EvmeraGlobal.SavingNodesList[Convert.ToInt32(i)], Scan.SelectedFileCounttoCore);
+                    if (SavingRow.bStatus == 0 || SavingRow.bStatus == 1)
+                        EvmeraGlobal.nCurSaveFile++;
                 }
                 Scan.SetStopSavingCallback(true);
 
@@ -867,9 +878,7 @@ namespace brireRo
         {
             try
             {
-                // Convert.ToInt16 throws for indexes above 32767. The catch then leaves
-                // ns_totalfilesize unchanged for that node.
-                EvmeraNODE wchevar = (EvmeraNODE)Marshal.PtrToStructure(EvmeraGlobal.SavingNodesList[Convert.ToInt16(i)], typeof(EvmeraNODE));
+                EvmeraNODE wchevar = (EvmeraNODE)Marshal.PtrToStructure(EvmeraGlobal.SavingNodesList[Convert.ToInt32(i)], typeof(EvmeraNODE));
                 Scan.ns_totalfilesize += wchevar.ullSize;
             }
             catch (Exception ex)

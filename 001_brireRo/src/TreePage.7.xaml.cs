@@ -472,9 +472,8 @@ namespace brireRo
 
 
                     // An extension is treated as an image when it contains any supported filter
-                    // entry, but any name containing "tif" anywhere is excluded, not only the
-                    // extension.
-                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => check.Contains(x)) && !NodeDetails.Name.ToLower().Contains("tif") && !NodeDetails.Name.ToLower().Contains("tiff"))
+                    // entry, unless the extension contains "tif".
+                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => check.Contains(x)) && !check.Contains("tif") && !check.Contains("tiff"))
                         ImageType = true;   
 
 
@@ -561,7 +560,7 @@ namespace brireRo
                     bool ImageType = false;
                     var check = Path.GetExtension(NodeDetails.Name.ToLower());
                     // Same image test as the quick-scan version, using the deep-scan node.
-                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => check.Contains(x)) && !NodeDetails.Name.ToLower().Contains("tif") && !NodeDetails.Name.ToLower().Contains("tiff"))
+                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => check.Contains(x)) && !check.Contains("tif") && !check.Contains("tiff"))
                         ImageType = true;
                     if (ImageType)
                     {
