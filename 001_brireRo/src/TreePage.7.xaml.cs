@@ -489,6 +489,8 @@ namespace brireRo
                         // Copy the nsize bytes the thumbnail buffer holds, as TakeMemory does.
                         var array = new byte[thumbNailBuffer.nsize];
                         Marshal.Copy(thumbNailBuffer.pBitmap, array, 0, (int)thumbNailBuffer.nsize);
+                        // The engine's thumbnail buffer is released once it has been copied.
+                        Scan.DeleteThumbnail(ref thumbNailBuffer);
                         // The thumbnail is scaled for a 127 x 88 preview area.
                         var thumbNailByte = Scan.MakeThumbnail(array, 127, 88);
                         var imageSource = ByteToImage(thumbNailByte);
@@ -571,6 +573,7 @@ namespace brireRo
 
                         var array = new byte[thumbNailBuffer.nsize];
                         Marshal.Copy(thumbNailBuffer.pBitmap, array, 0, (int)thumbNailBuffer.nsize);
+                        Scan.DeleteThumbnail(ref thumbNailBuffer);
                         var thumbNailByte = Scan.MakeThumbnail(array, 127, 88);
                         var imageSource = ByteToImage(thumbNailByte);
                         if (imageSource != null)

@@ -662,6 +662,8 @@ namespace brireRo
                     // pBitmap is unmanaged memory filled by GetThumbnail, so the managed array
                     // receives a copy of it.
                     Marshal.Copy(Rimage.pBitmap, data, 0, (int)nBytesize);
+                    // The engine's thumbnail buffer is released once it has been copied.
+                    Scan.DeleteThumbnail(ref Rimage);
                 }
             }
             catch (Exception)
