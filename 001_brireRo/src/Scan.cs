@@ -549,7 +549,7 @@ namespace brireRo
                             if (tempNode != IntPtr.Zero && tempNode != null)
                             {
                                 // The consumer thread reads and removes entries at the same time,
-                                // so every use of the list takes its lock.
+                                // so every use of the list while both run takes its lock.
                                 lock (pListOfNodeVectors) pListOfNodeVectors.Add(strNode);
                             }
                         }
