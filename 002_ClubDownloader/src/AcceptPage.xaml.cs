@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace ClubDownloader
@@ -52,7 +51,6 @@ namespace ClubDownloader
 
         private void Check_Actkey_Click(object sender, RoutedEventArgs e)
         {
-            BrushConverter bc = new BrushConverter();
             if (!Global.bCheckedActkey)
             {
                 Global.bCheckedActkey = true;
