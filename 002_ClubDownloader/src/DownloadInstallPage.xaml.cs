@@ -131,7 +131,7 @@ namespace ClubDownloader
             }
         }
 
-        private void Back_Back_DI_Click(object sender, RoutedEventArgs e)
+        private void Cancel_DI_Click(object sender, RoutedEventArgs e)
         {
             Application.Current.Shutdown();
         }
