@@ -14,8 +14,7 @@ namespace ClubDownloader
 
         public static String GetBuyUrl(string opid)
         {
-            CNameandWNameofapp _wnCNameandWName = new CNameandWNameofapp();
-            var list = _wnCNameandWName.GetDetails();
+            var list = new CNameandWNameofapp().GetDetails();
             string window_name = "";
             foreach (var item in list)
             {
@@ -33,7 +32,7 @@ namespace ClubDownloader
             //check if windows is 32bit or 64bit
             try
             {
-                RegistryView RegView = RegistryView.Default;
+                RegistryView RegView;
                 if (Environment.Is64BitOperatingSystem)
                     RegView = RegistryView.Registry64;
                 else
