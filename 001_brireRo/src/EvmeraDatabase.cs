@@ -134,8 +134,7 @@ namespace brireRo
             // Seconds since 1970 are taken as an absolute value, so a date one day before the
             // epoch and one a day after both give 86400. Convert.ToUInt32 throws OverflowException
             // past the uint range, which is about 136 years from 1970.
-            UInt32 totalSeconds = Convert.ToUInt32(Math.Abs(diff.TotalSeconds));
-            return totalSeconds;
+            return Convert.ToUInt32(Math.Abs(diff.TotalSeconds));
         }
 
         public static string setdatetime(UInt16 ct)
@@ -148,7 +147,7 @@ namespace brireRo
                 CTime = new Scan.UFILETIME();
                 // ct is passed as the DOS date word with a time word of 0, so the result is
                 // midnight of that date.
-                Scan.DosDateTimeToFileTime((ushort)ct, 0, out CTime);
+                Scan.DosDateTimeToFileTime(ct, 0, out CTime);
                 long highLong = CTime.dwHighDateTime;
                 // FILETIME is rebuilt from its two halves as (high << 32) + low, which is the
                 // 100-ns tick count FromFileTimeUtc expects.
@@ -176,15 +175,13 @@ namespace brireRo
         /// </summary>
         public static DateTime setActualdatetime(UInt16 ct)
         {
-            DateTime time1;
             Scan.UFILETIME CTime;
             CTime = new Scan.UFILETIME();
-            Scan.DosDateTimeToFileTime((ushort)ct, 0, out CTime);
+            Scan.DosDateTimeToFileTime(ct, 0, out CTime);
             long highLong = CTime.dwHighDateTime;
             highLong <<= 32;
             long long1 = highLong + CTime.dwLowDateTime;
-            time1 = DateTime.FromFileTimeUtc(long1);
-            return time1;
+            return DateTime.FromFileTimeUtc(long1);
 
         }
 
@@ -200,7 +197,6 @@ namespace brireRo
 
                 if (tempPerson == null)
                 {
-                    String strPtr = Marshal.PtrToStringAuto(pRootNode.pwcName);
                     root11 = root;
                     // root is the shared static node and is not cleared here. Calling this twice
                     // without initialize or Deinitialize in between appends a second set of
@@ -221,14 +217,14 @@ namespace brireRo
 
                     if (CurrentRNODE != IntPtr.Zero)
                     {
-                        String Name_aflSearch = Marshal.PtrToStringAuto(SystemEvmeraTreeDetails.pwcName);
-                        IntPtr TpParent_aflSearch = (IntPtr)SystemEvmeraTreeDetails.pParent;
+                        String name = Marshal.PtrToStringAuto(SystemEvmeraTreeDetails.pwcName);
+                        IntPtr TpParent = (IntPtr)SystemEvmeraTreeDetails.pParent;
 
                         if ((IntPtr)SystemEvmeraTreeDetails.pChild == IntPtr.Zero)
                         {
                             EvmeraPerson tempPerson_ala = new EvmeraPerson();
-                            tempPerson_ala.Name = Name_aflSearch;
-                            tempPerson_ala.pParent = TpParent_aflSearch;
+                            tempPerson_ala.Name = name;
+                            tempPerson_ala.pParent = TpParent;
                             tempPerson_ala.ullSize = SystemEvmeraTreeDetails.ullSize;
                             tempPerson_ala.IsChecked = false;
 
@@ -244,8 +240,8 @@ namespace brireRo
                         else
                         {
                             EvmeraPerson tempPerson_ala = new EvmeraPerson();
-                            tempPerson_ala.Name = Name_aflSearch;
-                            tempPerson_ala.pParent = TpParent_aflSearch;
+                            tempPerson_ala.Name = name;
+                            tempPerson_ala.pParent = TpParent;
                             tempPerson_ala.IsChecked = false;
                             tempPerson_ala.ullSize = SystemEvmeraTreeDetails.ullSize;
 
@@ -1490,7 +1486,6 @@ namespace brireRo
         {
             EvmeraSettingsNode SettingsListss = new EvmeraSettingsNode();
             EvmeraSettingsNode SettingsNodes = new EvmeraSettingsNode();
-            List<EvmeraSettingsNode> listsettings = GnodeDetails;
             List<string> FileTitle = new List<string>();
             FileTitle.Add("Animation");
             FileTitle.Add("Application");
@@ -1514,7 +1509,7 @@ namespace brireRo
             // The 12 group titles are fixed, and j walks all of them. A settings item whose
             // FileTitle matches none of them is counted in SettingTotalItem but placed in no
             // group.
-            for (int i = 0, k = 0, j = 0; j < 12; j++)
+            for (int k = 0, j = 0; j < FileTitle.Count; j++)
             {
                 SettingsNodes = new EvmeraSettingsNode();
                 SettingsNodes.FileName = FileTitle[j];

@@ -49,7 +49,7 @@ namespace brireRo
         public static extern void SavingNode(IntPtr Currentaddress);
         
         [DllImport("RVProc.dll", EntryPoint = "GotNode", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void GotNode(bool tempnode);
+        public static extern void GotNode(bool bGotNode);
         
         [DllImport("RVProc.dll", EntryPoint = "ScanDrive", CallingConvention = CallingConvention.Cdecl)]
         public static extern void ScanDrive();
@@ -114,7 +114,7 @@ namespace brireRo
         public static extern void SetStartSector(ulong nStartSector);
         
         [DllImport("RVProc.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
-        internal static extern void SetDestinationPath([MarshalAs(UnmanagedType.LPWStr)] string strDriveName);
+        internal static extern void SetDestinationPath([MarshalAs(UnmanagedType.LPWStr)] string strDestinationPath);
         
         [DllImport("RVProc.dll", EntryPoint = "SaveTree", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SaveTree();
@@ -132,7 +132,7 @@ namespace brireRo
         public static extern void SetTotalFileCount(ulong n_filecount);
         
         [DllImport("RVProc.dll", EntryPoint = "SavingAlreadyExistFileOption", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void SavingAlreadyExistFileOption(short n_filecount);
+        public static extern void SavingAlreadyExistFileOption(short nExistingFileOption);
         
         [DllImport("RVProc.dll", EntryPoint = "SaveNodeCheck", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SaveNodeCheck(bool Saved);
@@ -160,10 +160,10 @@ namespace brireRo
         public static extern void SectorCalculationQS([MarshalAs(UnmanagedType.FunctionPtr)] GetScanSectorCallbackQS callbackPointer);
         
         [DllImport("RVProc.dll", EntryPoint = "GotNodeQS", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void GotNodeQS(bool tempnode);
+        public static extern void GotNodeQS(bool bGotNode);
         
         [DllImport("RVProc.dll", EntryPoint = "PauseResumeScanning", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void PauseResumeScanning(bool some);
+        public static extern void PauseResumeScanning(bool bPause);
         
         [DllImport("RVProc.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
         internal static extern void SetCustomPath([MarshalAs(UnmanagedType.LPWStr)] string strDriveName);
@@ -455,10 +455,8 @@ namespace brireRo
                         tempNode = strNode;
                         try
                         {
-                            int s32NodeSize = Marshal.SizeOf(typeof(EvmeraNODE));
                             EvmeraNODE PtrNode = (EvmeraNODE)Marshal.PtrToStructure(tempNode, typeof(EvmeraNODE));
                             string StrNode = Marshal.PtrToStringAuto(PtrNode.pwcName);
-                            uint uDwSelfNumber = PtrNode.dwSelfNum;
                             // Nodes named "EVMERA-WAIT" carry only a sector progress update.
                             // They are acknowledged but neither counted nor added to the tree.
                             if (StrNode != "EVMERA-WAIT")
@@ -522,8 +520,6 @@ namespace brireRo
                     pListOfNodeVectors.RemoveRange(0, pListOfNodeVectors.Count);
                 Thread nodeVectorThread = new Thread(new ThreadStart(StartProcessingListOfNodeVector));
                 nodeVectorThread.Start();
-                EvmeraNODE prevNode;
-                prevNode = new EvmeraNODE();
                 // The engine's callback only queues node pointers. Building the tree is done by
                 // the separate thread started above, which keeps the callback short.
                 ProgressCallback progressCallback = (strNode, cb_LPStaticTree) =>
@@ -546,7 +542,7 @@ namespace brireRo
                         if (tempNode != strNode)
                         {
                             tempNode = strNode;
-                            if (tempNode != IntPtr.Zero && tempNode != null)
+                            if (tempNode != IntPtr.Zero)
                             {
                                 // The consumer thread reads and removes entries at the same time,
                                 // so every use of the list while both run takes its lock.
@@ -577,8 +573,8 @@ namespace brireRo
         private static void StartProcessingListOfNodeVector()
         {
             int Count = 0;
-            uint threadCount = 0;
-            bool bFlag = true;
+            uint batchCount = 0;
+            bool bFirstBatch = true;
             while (true)
             {
                 try
@@ -600,18 +596,18 @@ namespace brireRo
                     // waiting is skipped until more arrive.
                     if (pListOfNodeVectors.Count >= 5000)
                     {
-                        threadCount = 5000;
+                        batchCount = 5000;
                     }
                     else
                     {
-                        threadCount = (uint)pListOfNodeVectors.Count;
+                        batchCount = (uint)pListOfNodeVectors.Count;
                     }
                     if (bNodeVectorProcessCompleted == true)
                     {
-                        if (threadCount > 2)
+                        if (batchCount > 2)
                         {
                             bNodeVectorProcessCompleted = false;
-                            for (int i = 0; i < (int)threadCount; i++)
+                            for (int i = 0; i < (int)batchCount; i++)
                             {
                                 IntPtr queued;
                                 lock (pListOfNodeVectors) queued = pListOfNodeVectors[i];
@@ -628,12 +624,12 @@ namespace brireRo
                             if (Count != 0)
                             {
                                 lock (pListOfNodeVectors) pListOfNodeVectors.RemoveRange(0, Count);
-                                // bFlag makes this block run once, after the first batch. It
+                                // bFirstBatch makes this block run once, after the first batch. It
                                 // resets the abort, pause and home state and starts the deep-scan
                                 // percentage timer with a 10 s tick.
-                                if (bFlag == true)
+                                if (bFirstBatch == true)
                                 {
-                                    bFlag = false;
+                                    bFirstBatch = false;
                                     g_bCloseWindow = false;
                                     EvmeraGlobal.HomeButtonClicked = false;
                                     EvmeraGlobal.bAbortScan = false;
@@ -670,8 +666,8 @@ namespace brireRo
             DeletedNode = new EvmeraNODE();
             try
             {
-                IntPtr mDLLObject = GetDLLObject();
-                IntPtr PDobject = GetPDObject();
+                GetDLLObject();
+                GetPDObject();
                 // ds_Pipe marks that a scan is running for the length of the engine calls. It is
                 // cleared once they return.
                 ds_Pipe = true;
@@ -687,7 +683,6 @@ namespace brireRo
                         {
                             break;
                         }
-                        s = "";
                         s = EvmeraGlobal.mainWindow.DriveListItems[i].DriveName + @"\$Recycle.Bin";
                         SetCustomPath(s);
                         DeletedRecovery(s);
@@ -781,8 +776,8 @@ namespace brireRo
                 {
                     Thread.Sleep(500);
                 }
-                IntPtr mDLLObject = GetDLLObject();
-                IntPtr PDobject = GetPDObject();
+                GetDLLObject();
+                GetPDObject();
                 ds_Pipe = true;
                 int tDrivelength = 1;
                 // Only the drive part of the name is validated. For example, "C:\" becomes "C:",
@@ -845,7 +840,7 @@ namespace brireRo
                 if (SectorSize > 0)
                 {
                     GetRootNode(ref RootNode);
-                    bool bCompletedScan = GetDeepScanCompleted();
+                    GetDeepScanCompleted();
                     if (GetOrganizingFilesFolders() && EvmeraGlobal.pleasewaitDialog == null && !EvmeraGlobal.bOrgShow)
                     {
                         EvmeraGlobal.bOrgShow = true;
@@ -918,11 +913,9 @@ namespace brireRo
             try
             {   
                 ImageBufferState bufferState = new ImageBufferState();
-                char[] imageBuffer = new char[16384];
 
                 char[] noOfBuffers = new char[4];
                 byte[] copy = new byte[4];
-                Array.Clear(imageBuffer, 0, imageBuffer.Length);
                 // This is an inbound-only client on the local machine. Connect() blocks until the
                 // engine side of the named pipe is available.
                 NamedPipeClientStream pipeClient =
@@ -930,7 +923,6 @@ namespace brireRo
                 pipeClient.Connect();
 
                 int iOffset = 0;
-                int LoadedBytes = 0;
                 using (StreamReader sr = new StreamReader(pipeClient, System.Text.Encoding.Default))
                 {
 
@@ -953,7 +945,6 @@ namespace brireRo
                 bufferState.ImageBuffer = new char[Math.Min(bufferLength, 16384)];
                 for (int i = 0; i < bufferLength / 16384; i++)
                 {
-                    Array.Clear(imageBuffer, 0, imageBuffer.Length);
                     if (iOffset + 16384 > bufferState.ImageBuffer.Length && bufferState.ImageBuffer.Length < bufferLength)
                     {
                         // Grow by doubling, or to exactly the next chunk end if that is larger.
@@ -967,7 +958,6 @@ namespace brireRo
                     // will arrive.
                     if (read == 0)
                         break;
-                    LoadedBytes += read;
                     // A chunk that begins with the "REMO-END" marker signals that the sender
                     // stopped early. Reading ends there and that chunk's offset is not advanced.
                     if (bufferState.ImageBuffer[iOffset] == 'R' && bufferState.ImageBuffer[(iOffset) + 1] == 'E' && bufferState.ImageBuffer[(iOffset) + 2] == 'M' && bufferState.ImageBuffer[(iOffset) + 3] == 'O' && bufferState.ImageBuffer[(iOffset) + 4] == '-' && bufferState.ImageBuffer[(iOffset) + 5] == 'E' && bufferState.ImageBuffer[(iOffset) + 6] == 'N' && bufferState.ImageBuffer[(iOffset) + 7] == 'D')
@@ -989,12 +979,12 @@ namespace brireRo
                     // depends on the engine's buffer.
                     Marshal.Copy(Thumbnail.pBitmap, imageBytes, 0, (int)Thumbnail.nsize);
                     DeleteThumbnail(ref Thumbnail);
-                    byte[] Temp1 = MakeThumbnail(imageBytes, 200, 200);
+                    byte[] thumbnailBytes = MakeThumbnail(imageBytes, 200, 200);
 
                     // The preview Image element belongs to the UI thread, so its Source is set
                     // through the dispatcher. BeginInvoke does not wait for the UI to finish.
                     Application.Current.Dispatcher.BeginInvoke((Action)(()=> {
-                        EvmeraGlobal.Preview_Window.SelectedImage.Source = ImageFromBuffer(Temp1); 
+                        EvmeraGlobal.Preview_Window.SelectedImage.Source = ImageFromBuffer(thumbnailBytes); 
                     })); 
                 }
             }
@@ -1088,7 +1078,7 @@ namespace brireRo
         {
             if (decimalPlaces < 0)
             {
-                throw new ArgumentOutOfRangeException(nameof(decimalPlaces)); // "decimalPlaces"
+                throw new ArgumentOutOfRangeException(nameof(decimalPlaces));
             }
 
             if (value < 0)

@@ -54,19 +54,14 @@ namespace brireRo
         /// <parameter">Filename: string : The File Type Signature File defaulted to clt.dat or the File Specified On Command Line</parameter>
         public static void ReadFileFromCltDat(String Filename)
         {
-            tagCN tagFTNob;
             String m_Filename;
-            Boolean m_bFileExists = false;
             m_Filename = Filename;
             WinApiFile file = new WinApiFile(m_Filename, WinApiFile.DesiredAccess.GENERIC_READ);
             byte[] bufWDR3 = new byte[4];
-            byte[] b2 = new byte[2];
-            byte[] b6 = new byte[6];
             byte[] b8 = new byte[8];
-            byte[] bNull = new byte[1];
             byte[] bufString = new byte[1000];
             uint m_dwBytesIfRead = file.Read(bufWDR3, 4);
-            String Header = System.Text.Encoding.UTF8.GetString(bufWDR3).ToString();
+            String Header = System.Text.Encoding.UTF8.GetString(bufWDR3);
             if (Header != "WDR3")
             {
                 file.Close();
@@ -79,7 +74,6 @@ namespace brireRo
             int i = 0;
             while (i < nFileTypes)
             {
-                tagFTNob = new tagCN();
                 b8 = new byte[8];
                 m_dwBytesIfRead = file.Read(b8, 8);
                 // Only the first 4 of the 8 length bytes are used.
@@ -92,7 +86,7 @@ namespace brireRo
                     break;
                 }
                 m_dwBytesIfRead = file.Read(bufString, Convert.ToUInt32(Length));
-                Header = System.Text.Encoding.UTF8.GetString(bufString).ToString();
+                Header = System.Text.Encoding.UTF8.GetString(bufString);
                 // Trims the zero padding of the 1000-byte buffer down to the bytes actually read.
                 // For example, ".jpg" read as 4 bytes gives Remove(4, 996). This relies on one
                 // character per byte, which holds for the ASCII text the class requires.
@@ -127,11 +121,6 @@ namespace brireRo
             tagFTN tagFTNob = new tagFTN();
             uint m_dwBytesIfRead;
             byte[] bufWDR3 = new byte[4];
-            byte[] b2 = new byte[2];
-            byte[] b6 = new byte[6];
-            byte[] b8 = new byte[8];
-            byte[] bNull = new byte[0];
-            byte[] bufString = new byte[1000];
             WinApiFile file = new WinApiFile(FilePath, WinApiFile.DesiredAccess.GENERIC_READ);
             // The sample's first 4 bytes become the signature at offset 0; a shorter file leaves
             // the rest zero and the signature length stays 4.
@@ -163,7 +152,6 @@ namespace brireRo
         public static void ReadFileFromSltDat(String Filename)
         {
             String m_Filename = Filename;
-            Boolean m_bFileExists = false;
             WinApiFile file = null;
             try
             {
@@ -183,16 +171,12 @@ namespace brireRo
                 file = new WinApiFile(m_Filename, WinApiFile.DesiredAccess.GENERIC_READ);
             }
             byte[] bufWDR3 = new byte[4];
-            byte[] b2 = new byte[2];
-            byte[] b6 = new byte[6];
             byte[] b8 = new byte[8];
-            byte[] bNull = new byte[0];
             byte[] bufString = new byte[1000];
             byte[] bufSub = new byte[3];
             long FileBytes = new System.IO.FileInfo(m_Filename).Length;
             uint m_dwBytesIfRead = file.Read(bufWDR3, 4);
-            int FileSize = BitConverter.ToInt32(bufWDR3, 0);
-            String Header = System.Text.Encoding.UTF8.GetString(bufWDR3).ToString();
+            String Header = System.Text.Encoding.UTF8.GetString(bufWDR3);
             if (Header != "WDR3")
             {
                 file.Close();
@@ -231,7 +215,7 @@ namespace brireRo
                     break;
                 }
                 m_dwBytesIfRead = file.Read(bufString, Convert.ToUInt32(Length));
-                Header = System.Text.Encoding.UTF8.GetString(bufString).ToString();
+                Header = System.Text.Encoding.UTF8.GetString(bufString);
                 Header = Header.Remove(Convert.ToInt32(m_dwBytesIfRead), 1000 - Convert.ToInt32(m_dwBytesIfRead));
                 tagFTNob.m_szExtension = Header;
                 bufWDR3 = new byte[4];
@@ -257,7 +241,7 @@ namespace brireRo
                     break;
                 }
                 m_dwBytesIfRead = file.Read(bufString, Convert.ToUInt32(Length));
-                Header = System.Text.Encoding.UTF8.GetString(bufString).ToString();
+                Header = System.Text.Encoding.UTF8.GetString(bufString);
                 Header = Header.Remove(Convert.ToInt32(m_dwBytesIfRead), 1000 - Convert.ToInt32(m_dwBytesIfRead));
                 tagFTNob.m_szFileTypeDescription = Header;
                 bufWDR3 = new byte[4];
@@ -266,7 +250,7 @@ namespace brireRo
                 tagFTNob.m_dwScanner = Convert.ToUInt32(Length);
                 m_dwBytesIfRead = file.Read(bufWDR3, 4);
                 Length = BitConverter.ToInt32(bufWDR3, 0);
-                tagFTNob.m_bIsUserType = Convert.ToInt32(Length);
+                tagFTNob.m_bIsUserType = Length;
                 bufSub = new byte[1];
                 m_dwBytesIfRead = file.Read(bufSub, 1);
                 Length = bufSub[0];
@@ -320,10 +304,7 @@ namespace brireRo
         public static void WriteSltDat(String FileName)
         {
             byte[] bufWDR3 = new byte[4];
-            byte[] b2 = new byte[2];
-            byte[] b6 = new byte[6];
             byte[] b8 = new byte[8];
-            byte[] bNull = new byte[0];
             byte[] bufString = new byte[1000];
             if (System.IO.File.Exists(FileName))//We delete it because the file size can differ should we choose slt.dat instead of evmera.dat
             {
@@ -383,26 +364,21 @@ namespace brireRo
                 bufString = Encoding.ASCII.GetBytes(tagFTNList[i].m_szExtension);
                 m_dwBytesIfRead = file.Write(bufString, Convert.ToUInt32(x));
                 int w = tagFTNList[i].m_nSigOffset;
-                bufWDR3 = new byte[4];
                 bufWDR3 = System.BitConverter.GetBytes(w);
                 m_dwBytesIfRead = file.Write(bufWDR3, 4);
                 w = tagFTNList[i].m_nCategory;
-                bufWDR3 = new byte[4];
                 bufWDR3 = System.BitConverter.GetBytes(w);
                 m_dwBytesIfRead = file.Write(bufWDR3, 4);
                 UInt64 l = tagFTNList[i].m_ullFileSize_DFL;
-                b8 = new byte[8];
                 b8 = System.BitConverter.GetBytes(l);
                 m_dwBytesIfRead = file.Write(b8, 8);
                 w = tagFTNList[i].m_NfBytesFileDescription;
-                b8 = new byte[8];
                 b8 = System.BitConverter.GetBytes((long)w);
                 m_dwBytesIfRead = file.Write(b8, 8);
                 bufString = Encoding.ASCII.GetBytes(tagFTNList[i].m_szFileTypeDescription);
                 m_dwBytesIfRead = file.Write(bufString, Convert.ToUInt32(w));
                 bufWDR3 = System.BitConverter.GetBytes(tagFTNList[i].m_dwScanner);
                 m_dwBytesIfRead = file.Write(bufWDR3, 4);
-                bufWDR3 = new byte[4];
                 bufWDR3 = System.BitConverter.GetBytes(tagFTNList[i].m_bIsUserType);
                 m_dwBytesIfRead = file.Write(bufWDR3, 4);
                 bufString = new byte[1];
@@ -416,7 +392,6 @@ namespace brireRo
                 if (EvmeraGlobal.AppDataSlt || EvmeraGlobal.Useredited)
                 {
                     w = tagFTNList[i].m_bIsSelected;
-                    bufWDR3 = new byte[4];
                     bufWDR3 = System.BitConverter.GetBytes(w);
                     m_dwBytesIfRead = file.Write(bufWDR3, 4);
                 }
@@ -426,7 +401,6 @@ namespace brireRo
                         w = 1;
                     else
                         w = 0;
-                    bufWDR3 = new byte[4];
                     bufWDR3 = System.BitConverter.GetBytes(w);
                     m_dwBytesIfRead = file.Write(bufWDR3, 4);
                 }
