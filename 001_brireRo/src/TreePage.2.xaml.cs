@@ -120,8 +120,7 @@ namespace brireRo
                 // Copies the saving-node handles into the temporary set. The loop runs on the live
                 // set's Count, so if that set grows after ToList is called, tempList[i] would go
                 // out of range.
-                var tempList = new List<IntPtr>();
-                tempList = EvmeraGlobal.SavingNodesHashSet.ToList<IntPtr>();
+                var tempList = EvmeraGlobal.SavingNodesHashSet.ToList<IntPtr>();
                 for (int i = 0; i < EvmeraGlobal.SavingNodesHashSet.Count; i++)
                 {
                     EvmeraGlobal.TempSavingNodesHashSet.Add(tempList[i]);
@@ -287,14 +286,14 @@ namespace brireRo
                         percentageLabel.Visibility = System.Windows.Visibility.Hidden;
                         percentageLabel1.Visibility = System.Windows.Visibility.Hidden;
 
-                        var myResourceDictionary = new BitmapImage();
-                        myResourceDictionary.BeginInit();
-                        myResourceDictionary.UriSource = new Uri("pack://application:,,,/Images/Scan aborted.png");
+                        var imgFiles = new BitmapImage();
+                        imgFiles.BeginInit();
+                        imgFiles.UriSource = new Uri("pack://application:,,,/Images/Scan aborted.png");
                         // OnLoad reads the image fully at EndInit, so the pack resource is not
                         // held open after loading.
-                        myResourceDictionary.CacheOption = BitmapCacheOption.OnLoad;
-                        myResourceDictionary.EndInit();
-                        ScanAborted.Source = myResourceDictionary;
+                        imgFiles.CacheOption = BitmapCacheOption.OnLoad;
+                        imgFiles.EndInit();
+                        ScanAborted.Source = imgFiles;
                         ScanAborted.Visibility = Visibility.Visible;
                         EvmeraGlobal.TreePagexaml.OuterEllipse.Visibility = System.Windows.Visibility.Hidden;
                         EvmeraGlobal.TreePagexaml.TreePageProgress.Visibility = Visibility.Hidden;
@@ -520,12 +519,12 @@ namespace brireRo
                         percentageLabel.Visibility = System.Windows.Visibility.Hidden;
                         percentageLabel1.Visibility = System.Windows.Visibility.Hidden;
 
-                        var myResourceDictionary = new BitmapImage();
-                        myResourceDictionary.BeginInit();
-                        myResourceDictionary.UriSource = new Uri("pack://application:,,,/Images/Scan aborted.png");
-                        myResourceDictionary.CacheOption = BitmapCacheOption.OnLoad;
-                        myResourceDictionary.EndInit();
-                        ScanAborted.Source = myResourceDictionary;
+                        var imgFiles = new BitmapImage();
+                        imgFiles.BeginInit();
+                        imgFiles.UriSource = new Uri("pack://application:,,,/Images/Scan aborted.png");
+                        imgFiles.CacheOption = BitmapCacheOption.OnLoad;
+                        imgFiles.EndInit();
+                        ScanAborted.Source = imgFiles;
                         ScanAborted.Visibility = Visibility.Visible;
                         EvmeraGlobal.TreePagexaml.OuterEllipse.Visibility = System.Windows.Visibility.Hidden;
                         EvmeraGlobal.TreePagexaml.TreePageProgress.Visibility = Visibility.Hidden;
@@ -566,19 +565,20 @@ namespace brireRo
         }
         public void dtTickerRemaining(object sender, EventArgs e)
         {
-            // Returns before incrementing j while the sector sizes are zero. This keeps the
-            // division in the estimate from running on a zero divisor, and it means ticks before
-            // the first progress report do not count as elapsed time.
+            // Returns before incrementing remainingTimerTicks while the sector sizes are zero. This
+            // keeps the division in the estimate from running on a zero divisor, and it means ticks
+            // before the first progress report do not count as elapsed time.
             if (Scan.b_CurrentSecotrsize == 0 || Scan.b_TotalSectorSize == 0)
                 return;
-            j++;
-            // Projects the remaining time from the sectors done so far. The elapsed time is j
-            // ticks times 10 seconds, which assumes this handler fires every 10 seconds. That time
-            // is divided by the sectors already scanned and multiplied by the sectors still left.
-            // For example, after 6 ticks (60 s) with 1,000 of 5,000 sectors done, the estimate is
-            // 60 / 1000 * 4000 = 240 s. j grows by one on each counted tick, so the estimate stays
-            // right only if j is reset whenever a scan starts.
-            totSecRemain = (j * 10) / Convert.ToDouble(Scan.b_CurrentSecotrsize) * (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize));
+            remainingTimerTicks++;
+            // Projects the remaining time from the sectors done so far. The elapsed time is
+            // remainingTimerTicks times 10 seconds, which assumes this handler fires every 10
+            // seconds. That time is divided by the sectors already scanned and multiplied by the
+            // sectors still left. For example, after 6 ticks (60 s) with 1,000 of 5,000 sectors
+            // done, the estimate is 60 / 1000 * 4000 = 240 s. remainingTimerTicks grows by one on
+            // each counted tick, so the estimate stays right only if remainingTimerTicks is reset
+            // whenever a scan starts.
+            totSecRemain = (remainingTimerTicks * 10) / Convert.ToDouble(Scan.b_CurrentSecotrsize) * (Convert.ToDouble(Scan.b_TotalSectorSize) - Convert.ToDouble(Scan.b_CurrentSecotrsize));
 
             // TimeSpan.FromSeconds throws on NaN or on values beyond the TimeSpan range. The hours
             // below are the total hours, so an estimate of 25 hours shows as 25:00:00.
@@ -597,11 +597,11 @@ namespace brireRo
         {
             TimePanel.Visibility = Visibility.Hidden;
         }
-        public void DeepScanNodeSlectionChange(ObservableCollection<DeepScanViewModel> Temp)
+        public void DeepScanNodeSlectionChange(ObservableCollection<DeepScanViewModel> nodes)
         {
             try
             {
-                foreach (DeepScanViewModel _child in Temp)
+                foreach (DeepScanViewModel _child in nodes)
                 {
                     // Clears the selection on the first node whose name matches, then stops
                     // scanning this level. Children are searched only for nodes visited before a
@@ -646,8 +646,8 @@ namespace brireRo
                 {
                     if (EvmeraGlobal.szDriveLogPhy[i].Contains(EvmeraGlobal.PathDriveName))
                     {
-                        string aba = EvmeraGlobal.szDriveLogPhy[i].Split(' ')[0];
-                        Scan.SetPhysicalDiskNumber(Convert.ToUInt16(aba));
+                        string diskNumber = EvmeraGlobal.szDriveLogPhy[i].Split(' ')[0];
+                        Scan.SetPhysicalDiskNumber(Convert.ToUInt16(diskNumber));
                         break;
                     }
                 }

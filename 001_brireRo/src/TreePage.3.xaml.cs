@@ -213,7 +213,7 @@ namespace brireRo
         }
         /// <summary>
         /// Runs on the UI thread because it changes bound collections. The root's underlying name
-        /// is always forced to "Deep Scan", so line 185 has no lasting effect.
+        /// is always forced to "Deep Scan", overwriting the view's name copied into it just before.
         /// </summary>
         public void FirstNodeAdding(ObservableCollection<DeepScanViewModel> Temp, DeepScanViewModel Temp2, DeepScanViewModel Parent, DeepScanNodes person)
         {
@@ -255,9 +255,6 @@ namespace brireRo
             {
                 EvmeraNODE temp = (EvmeraNODE)Marshal.PtrToStructure(Temp2.pParent, typeof(EvmeraNODE));
 
-
-                DeepScanNodes person2 = new DeepScanNodes { Name = Marshal.PtrToStringAuto(temp.pwcName), Identity = 2, ullSize = temp.ullSize, IsChecked = false };
-                var temp3 = new DeepScanViewModel(person2);
 
                 // Direct hit: Parent is the native parent, so the node is attached without
                 // searching.
@@ -331,12 +328,12 @@ namespace brireRo
                             {
                                 // The cached folder is not this node's parent, so the whole
                                 // subtree is searched.
-                                function(Parent._ChildrenDeep, Temp2, person);
+                                SearchParentAndAdd(Parent._ChildrenDeep, Temp2, person);
                             }
                         }
                         else
                         {
-                            function(Parent._ChildrenDeep, Temp2, person);
+                            SearchParentAndAdd(Parent._ChildrenDeep, Temp2, person);
                         }
                     }
                 }
@@ -358,7 +355,7 @@ namespace brireRo
         /// number. The search stops at the first match, and that match's own subtree is not
         /// searched further.
         /// </summary>
-        private void function(ObservableCollection<DeepScanViewModel> Temp, DeepScanViewModel Temp2, DeepScanNodes person)
+        private void SearchParentAndAdd(ObservableCollection<DeepScanViewModel> Temp, DeepScanViewModel Temp2, DeepScanNodes person)
         {
             try
             {
@@ -367,22 +364,16 @@ namespace brireRo
                 lock (Temp)
                 {
 
-                    ObservableCollection<DeepScanViewModel> _ChildrenDeep = new ObservableCollection<DeepScanViewModel>();
-                    _ChildrenDeep = Temp;
-                    string checkingNameParent;
-
-                    foreach (var items in _ChildrenDeep.ToList())
+                    foreach (var items in Temp.ToList())
                     {
                         {
                             EvmeraNODE temp = (EvmeraNODE)Marshal.PtrToStructure(Temp2.pParent, typeof(EvmeraNODE));
-                            string parentname = Marshal.PtrToStringAuto(temp.pwcName);
-                            checkingNameParent = items.Name;
                             int count = 0;
 
 
                             if (items.dwSelfNum == temp.dwSelfNum)
                             {
-                                var s = true;
+                                var isNew = true;
 
 
                                 // A child with the same CurrentAddress is already present, so the
@@ -392,16 +383,15 @@ namespace brireRo
 
                                     if (Temp2.CurrentAddress == child.CurrentAddress)
                                     {
-                                        s = false;
+                                        isNew = false;
                                         break;
                                     }
 
                                 }
-                                if (s)
+                                if (isNew)
                                 {
                                     Application.Current.Dispatcher.Invoke(delegate ()
                                     {
-                                        checkingNameParent = items.Name;
                                         Temp2._parent = items;
                                         Temp2.path = items.path + items.Name + "\\";
                                         items.ChildrenDeep.Add(Temp2);
@@ -441,7 +431,7 @@ namespace brireRo
                         }
 
                         // drill down to the next level
-                        if (items._ChildrenDeep != null) function(items._ChildrenDeep, Temp2, person);
+                        if (items._ChildrenDeep != null) SearchParentAndAdd(items._ChildrenDeep, Temp2, person);
 
                     }
                 }
@@ -465,9 +455,8 @@ namespace brireRo
         public void DeepScanLostPartitionStatic(EvmeraNODE LostPartion)
         {
 
-            DeepScanNodes LostPartitionTreeNodeTemp = null;
             ResetDeepFileCountadndSize();
-            DeepScanNodes LostPartitionTreeNode = db.GetDeepScanTree(LostPartion, LostPartitionTreeNodeTemp);
+            DeepScanNodes LostPartitionTreeNode = db.GetDeepScanTree(LostPartion, null);
             db.Deinitialize();
             EvmeraGlobal.TreePagexaml._familyTreeDeepSCan = new DeepScanFamilyModel(LostPartitionTreeNode);
             RetainCheckboxforDeepScan(_familyTreeDeepSCan);
@@ -500,10 +489,7 @@ namespace brireRo
             lock (LostPrtitionTree)
             {
 
-                ObservableCollection<DeepScanViewModel> _ChildrenDeep = new ObservableCollection<DeepScanViewModel>();
-                _ChildrenDeep = LostPrtitionTree;
-
-                foreach (var items in _ChildrenDeep.ToList())
+                foreach (var items in LostPrtitionTree.ToList())
                 {
 
                     if (EvmeraGlobal.DeepScanCheckBoxRetainList.Contains(items.CurrentAddress))

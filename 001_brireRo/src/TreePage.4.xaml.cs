@@ -149,15 +149,13 @@ namespace brireRo
                         // The old model is only nulled when it holds results, so an empty model
                         // left over from an earlier search is kept until the new model replaces
                         // it.
-                        int searchcount = EvmeraGlobal._SearchViewModel.ChildrenList.Count();
-                        if (searchcount > 0)
+                        if (EvmeraGlobal._SearchViewModel.ChildrenList.Count() > 0)
                         {
                             EvmeraGlobal._SearchViewModel.ChildrenList.Clear();
                             EvmeraGlobal._SearchViewModel = null;
                         }
                     }
                 }
-                char[] splitchar = {'*'};
                  searchtext =SearchtextBox.Text.ToString();
                 // An empty box, or the hint text itself, is treated as no query. The hint is put
                 // back and nothing is searched.
@@ -187,9 +185,7 @@ namespace brireRo
                 ListviewPath.Visibility = Visibility.Collapsed;
                 SearchReultText.Visibility = Visibility.Visible;
 
-                 Page1 ppp = new Page1();
-
-                SearchView.Content = ppp;
+                SearchView.Content = new Page1();
 
 
                 if (SearchWrk != null)
@@ -281,8 +277,7 @@ namespace brireRo
                 }
                 // _SearchViewModel is assumed non-null here. A null model throws, and the catch
                 // below ends the search silently.
-                int searchcoun = EvmeraGlobal._SearchViewModel.ChildrenList.Count();
-                if (searchcoun > 0)
+                if (EvmeraGlobal._SearchViewModel.ChildrenList.Count() > 0)
                 {
                    
                     // just for UI thread to avoid exceptions
@@ -324,9 +319,9 @@ namespace brireRo
                         // of the result list.
                         Application.Current.Dispatcher.Invoke(new System.Action(() =>
                         {
-                            Page1 ppp = new Page1();
-                            SearchView.Content = ppp;
-                            ppp.pagereset();
+                            Page1 resultsPage = new Page1();
+                            SearchView.Content = resultsPage;
+                            resultsPage.pagereset();
 
                         }));
                     }
@@ -359,8 +354,6 @@ namespace brireRo
 
                     string extension = System.IO.Path.GetExtension(name.ToLower());
 
-                    bool match = false;
-
                     // The index runs over FilterLists but also reads FilterBoolValue[i]. If
                     // FilterBoolValue is shorter, this throws and the method returns false.
                     for (int i = 0; i < count; i++)
@@ -371,8 +364,7 @@ namespace brireRo
 
                             // This is a substring test on the lowercased extension. For example, a
                             // list entry "jp" matches ".jpg" and ".jpeg".
-                            match = EvmeraGlobal.FilterLists[i].Any(x => extension.Contains(x));
-                            return match;
+                            return EvmeraGlobal.FilterLists[i].Any(x => extension.Contains(x));
                         }
 
                     }
@@ -794,7 +786,6 @@ namespace brireRo
                             managementScope.Connect();
                             managementObjectSearcher.Scope = managementScope;
 
-                            string driveVal = "";
                             if (SourceDsk == Convert.ToString(ld.Properties["Name"].Value))
                             {
                                 return true;
@@ -826,8 +817,6 @@ namespace brireRo
         /// </summary>
         public bool FindPhysical()
         {
-            List<Disk> Disks = new List<Disk>();
-
             ManagementClass mc = new ManagementClass("Win32_DiskDrive");
             ManagementObjectCollection moc = mc.GetInstances();
 
@@ -847,7 +836,7 @@ namespace brireRo
                     string Name = "";
                     if (wmi_HD.Properties["Caption"].Value != null)
                     {
-                        Name = wmi_HD.Properties["Caption"].Value.ToString().ToString();
+                        Name = wmi_HD.Properties["Caption"].Value.ToString();
                         if ( (Name) != EvmeraGlobal.findDrive.dr.Name)
                             continue;
                     }
@@ -1038,9 +1027,9 @@ namespace brireRo
                             // plus the target's first two characters, such as "C:".
                             for (int i = 0; i < 100; i++)
                             {
-                                String moo;
-                                moo = EvmeraGlobal.szScanDriveName + " " + EvmeraGlobal.SavingPath.Substring(0, 2);
-                                if (EvmeraGlobal.szDriveLogPhy[i] == moo)
+                                String LogicalDrive;
+                                LogicalDrive = EvmeraGlobal.szScanDriveName + " " + EvmeraGlobal.SavingPath.Substring(0, 2);
+                                if (EvmeraGlobal.szDriveLogPhy[i] == LogicalDrive)
                                 {
                                     EvmeraGlobal.BorderLogoDB = new BorderLogo("Save_Same_Drive");
                                     EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;

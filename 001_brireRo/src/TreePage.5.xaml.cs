@@ -383,10 +383,7 @@ namespace brireRo
         {
             bool bInto100 = false;
 
-            int count = 0;
             double percentageV = 0;
-            short per = 0;
-            long countcheck = 1;
 
             EvmeraGlobal.bSaveCompleted = false;
 
@@ -398,7 +395,6 @@ namespace brireRo
             {
                 if (Scan.g_bCloseWindow || EvmeraGlobal.HomeButtonClicked || EvmeraGlobal.CalledSaveComp)
                     return;
-                countcheck++;
                 ullTotalFilesSavedfromDLL = EvmeraGlobal.nCurSaveFile;
                 ullTotalBufferSavedfromDLL = Scan.Dll_UI_sectorno;
                 EvmeraGlobal.CurrentSaveSize = ullTotalBufferSavedfromDLL;
@@ -439,7 +435,6 @@ namespace brireRo
                             Scan.SaveNodeCheck(true);
 
                             percentageV = ((Convert.ToDouble(ullTotalBufferSavedfromDLL)) / (Convert.ToDouble(Scan.SelectedFilesSize)) * 100);
-                            per = Convert.ToInt16(percentageV);
 
                             if (EvmeraGlobal.BorderLogoDBSaving != null && EvmeraGlobal.bSaveDialogRunning)
                             {
@@ -450,7 +445,6 @@ namespace brireRo
                         else if (ullTotalBufferSavedfromDLL == Scan.SelectedFilesSize)
                         {
                             percentageV = 100;
-                            per = Convert.ToInt16(percentageV);
                             
                             if (EvmeraGlobal.BorderLogoDBSaving != null && EvmeraGlobal.bSaveDialogRunning)
                             {
@@ -566,7 +560,6 @@ namespace brireRo
                         }
 
                         percentageV = 0; 
-                        per = Convert.ToInt16(percentageV);
                         if (EvmeraGlobal.BorderLogoDBSaving != null && EvmeraGlobal.bSaveDialogRunning)
                         {
                             EvmeraGlobal.BorderLogoDBSaving.SavePercentageTextChange(Convert.ToUInt64(percentageV).ToString());
@@ -578,7 +571,6 @@ namespace brireRo
                     System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
                     {
                         percentageV = 25;
-                        per = Convert.ToInt16(percentageV);
                         if (EvmeraGlobal.BorderLogoDBSaving != null && EvmeraGlobal.bSaveDialogRunning)
                         {
                             EvmeraGlobal.BorderLogoDBSaving.SavePercentageTextChange(Convert.ToUInt64(percentageV).ToString());
@@ -590,7 +582,6 @@ namespace brireRo
                     System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
                     {
                         percentageV = 50;
-                        per = Convert.ToInt16(percentageV);
                         if (EvmeraGlobal.BorderLogoDBSaving != null && EvmeraGlobal.bSaveDialogRunning)
                         {
                             EvmeraGlobal.BorderLogoDBSaving.SavePercentageTextChange(Convert.ToUInt64(percentageV).ToString());
@@ -602,7 +593,6 @@ namespace brireRo
                     System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
                     {
                         percentageV = 75;
-                        per = Convert.ToInt16(percentageV);
                         if (EvmeraGlobal.BorderLogoDBSaving != null && EvmeraGlobal.bSaveDialogRunning)
                         {
                             EvmeraGlobal.BorderLogoDBSaving.SavePercentageTextChange(Convert.ToUInt64(percentageV).ToString());
@@ -621,7 +611,6 @@ namespace brireRo
                     System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate
                     {
                         percentageV = 100;
-                        per = Convert.ToInt16(percentageV);
                         if (EvmeraGlobal.BorderLogoDBSaving != null && EvmeraGlobal.bSaveDialogRunning)
                         {
                             EvmeraGlobal.BorderLogoDBSaving.SavePercentageTextChange(Convert.ToUInt64(percentageV).ToString());
@@ -840,12 +829,12 @@ namespace brireRo
             }
         }
 
-        public void ContinuingSave(ulong b)
+        public void ContinuingSave(ulong startIndex)
         {
             try
             {
                 ulong SelectedFileCount = Scan.SelectedFileCounttoCore;
-                for (ulong i = b; i < SelectedFileCount; i++)
+                for (ulong i = startIndex; i < SelectedFileCount; i++)
                 {
                     if (b_SavingCancel)
                     {
@@ -878,8 +867,8 @@ namespace brireRo
         {
             try
             {
-                EvmeraNODE wchevar = (EvmeraNODE)Marshal.PtrToStructure(EvmeraGlobal.SavingNodesList[Convert.ToInt32(i)], typeof(EvmeraNODE));
-                Scan.ns_totalfilesize += wchevar.ullSize;
+                EvmeraNODE node = (EvmeraNODE)Marshal.PtrToStructure(EvmeraGlobal.SavingNodesList[Convert.ToInt32(i)], typeof(EvmeraNODE));
+                Scan.ns_totalfilesize += node.ullSize;
             }
             catch (Exception ex)
             {

@@ -115,8 +115,8 @@ namespace brireRo
                     bOrgShow = true;
                     // CallOrgGif runs on its own thread so it does not block the UI thread;
                     // bOrgShow is set before the thread starts so the thread already sees it.
-                    var ddd = new Thread(Scan.CallOrgGif);
-                    ddd.Start();
+                    var orgGifThread = new Thread(Scan.CallOrgGif);
+                    orgGifThread.Start();
                     Play.Visibility = Visibility.Visible;
                     StopClick = true;
                     // BeginInvoke queues the abort UI without waiting, so the handler returns
@@ -238,7 +238,7 @@ namespace brireRo
                     return new Size(0, 0);
                 // The sizes are taken from a bold 14-point TextBlock, so they only match text
                 // drawn with that font size and weight.
-                var formattedText = new TextBlock
+                var textBlock = new TextBlock
                 {
                     Text = s,
                     FontSize = 14,
@@ -247,13 +247,13 @@ namespace brireRo
                 };
                 // Measuring against infinite bounds gives the natural single-line size with no
                 // wrapping.
-                formattedText.Measure(new Size(
+                textBlock.Measure(new Size(
                     double.PositiveInfinity,
                     double.PositiveInfinity));
 
                 return new Size(
-                    formattedText.DesiredSize.Width,
-                    formattedText.DesiredSize.Height);
+                    textBlock.DesiredSize.Width,
+                    textBlock.DesiredSize.Height);
             }
             catch (Exception ex)
             {
@@ -311,7 +311,6 @@ namespace brireRo
         {
             try
             {
-                Thickness Listview = ListViewQuick.Margin;
                 // The splitter's offset from its visual parent gives the x position where the tree
                 // column ends, so the header and moving item line up with it.
                 var tt = VisualTreeHelper.GetOffset(gridsplitter);
@@ -335,10 +334,10 @@ namespace brireRo
         {
             try
             {
-                var color = sender as MenuItem;
+                var menuItem = sender as MenuItem;
                 // The sender is treated as a MenuItem and its Name picks the view; a sender of any
                 // other type makes this line throw, and the empty catch swallows it.
-                if (color.Name == "DetailView" && color.IsChecked)
+                if (menuItem.Name == "DetailView" && menuItem.IsChecked)
                 {
                     var imgFiles = new System.Windows.Media.Imaging.BitmapImage();
                     imgFiles.BeginInit();
@@ -354,7 +353,7 @@ namespace brireRo
                     PreviewView.IsChecked = false;
                     LargeView.IsChecked = false;
                 }
-                else if (color.Name == "PreviewView" && color.IsChecked)
+                else if (menuItem.Name == "PreviewView" && menuItem.IsChecked)
                 {
                     var imgFiles = new System.Windows.Media.Imaging.BitmapImage();
                     imgFiles.BeginInit();
@@ -383,7 +382,7 @@ namespace brireRo
                         resetDeepScan();
                     }
                 }
-                else if (color.Name == "LargeView" && color.IsChecked)
+                else if (menuItem.Name == "LargeView" && menuItem.IsChecked)
                 {
                     var imgFiles = new System.Windows.Media.Imaging.BitmapImage();
                     imgFiles.BeginInit();
@@ -462,18 +461,17 @@ namespace brireRo
                 if (NodeDetails.bStatus == 0 || NodeDetails.bStatus == 1)
                 {
                     _previewPerson = NodeDetails;
-                    ulong checkfolderempty = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewbuttonText.Text = "Preview";
 
                     bool ImageType = false;
-                    var check = Path.GetExtension(NodeDetails.Name.ToLower());
+                    var extension = Path.GetExtension(NodeDetails.Name.ToLower());
 
 
 
 
                     // An extension is treated as an image when it contains any supported filter
                     // entry, unless the extension contains "tif".
-                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => check.Contains(x)) && !check.Contains("tif") && !check.Contains("tiff"))
+                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => extension.Contains(x)) && !extension.Contains("tif") && !extension.Contains("tiff"))
                         ImageType = true;   
 
 
@@ -519,19 +517,18 @@ namespace brireRo
 
                     // GetExtension returns the dot as well, so the first character is dropped:
                     // ".jpg" becomes "jpg". An empty extension is labelled as a folder.
-                    if (check != "")
-                        check = check.Remove(0, 1);
+                    if (extension != "")
+                        extension = extension.Remove(0, 1);
                     else
-                        check = "Folder";
+                        extension = "Folder";
 
-                    PreviewType.Content = check;
+                    PreviewType.Content = extension;
                     PreviewPath.Text = NodeDetails.path;
                 }
                 else
                 {
                     _previewPerson = NodeDetails;
                     PreviewbuttonText.Text = "Open";
-                    ulong checkfolderempty = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewImage.Source = CommonFolderImage;
                     PreviewName.Text = NodeDetails.Name;
                     PreviewTextSize.Visibility = Visibility.Hidden;
@@ -557,12 +554,11 @@ namespace brireRo
                 if (NodeDetails.bStatus == 0 || NodeDetails.bStatus == 1)
                 {
                     _PreviewDeepscanNodes = NodeDetails;
-                    ulong checkfolderempty = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewbuttonText.Text = "Preview";
                     bool ImageType = false;
-                    var check = Path.GetExtension(NodeDetails.Name.ToLower());
+                    var extension = Path.GetExtension(NodeDetails.Name.ToLower());
                     // Same image test as the quick-scan version, using the deep-scan node.
-                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => check.Contains(x)) && !check.Contains("tif") && !check.Contains("tiff"))
+                    if (EvmeraGlobal.ImagesFilterSupported.Any(x => extension.Contains(x)) && !extension.Contains("tif") && !extension.Contains("tiff"))
                         ImageType = true;
                     if (ImageType)
                     {
@@ -597,19 +593,18 @@ namespace brireRo
                     PreviewSize.Visibility = Visibility.Visible;
                     PreviewDM.Visibility = Visibility.Visible;
 
-                    if (check != "")
-                        check = check.Remove(0, 1);
+                    if (extension != "")
+                        extension = extension.Remove(0, 1);
                     else
-                        check = "Folder";
+                        extension = "Folder";
 
-                    PreviewType.Content = check;
+                    PreviewType.Content = extension;
                     PreviewPath.Text = NodeDetails.path;
                 }
                 else
                 {
                     _PreviewDeepscanNodes = NodeDetails;
                     PreviewbuttonText.Text = "Open";
-                    ulong checkfolderempty = Convert.ToUInt64(NodeDetails.ullSize);
                     PreviewImage.Source = CommonFolderImage;
                     PreviewName.Text = NodeDetails.Name;
                     PreviewTextSize.Visibility = Visibility.Hidden;

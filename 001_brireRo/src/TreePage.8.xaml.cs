@@ -126,7 +126,7 @@ namespace brireRo
 			}
 		}
 
-		private void sctreenworkquit()
+		private void QuitScan()
 		{
 			StopScan();
 		}

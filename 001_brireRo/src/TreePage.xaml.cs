@@ -88,18 +88,14 @@ namespace brireRo {
                     TreePageProgress.EndAngle = 72;
                     percentage.Text = "20%";
                     EvmeraGlobal.mainWindow.TaskBarProgress.ProgressValue = 0.2;
-                    System.Windows.Thickness magtb = percentageTB.Margin;
                     percentageTB.Margin = new System.Windows.Thickness(5, 0, 0, 0);
-                    System.Windows.Thickness magtb1 = percentageTB1.Margin;
                     percentageTB1.Margin = new System.Windows.Thickness(16, 0, 0, 0);
                     if (EvmeraGlobal.ScanningPageObj != null) {
                         EvmeraGlobal.ScanningPageObj.Scanpercentage.Text = "20";
                         EvmeraGlobal.ScanningPageObj.Scanpercentage.FontWeight = System.Windows.FontWeights.Regular;
                         EvmeraGlobal.ScanningPageObj.Scanpercentage.FontSize = 20;
                         EvmeraGlobal.ScanningPageObj.Scanpercentage.Foreground= (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom("#c6c6c6");
-                        System.Windows.Thickness magsTB = EvmeraGlobal.ScanningPageObj.ScanpercentageTB.Margin;
                         EvmeraGlobal.ScanningPageObj.ScanpercentageTB.Margin = new System.Windows.Thickness(7, 0, 0, 0);
-                        System.Windows.Thickness magTB1 = EvmeraGlobal.ScanningPageObj.ScanpercentageTB1.Margin;
                         EvmeraGlobal.ScanningPageObj.ScanpercentageTB1.Margin = new System.Windows.Thickness(8, 0, 0, 0);
                     }
                 }));
@@ -160,12 +156,7 @@ namespace brireRo {
                     if (node_p.bStatus == 7 || node_p.bStatus == 3) {
                         node_p.ullSize = 0;
                     }
-                    EvmeraPersonViewModel test = new EvmeraPersonViewModel(node_p);
-                    string pName = "";
-                    if (node_p.pParent != System.IntPtr.Zero) {
-                        EvmeraNODE temp = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(node_p.pParent, typeof(EvmeraNODE));
-                        pName = System.Runtime.InteropServices.Marshal.PtrToStringAuto(temp.pwcName);
-                    }
+                    EvmeraPersonViewModel nodeViewModel = new EvmeraPersonViewModel(node_p);
                     // The "." entry is not added to the tree. Its number is given to both
                     // top-level branches, so later nodes whose parent is "." can match either
                     // branch directly.
@@ -178,9 +169,9 @@ namespace brireRo {
                     // Status 0 and 2 go under the first branch; any other status goes under the
                     // second. Which branch is which depends on how the root is laid out.
                     if (_DynamicNode.bStatus != 0 && _DynamicNode.bStatus != 2) {
-                        ParentAddingQuickScan(_familyTree._quickscan[0].Children[1], test);
+                        ParentAddingQuickScan(_familyTree._quickscan[0].Children[1], nodeViewModel);
                     } else {
-                        ParentAddingQuickScan(_familyTree._quickscan[0].Children[0], test);
+                        ParentAddingQuickScan(_familyTree._quickscan[0].Children[0], nodeViewModel);
                     }
                 }
             } catch (System.Exception) {
@@ -196,14 +187,6 @@ namespace brireRo {
             try {
                 EvmeraNODE pNode = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(Temp2.pParent, typeof(EvmeraNODE));
 
-                EvmeraPerson p_Person = new EvmeraPerson {
-                    Name = System.Runtime.InteropServices.Marshal.PtrToStringAuto(pNode.pwcName),
-                    identity = 1,
-                    ullSize = pNode.ullSize,
-                    IsChecked = false
-                };
-                EvmeraPersonViewModel _partner = new EvmeraPersonViewModel(p_Person);
-                string p_name = System.Runtime.InteropServices.Marshal.PtrToStringAuto(pNode.pwcName);
                 // A match on the branch itself attaches the node there. Otherwise the branch's
                 // descendants are searched for the parent's dwSelfNum.
                 if (Parent.dwSelfNum == pNode.dwSelfNum) {
@@ -237,28 +220,19 @@ namespace brireRo {
                     }));
                 } else
                 if (Parent.Children != null)
-                    functionQuickScan(Parent.Children, Temp2);
+                    SearchParentAndAddQuickScan(Parent.Children, Temp2);
             } catch (System.Exception) {
             }
         }
 
-        private void functionQuickScan(System.Collections.ObjectModel.ObservableCollection<EvmeraPersonViewModel> Temp, EvmeraPersonViewModel Temp2) {
+        private void SearchParentAndAddQuickScan(System.Collections.ObjectModel.ObservableCollection<EvmeraPersonViewModel> Temp, EvmeraPersonViewModel Temp2) {
             try {
                 lock (Temp) {
-                    System.Collections.ObjectModel.ObservableCollection<EvmeraPersonViewModel> tempList = new System.Collections.ObjectModel.ObservableCollection<EvmeraPersonViewModel>();
-                    tempList = Temp;
                     // The loop runs over a copy of the collection, so changes to it while the loop
                     // runs don't break the enumeration.
-                    foreach (EvmeraPersonViewModel items in System.Linq.Enumerable.ToList(tempList)) {
+                    foreach (EvmeraPersonViewModel items in System.Linq.Enumerable.ToList(Temp)) {
                         EvmeraNODE pNode = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(Temp2.pParent, typeof(EvmeraNODE));
 
-                        EvmeraPerson p_Person = new EvmeraPerson {
-                            Name = System.Runtime.InteropServices.Marshal.PtrToStringAuto(pNode.pwcName),
-                            identity = 1,
-                            ullSize = pNode.ullSize,
-                            IsChecked = false
-                        };
-                        EvmeraPersonViewModel _partner = new EvmeraPersonViewModel(p_Person);
                         string p_name = System.Runtime.InteropServices.Marshal.PtrToStringAuto(pNode.pwcName);
                         if (items.dwSelfNum == pNode.dwSelfNum) {
                             System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => {
@@ -312,7 +286,7 @@ namespace brireRo {
                         // The search is depth-first. A match deep in one subtree does not stop the
                         // loop at the levels above it.
                         if (items._children != null)
-                            functionQuickScan(items._children, Temp2);
+                            SearchParentAndAddQuickScan(items._children, Temp2);
                     }
                 }
             } catch (System.Exception) {
@@ -328,8 +302,7 @@ namespace brireRo {
 
         public void QuickScanNodeSlectionChange(System.Collections.ObjectModel.ObservableCollection<EvmeraPersonViewModel> Temp) {
             try {
-                System.Collections.ObjectModel.ObservableCollection<EvmeraPersonViewModel> test = Temp;
-                foreach (EvmeraPersonViewModel items in test) {
+                foreach (EvmeraPersonViewModel items in Temp) {
                     // Matching is by Name only. The first match at each level is unselected, and
                     // the search stops at that level.
                     if (items.Name == q_DeepScanNodes.Name) {

@@ -58,11 +58,10 @@ namespace brireRo
                         }
                     });
                 }
-                byte[] managedArray = null;
                 // The bytes are read outside the dispatcher so the UI thread stays responsive
                 // during the copy; every case below uses this array, including the zero-address
                 // case.
-                managedArray = TakeMemory(FileType, extension, CurrentAddress, Filename, nBytesize);
+                byte[] managedArray = TakeMemory(FileType, extension, CurrentAddress, Filename, nBytesize);
 
                 switch (FileType)
                 {
@@ -426,8 +425,7 @@ namespace brireRo
                     {
                         // The text before the first space of the matching entry ("10 C:") is the
                         // physical disk number.
-                        string currLogicalPartition1 = EvmeraGlobal.szDriveLogPhy[i].Split(' ')[0];
-                        Scan.SetPhysicalDiskNumber(Convert.ToUInt16(currLogicalPartition1));
+                        Scan.SetPhysicalDiskNumber(Convert.ToUInt16(EvmeraGlobal.szDriveLogPhy[i].Split(' ')[0]));
                         break;
                     }
                 }
@@ -474,9 +472,7 @@ namespace brireRo
                     percentage.Text = "19%";
                     // Taskbar progress is a fraction from 0 to 1, so 0.19 is 19%.
                     EvmeraGlobal.mainWindow.TaskBarProgress.ProgressValue = 0.19;
-                    var percentagetbstate = percentageTB.Margin;
                     percentageTB.Margin = new Thickness(5, 0, 0, 0);
-                    var percentagetbstate1 = percentageTB1.Margin;
                     percentageTB1.Margin = new Thickness(16, 0, 0, 0);
                     if (EvmeraGlobal.ScanningPageObj != null)
                     {
@@ -484,9 +480,7 @@ namespace brireRo
                         EvmeraGlobal.ScanningPageObj.Scanpercentage.FontWeight = FontWeights.Regular;
                         EvmeraGlobal.ScanningPageObj.Scanpercentage.FontSize = 20;
                         EvmeraGlobal.ScanningPageObj.Scanpercentage.Foreground = (System.Windows.Media.Brush)new System.Windows.Media.BrushConverter().ConvertFrom("#c6c6c6");
-                        var percentagetbstate11 = EvmeraGlobal.ScanningPageObj.ScanpercentageTB.Margin;
                         EvmeraGlobal.ScanningPageObj.ScanpercentageTB.Margin = new Thickness(7, 0, 0, 0);
-                        var percentagetbstate22 = EvmeraGlobal.ScanningPageObj.ScanpercentageTB1.Margin;
                         EvmeraGlobal.ScanningPageObj.ScanpercentageTB1.Margin = new Thickness(8, 0, 0, 0);
                     }
                 });

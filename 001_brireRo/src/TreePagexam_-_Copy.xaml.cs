@@ -414,16 +414,14 @@ namespace brireRo {
                             // Labels up to 140 px keep a fixed width of 245. Wider labels get the
                             // label width plus 90, e.g. 200 px gives a 290 px column.
                             if (this.OldBigsize.Width <= 140) {
-                                GridLength width = new GridLength(245);
-                                TreeColumn.Width = width;
+                                TreeColumn.Width = new GridLength(245);
                             } else {
                                 // The width is reassigned only when it actually changes, so a
                                 // steady tree does not cause a layout pass on every tick.
                                 if (Convert.ToInt32(this.OldBigsize.Width) + 90 != Convert.ToInt32(TreeColumn.Width.Value)) {
 
                                     this.Lastsize = this.OldBigsize;
-                                    GridLength width = new GridLength((this.OldBigsize.Width + 90));
-                                    TreeColumn.Width = width;
+                                    TreeColumn.Width = new GridLength(this.OldBigsize.Width + 90);
                                 }
                             }
                         }

@@ -24,7 +24,7 @@ namespace brireRo {
                 {
                     if (((!EvmeraGlobal.bAbortScan && !EvmeraGlobal.bDeepCompleted)) && (!EvmeraGlobal.b_LoadingSession))
                     {
-                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo(Convert.ToString("Scanning_In_Progress"));
+                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo("Scanning_In_Progress");
                         EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;
                         EvmeraGlobal.BorderLogoDB.ShowDialog();
                         return;
@@ -123,8 +123,6 @@ namespace brireRo {
                                     EvmeraGlobal.ScanningPageObj.ScanningSelectedDriveName.Text = ("Selected: " + EvmeraGlobal.SelectedSpecialFolder);
                                 }));
                             }
-                            System.Windows.Thickness leftMargin4 = EvmeraGlobal.ScanningPageObj.ScanningPercentage.Margin;
-                            System.Windows.Thickness leftMargin3 = EvmeraGlobal.ScanningPageObj.ScanpercentageTB1.Margin;
                             // The number label is nudged according to its digit count. "0" has one
                             // digit and "100" has three, and every other value is handled as two
                             // digits.
@@ -161,7 +159,7 @@ namespace brireRo {
                     // kept open.
                     if ((!EvmeraGlobal.b_LoadingSession) && (!EvmeraGlobal.bAlreadySaved))
                     {
-                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo(Convert.ToString("Save_Recovery_Session"));
+                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo("Save_Recovery_Session");
                         EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;
                         EvmeraGlobal.BorderLogoDB.ShowDialog();
                         if (EvmeraGlobal.bCommonClose)
@@ -205,7 +203,7 @@ namespace brireRo {
                                     string szcompare = EvmeraGlobal.szScanDriveName + " " + dlg.FileName.Substring(0, 2);
                                     if (EvmeraGlobal.szDriveLogPhy[i] == szcompare)
                                     {
-                                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo(Convert.ToString("Save_Same_Drive"));
+                                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo("Save_Same_Drive");
                                         EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;
                                         EvmeraGlobal.BorderLogoDB.ShowDialog();
                                         // bSaveConfirm false means the user declined to save onto
@@ -229,7 +227,7 @@ namespace brireRo {
                                     // drive name counts as the same drive.
                                     if (dlg.FileName.Contains(EvmeraGlobal.szScanDriveName))
                                     {
-                                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo(Convert.ToString("Save_Same_Drive"));
+                                        EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo("Save_Same_Drive");
                                         EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;
                                         EvmeraGlobal.BorderLogoDB.ShowDialog();
                                         if (!EvmeraGlobal.bSaveConfirm)
@@ -246,8 +244,7 @@ namespace brireRo {
                                         MainWindow.CallSavingSession());
                             callSavingRSthread.Start();
 
-                            string filename = dlg.FileName;
-                            EvmeraGlobal.szRSCurrentFile = filename;
+                            EvmeraGlobal.szRSCurrentFile = dlg.FileName;
                             EvmeraGlobal.bSavingRS = true;
                             bool bSaved = false;
                             try
@@ -269,7 +266,7 @@ namespace brireRo {
                                     EvmeraGlobal.pleasewaitDialog.Close();
                                     EvmeraGlobal.pleasewaitDialog = null;
                                 }
-                                EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo(Convert.ToString("Not_Accessible_Destination"));
+                                EvmeraGlobal.BorderLogoDB = new brireRo.Dialogs.BorderLogo("Not_Accessible_Destination");
                                 EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;
                                 EvmeraGlobal.BorderLogoDB.ShowDialog();
                                 return;
@@ -288,7 +285,7 @@ namespace brireRo {
                         {
                             EvmeraGlobal.BorderLogoDB.Close();
                         }
-                        bool bResult1 = Scan.Dinitialize();
+                        Scan.Dinitialize();
                     }
                     else
                     {
@@ -305,7 +302,7 @@ namespace brireRo {
                             EvmeraGlobal.pleasewaitDialog.Close();
                             EvmeraGlobal.pleasewaitDialog = null;
                         }
-                        bool bResult1 = Scan.Dinitialize();
+                        Scan.Dinitialize();
                         EvmeraGlobal.mainWindow.TreePageFrame.Content = null;
                         EvmeraGlobal.mainWindow.TreePageFrame.Visibility = Visibility.Collapsed;
                         EvmeraGlobal.mainWindow.NoTreePage.Visibility = Visibility.Collapsed;
@@ -397,7 +394,7 @@ namespace brireRo {
                                 EvmeraGlobal.BorderLogoDB.Close();
                             if (!EvmeraGlobal.bSRSCancelled)
                             {
-                                EvmeraGlobal.BorderLogoDBSaving = new brireRo.Dialogs.BorderLogo(Convert.ToString("Saving_Completed"));
+                                EvmeraGlobal.BorderLogoDBSaving = new brireRo.Dialogs.BorderLogo("Saving_Completed");
                                 EvmeraGlobal.BorderLogoDBSaving.Owner = EvmeraGlobal.mainWindow;
                                 EvmeraGlobal.BorderLogoDBSaving.ShowDialog();
                             }
@@ -486,11 +483,11 @@ namespace brireRo {
         /// physical-disk scan has only the deep tree. Otherwise both the quick and deep trees are
         /// updated.
         /// </summary>
-        public void DriveCheckBox(System.Nullable<bool> temp)
+        public void DriveCheckBox(System.Nullable<bool> isChecked)
         {
             try
             {
-                EvmeraGlobal.TreePagexaml.UpdateCheckListValue(temp);
+                EvmeraGlobal.TreePagexaml.UpdateCheckListValue(isChecked);
 
 
                 if (EvmeraGlobal.PhysicalDriveScan)
@@ -503,7 +500,7 @@ namespace brireRo {
                             // released between the outer check and this call.
                             if (EvmeraGlobal.TreePagexaml._familyTreeDeepSCan != null)
                             {
-                                EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked = temp;
+                                EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked = isChecked;
                             }
                         }));
                     }
@@ -516,8 +513,8 @@ namespace brireRo {
                         {
                             if (EvmeraGlobal.TreePagexaml._familyTree != null && EvmeraGlobal.TreePagexaml._familyTreeDeepSCan != null)
                             {
-                                EvmeraGlobal.TreePagexaml._familyTree._quickscan[0].IsChecked = temp;
-                                EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked = temp;
+                                EvmeraGlobal.TreePagexaml._familyTree._quickscan[0].IsChecked = isChecked;
+                                EvmeraGlobal.TreePagexaml._familyTreeDeepSCan._quickscan[0].IsChecked = isChecked;
                             }
                         }));
                     }
@@ -604,9 +601,7 @@ namespace brireRo {
                 biImg.StreamSource = ms;
                 biImg.EndInit();
 
-                System.Windows.Media.ImageSource imgSrc = biImg as System.Windows.Media.ImageSource;
-
-                return imgSrc;
+                return biImg;
             }
             catch (Exception ex)
             {

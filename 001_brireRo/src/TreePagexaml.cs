@@ -98,7 +98,7 @@ namespace brireRo
         public bool quickscanGotFullTree = false;
         public bool updateGiff = false;
         private int i = 0;
-        private int j = 0;
+        private int remainingTimerTicks = 0;
         private double totSecRemain = 0;
         private TimeSpan timertRemain = new TimeSpan(0, 0, 0);
         private TimeSpan temprtRemain = new TimeSpan(0, 0, 0);
@@ -309,8 +309,6 @@ namespace brireRo
                         EvmeraGlobal.mainWindow.TaskBarProgress.ProgressValue = EvmeraGlobal.QuickScanper / 100d;
                         percentage.Text = EvmeraGlobal.QuickScanper.ToString() + "%";
 
-                        Thickness TB1 = this.percentageTB.Margin;
-                        Thickness TB2 = this.percentageTB1.Margin;
                         percentageTB.Margin = new Thickness(10, 0, 0, 0);
                         percentageTB1.Margin = new Thickness(10, 0, 0, 0);
 
@@ -391,10 +389,8 @@ namespace brireRo
                 QuickScanWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(QuickScanWorker_RunWorkerCompleted);
                 QuickScanWorker.RunWorkerAsync();                
                 updateGiff = true;
-                // This local variable hides the ImageThread field, so the field never refers to
-                // this thread.
-                System.Threading.Thread ImageThread = new System.Threading.Thread(() => TimerforPercentage());
-                ImageThread.Start();
+                System.Threading.Thread percentageThread = new System.Threading.Thread(() => TimerforPercentage());
+                percentageThread.Start();
             }
             else
             {

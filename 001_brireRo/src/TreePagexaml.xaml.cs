@@ -672,7 +672,7 @@ namespace brireRo
             // to stop. The check runs once per eligible item, so a stop takes effect at the next
             // item.
             EvmeraGlobal.LoadThumbnail = true;
-            byte[] tmpBrush;
+            byte[] imageBytes;
             Scan.RawImage rawImage = new Scan.RawImage();
             try
             {
@@ -693,7 +693,6 @@ namespace brireRo
 
                             // Pauses 100 ms between items before sending each file for preview.
                             Thread.Sleep(100);
-                            System.IntPtr pFile = item[i].CurrentAddress;
                             Scan.SendFileForPreview(item[i].CurrentAddress);
                             Scan.GetThumbnail(ref rawImage);
                             // The copy reads ullSize bytes from pBitmap, so it runs only when the
@@ -701,9 +700,9 @@ namespace brireRo
                             // keeps its icon.
                             if (!(rawImage.nsize < item[i]._person.ullSize))
                             {
-                                tmpBrush = new byte[item[i]._person.ullSize];
-                                System.Runtime.InteropServices.Marshal.Copy(rawImage.pBitmap, tmpBrush, 0, (int)item[i]._person.ullSize);
-                                ImageSource imgS = ByteToImage(tmpBrush);
+                                imageBytes = new byte[item[i]._person.ullSize];
+                                System.Runtime.InteropServices.Marshal.Copy(rawImage.pBitmap, imageBytes, 0, (int)item[i]._person.ullSize);
+                                ImageSource imgS = ByteToImage(imageBytes);
                                 byte[] newBuffer = null;
                                 if (imgS != null)
                                 {
@@ -711,7 +710,7 @@ namespace brireRo
                                     // Smaller images are shown as decoded.
                                     if (imgS.Height >= 88 && imgS.Width >= 127)
                                     {
-                                        newBuffer = Scan.MakeThumbnail(tmpBrush, 127, 88);
+                                        newBuffer = Scan.MakeThumbnail(imageBytes, 127, 88);
                                         imgS = null;
                                         imgS = ByteToImage(newBuffer);
                                     }
@@ -724,7 +723,7 @@ namespace brireRo
                                     item[i].ListIconTemp = imgS;
                                 }
                                 newBuffer = null;
-                                tmpBrush = null;
+                                imageBytes = null;
                             }
                             // The engine's thumbnail buffer is released once it has been read.
                             Scan.DeleteThumbnail(ref rawImage);
@@ -753,7 +752,7 @@ namespace brireRo
         /// </summary>
         private void ShowVisibleItems(object sender)
         {
-            bool checkPlay = false;
+            bool isImage = false;
             // Quick-scan large view. The deep-scan branch below does the same work over
             // ViewModelDeep items.
             if (EvmeraGlobal.LargeView && EvmeraGlobal.QuickScanView)
@@ -772,15 +771,15 @@ namespace brireRo
                     // first contiguous visible block is collected.
                     if (!stoptoLoad && IsFullyOrPartiallyVisible(child, parent))
                     {
-                        checkPlay = false;
+                        isImage = false;
                         string extension = System.IO.Path.GetExtension(item.Name.ToLower());
                         // Folders and empty entries are never thumbnailed. Others qualify when
                         // their lowercased extension contains one of ImagesFilter's entries.
                         if (item.Size != "0.00 Bytes" && item.Size != "")
                         {
-                            checkPlay = EvmeraGlobal.ImagesFilter.Any(x => extension.Contains(x));
+                            isImage = EvmeraGlobal.ImagesFilter.Any(x => extension.Contains(x));
                         }
-                        if (checkPlay)
+                        if (isImage)
                         {
                             ItemLists.Add(item);
                         }
@@ -946,7 +945,6 @@ namespace brireRo
                         if (!item[i].Name.Contains(".arw") && !item[i].Name.ToLower().Contains(".tif") && !item[i].Name.ToLower().Contains(".tiff"))
                         {
                             Thread.Sleep(100);
-                            IntPtr pFile = item[i].CurrentAddress;
                             Scan.SendFileForPreview(item[i].CurrentAddress);
                             Scan.RawImage rawImage = new Scan.RawImage();
                             Scan.GetThumbnail(ref rawImage);
@@ -954,15 +952,15 @@ namespace brireRo
                             // ullSize.
                             if (!(rawImage.nsize < item[i]._DeepScanNodes.ullSize))
                             {
-                                byte[] tmpBrush = new byte[item[i]._DeepScanNodes.ullSize];
-                               System.Runtime.InteropServices.Marshal.Copy(rawImage.pBitmap, tmpBrush, 0, (int)item[i]._DeepScanNodes.ullSize);
-                                ImageSource imgS = ByteToImage(tmpBrush);
+                                byte[] imageBytes = new byte[item[i]._DeepScanNodes.ullSize];
+                               System.Runtime.InteropServices.Marshal.Copy(rawImage.pBitmap, imageBytes, 0, (int)item[i]._DeepScanNodes.ullSize);
+                                ImageSource imgS = ByteToImage(imageBytes);
                                 byte[] newBuffer = null;
                                 if (imgS != null)
                                 {
                                     if (imgS.Height >= 88 && imgS.Width >= 127)
                                     {
-                                        newBuffer = Scan.MakeThumbnail(tmpBrush, 127, 88);
+                                        newBuffer = Scan.MakeThumbnail(imageBytes, 127, 88);
                                         imgS = ByteToImage(newBuffer);
                                     }
                                 }

@@ -76,7 +76,7 @@ namespace brireRo
 					}
 					// Example: 250000 of 1000000 sectors gives 25.0; Convert.ToInt16 then rounds
 					// to the nearest even integer on a .5 tie.
-					percentageVdeep = (double)((double)Scan.b_CurrentSecotrsize / (double)Scan.b_TotalSectorSize) * 100;
+					percentageVdeep = ((double)Scan.b_CurrentSecotrsize / (double)Scan.b_TotalSectorSize) * 100;
 					perdeep = Convert.ToInt16(percentageVdeep);
 				}
 				// The UI is refreshed only when the rounded percentage has risen, so a repeated or
@@ -122,9 +122,7 @@ namespace brireRo
 								percentage.Text = "20%";
                                 if (EvmeraGlobal.ScanningPageObj != null)
                                     EvmeraGlobal.ScanningPageObj.Scanpercentage.Text = "20";
-								Thickness margin = percentageTB.Margin;
 								percentageTB.Margin = new Thickness(5, 0, 0, 0);
-								Thickness margin2 = percentageTB1.Margin;
 								percentageTB1.Margin = new Thickness(16, 0, 0, 0);
 							}
                             if (EvmeraGlobal.ScanningPageObj != null)
@@ -132,8 +130,6 @@ namespace brireRo
                                 EvmeraGlobal.ScanningPageObj.Scanpercentage.FontWeight = FontWeights.Regular;
                                 EvmeraGlobal.ScanningPageObj.Scanpercentage.FontSize = 20;
                                 EvmeraGlobal.ScanningPageObj.Scanpercentage.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#c6c6c6");
-                                Thickness ScanningPercentage_Margin = EvmeraGlobal.ScanningPageObj.ScanningPercentage.Margin;
-                                Thickness ScanningPercentageTB1_Margin = EvmeraGlobal.ScanningPageObj.ScanpercentageTB1.Margin;
                                 if (EvmeraGlobal.ScanningPageObj.Scanpercentage.Text == "0")
                                 {
                                     EvmeraGlobal.ScanningPageObj.ScanpercentageTB.Margin = new Thickness(10, 0, 0, 0);
@@ -201,10 +197,7 @@ namespace brireRo
 								EvmeraGlobal.ScanningPageObj.Scanpercentage.FontWeight = FontWeights.Regular;
 								EvmeraGlobal.ScanningPageObj.Scanpercentage.FontSize = 20;
 								EvmeraGlobal.ScanningPageObj.Scanpercentage.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#c6c6c6");
-								Thickness Scanpercentage_Margin = EvmeraGlobal.ScanningPageObj.ScanningPercentage.Margin;
 							}
-							Thickness margin5 = percentageTB.Margin;
-							Thickness margin6 = percentageTB1.Margin;
 							if (tempperdeep < 10)
 							{
 								percentageTB.Margin = new Thickness(10, 0, 0, 0);
@@ -408,7 +401,6 @@ namespace brireRo
 				TimeSpan timerrt = new TimeSpan(0, 0, 0);
 				TimeSpan temprt = new TimeSpan(0, 0, 0);
 				string strrt = "";
-				int count = 0;
 				Thread.Sleep(100);
 				for (; ; )
 				{
@@ -685,15 +677,13 @@ namespace brireRo
 		{
 			try
 			{
-                ObservableCollection<EvmeraPersonViewModel> temprikvrrt = new ObservableCollection<EvmeraPersonViewModel>();
-				temprikvrrt = Temp;
 				lock (Temp)
 				{
 					{
 						// ToList iterates a snapshot, so changes made to the tree while selecting
 						// do not break the enumeration. A match needs both the index and the
 						// native address to be equal.
-						foreach (EvmeraPersonViewModel rikvrdatatree2 in temprikvrrt.ToList<EvmeraPersonViewModel>())
+						foreach (EvmeraPersonViewModel rikvrdatatree2 in Temp.ToList<EvmeraPersonViewModel>())
 						{
 							if ((rikvrdatatree2.dwSelfNum == person.dwSelfNum) && (rikvrdatatree2.CurrentAddress == person.CurrentAddress))
 							{
@@ -725,12 +715,10 @@ namespace brireRo
 			try
 			{
                 bool folderTrue = false;
-				ObservableCollection<EvmeraPersonViewModel> temprikvrrt = new ObservableCollection<EvmeraPersonViewModel>();
-				temprikvrrt = Temp;
 				lock (Temp)
 				{
 					{
-						foreach (EvmeraPersonViewModel rikvrdatatree2 in temprikvrrt.ToList<EvmeraPersonViewModel>())
+						foreach (EvmeraPersonViewModel rikvrdatatree2 in Temp.ToList<EvmeraPersonViewModel>())
 						{
 							if ((rikvrdatatree2.dwSelfNum == person.dwSelfNum) && (rikvrdatatree2.CurrentAddress == person.CurrentAddress))
 							{
@@ -832,25 +820,25 @@ namespace brireRo
 			try
 			{
                 bool folderTrue = false;
-				foreach (DeepScanViewModel deepscanviewmodeltreeee in Temp)
+				foreach (DeepScanViewModel node in Temp)
 				{
-					if ((deepscanviewmodeltreeee.dwSelfNum == person.dwSelfNum) && (deepscanviewmodeltreeee.CurrentAddress == person.CurrentAddress))
+					if ((node.dwSelfNum == person.dwSelfNum) && (node.CurrentAddress == person.CurrentAddress))
 					{
-						deepscanviewmodeltreeee.IsSelected = true;
-						DeepScanViewModel deepscaViewModel = deepscanviewmodeltreeee;
+						node.IsSelected = true;
+						DeepScanViewModel ancestor = node;
 						// This is the same large-folder guard for the deep tree: any ancestor with
 						// more than 9999 entries keeps the node collapsed.
-						while (deepscaViewModel.CurrentAddress != IntPtr.Zero)
+						while (ancestor.CurrentAddress != IntPtr.Zero)
 						{
-							if (deepscaViewModel.Count > 9999)
+							if (ancestor.Count > 9999)
 							{
 								folderTrue = true;
 								break;
 							}
-							deepscaViewModel = deepscaViewModel.Parent;
+							ancestor = ancestor.Parent;
 						}
 						if (!folderTrue)
-							deepscanviewmodeltreeee.IsExpanded = true;
+							node.IsExpanded = true;
 						GotNode = true;
 						break;
 					}
@@ -858,9 +846,9 @@ namespace brireRo
 					{
 						break;
 					}
-					if (deepscanviewmodeltreeee._ChildrenDeep != null)
+					if (node._ChildrenDeep != null)
 					{
-						IsselectedFromIndexLocateDeep(deepscanviewmodeltreeee._ChildrenDeep, person);
+						IsselectedFromIndexLocateDeep(node._ChildrenDeep, person);
 					}
 				}
 			}
@@ -904,11 +892,11 @@ namespace brireRo
 				bool folderTrue = false;
 				// This searches only the given level, not its children, and matches on both index
 				// and name.
-				foreach (EvmeraPersonViewModel deepscanviewmodeltreeee in _ChildrenDeepT)
+				foreach (EvmeraPersonViewModel node in _ChildrenDeepT)
 				{
-					if ((deepscanviewmodeltreeee.dwSelfNum == DeepScanNodesT.dwSelfNum) && (deepscanviewmodeltreeee.Name == DeepScanNodesT.Name))
+					if ((node.dwSelfNum == DeepScanNodesT.dwSelfNum) && (node.Name == DeepScanNodesT.Name))
 					{
-						deepscanviewmodeltreeee.IsSelected = true;
+						node.IsSelected = true;
 						folderTrue = true;
 						break;
 					}

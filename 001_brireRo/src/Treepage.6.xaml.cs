@@ -209,8 +209,6 @@ namespace brireRo
 
                 ObservableCollection<ViewModel> tempcollection = null;
 
-                // Cultures is unused in the size sort.
-                CultureInfo Cultures = new CultureInfo("en-IN");
                 if (listViewSortAdorner.Direction == ListSortDirection.Ascending)
                 {
 
@@ -290,14 +288,14 @@ namespace brireRo
             {
                 EvmeraPathPerson RightPathNodeDetail = EvmeraDatabase.TopPath(CurrentItemPathList);
                 PathViewModel Model = new PathViewModel(RightPathNodeDetail);
-                int ModelcnkntVareiant = Model.ChildrenList.Count();
+                int EntryCount = Model.ChildrenList.Count();
                 int ModelChildrenCounts = Model.ChildrenList.Count();
                 // Replace mode. Existing path items are dropped and the new path's children are
                 // appended in order.
                 if (!EvmeraGlobal.TopPathValue)
                 {
                     pathViewModel.ChildrenList.Clear();
-                    for (int i = 0; i < ModelcnkntVareiant; i++)
+                    for (int i = 0; i < EntryCount; i++)
                     {
                         pathViewModel._childrenList.Add(Model.ChildrenList[i]);
                     }
@@ -307,9 +305,9 @@ namespace brireRo
                     // Visibility mode. An entry stays Visible if its Name appears anywhere in the
                     // new path, and is Collapsed otherwise. The match is by Name only, so two
                     // entries with the same name share the result.
-                    ModelcnkntVareiant = pathViewModel._childrenList.Count();
+                    EntryCount = pathViewModel._childrenList.Count();
                     ModelChildrenCounts = Model.ChildrenList.Count();
-                    for (int i = 0; i < ModelcnkntVareiant; i++)
+                    for (int i = 0; i < EntryCount; i++)
                     {
                         for (int j = 0; j < ModelChildrenCounts; j++)
                         {
@@ -393,18 +391,18 @@ namespace brireRo
                     {
                         if (EvmeraGlobal.DS_PreviewLaunched)
                         {
-                            // SelectedIndex is the number of previewable items, meaning those
+                            // previewableCount is the number of previewable items, meaning those
                             // whose Size is neither "0.00 bytes" nor empty, and it is shown as the
                             // count in the preview window.
-                            int SelectedIndex = 0; int j = 0;
+                            int previewableCount = 0; int j = 0;
                             foreach (ViewModelDeep i in this._dsfamilyTreeList.ChildrenList)
                             {
                                 if (i.Size != "0.00 bytes" && i.Size != "")
                                 {
-                                    SelectedIndex++;
+                                    previewableCount++;
                                 }
                             }
-                            EvmeraGlobal.Preview_Window.CountSelecteditem.Content = SelectedIndex.ToString();
+                            EvmeraGlobal.Preview_Window.CountSelecteditem.Content = previewableCount.ToString();
 
                             EvmeraGlobal.Preview_Window.ImageListbox.DataContext = this._dsfamilyTreeList;
 
@@ -435,15 +433,15 @@ namespace brireRo
                         {
 
                             // Same pass as the deep scan branch, run over the quick scan list.
-                            int SelectedIndex = 0; int j = 0;
+                            int previewableCount = 0; int j = 0;
                             foreach (ViewModel i in this._familyTreeList.ChildrenList)
                             {
                                 if (i.Size != "0.00 bytes" && i.Size != "")
                                 {
-                                    SelectedIndex++;
+                                    previewableCount++;
                                 }
                             }
-                            EvmeraGlobal.Preview_Window.CountSelecteditem.Content = SelectedIndex.ToString();
+                            EvmeraGlobal.Preview_Window.CountSelecteditem.Content = previewableCount.ToString();
 
                             EvmeraGlobal.Preview_Window.ImageListbox.DataContext = this._familyTreeList;
 
@@ -470,21 +468,20 @@ namespace brireRo
                         {
                             // Search branch. Only the previewable results are copied into
                             // temp_model, which becomes the list box source.
-                            int SelectedIndex = 0; int j = 0;
+                            int previewableCount = 0; int j = 0;
                             foreach (SearchViewModel i in EvmeraGlobal._SearchViewModel.ChildrenList)
                             {
 
                                 if (i.Size != "0.00 bytes" && i.Size != "")
                                 {
-                                    SelectedIndex++;
+                                    previewableCount++;
                                 }
                             }
-                            EvmeraGlobal.Preview_Window.CountSelecteditem.Content = SelectedIndex.ToString();
+                            EvmeraGlobal.Preview_Window.CountSelecteditem.Content = previewableCount.ToString();
 
                             // temp_model wraps an empty search node and serves only as a holder
                             // for the filtered ChildrenList.
-                            EvmeraSearchNodes temp = new EvmeraSearchNodes();
-                            SearchViewModel temp_model = new SearchViewModel(temp);
+                            SearchViewModel temp_model = new SearchViewModel(new EvmeraSearchNodes());
                             foreach (SearchViewModel sv in EvmeraGlobal._SearchViewModel.ChildrenList)
                             {
 
