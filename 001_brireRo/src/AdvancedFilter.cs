@@ -98,8 +98,7 @@ namespace brireRo
 			try
 			{
 				EvmeraGlobal.OldBoolValue.Clear();
-				int count = EvmeraGlobal.FilterBoolValue.Count();
-				if (count > 0)
+				if (EvmeraGlobal.FilterBoolValue.Count() > 0)
 				{
 					EvmeraGlobal.FilterBoolValue.Clear();
 				}
@@ -154,7 +153,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (EvmeraGlobal.TreePagexaml.Audio.IsChecked || EvmeraGlobal.TreePagexaml.Video.IsChecked || EvmeraGlobal.TreePagexaml.Documents.IsChecked || EvmeraGlobal.TreePagexaml.Email.IsChecked || EvmeraGlobal.TreePagexaml.Images.IsChecked || EvmeraGlobal.TreePagexaml.Other.IsChecked || (Word.IsChecked.GetValueOrDefault() && Word.IsChecked.HasValue) || (Audio.IsChecked.GetValueOrDefault() && Audio.IsChecked.HasValue) || (Video.IsChecked.GetValueOrDefault() && Video.IsChecked.HasValue) || (Excel.IsChecked.GetValueOrDefault() && Excel.IsChecked.HasValue) || (Ppt.IsChecked.GetValueOrDefault() && Ppt.IsChecked.HasValue) || (PDF.IsChecked.GetValueOrDefault() && PDF.IsChecked.HasValue) || (Images.IsChecked.GetValueOrDefault() && Images.IsChecked.HasValue) || (Email.IsChecked.GetValueOrDefault() && Email.IsChecked.HasValue) || (Others.IsChecked.GetValueOrDefault() && Others.IsChecked.HasValue))
+				if (EvmeraGlobal.TreePagexaml.Audio.IsChecked || EvmeraGlobal.TreePagexaml.Video.IsChecked || EvmeraGlobal.TreePagexaml.Documents.IsChecked || EvmeraGlobal.TreePagexaml.Email.IsChecked || EvmeraGlobal.TreePagexaml.Images.IsChecked || EvmeraGlobal.TreePagexaml.Other.IsChecked || Word.IsChecked == true || Audio.IsChecked == true || Video.IsChecked == true || Excel.IsChecked == true || Ppt.IsChecked == true || PDF.IsChecked == true || Images.IsChecked == true || Email.IsChecked == true || Others.IsChecked == true)
 				{
 					EvmeraGlobal.TreePagexaml.AllFiles.IsChecked = false;
 				}
@@ -168,8 +167,7 @@ namespace brireRo
 					DeletedFiles.IsChecked = true;
 				}
 				EvmeraGlobal.OldBoolValue.Clear();
-				int count = EvmeraGlobal.FilterBoolValue.Count();
-				if (count > 0)
+				if (EvmeraGlobal.FilterBoolValue.Count() > 0)
 				{
 					EvmeraGlobal.FilterBoolValue.Clear();
 				}
@@ -256,7 +254,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Word.IsChecked.GetValueOrDefault() && Word.IsChecked.HasValue)
+				if (Word.IsChecked == true)
 				{
 					b_Word_checked = true;
 				}
@@ -274,7 +272,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Excel.IsChecked.GetValueOrDefault() && Excel.IsChecked.HasValue)
+				if (Excel.IsChecked == true)
 				{
 					b_Excel_checked = true;
 				}
@@ -292,7 +290,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Ppt.IsChecked.GetValueOrDefault() && Ppt.IsChecked.HasValue)
+				if (Ppt.IsChecked == true)
 				{
 					b_PPT_checked = true;
 				}
@@ -310,7 +308,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (PDF.IsChecked.GetValueOrDefault() && PDF.IsChecked.HasValue)
+				if (PDF.IsChecked == true)
 				{
 					b_PDF_checked = true;
 				}
@@ -328,7 +326,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Images.IsChecked.GetValueOrDefault() && Images.IsChecked.HasValue)
+				if (Images.IsChecked == true)
 				{
 					b_Images_checked = true;
 				}
@@ -346,7 +344,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Audio.IsChecked.GetValueOrDefault() && Audio.IsChecked.HasValue)
+				if (Audio.IsChecked == true)
 				{
 					b_Audio_checked = true;
 				}
@@ -364,7 +362,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Video.IsChecked.GetValueOrDefault() && Video.IsChecked.HasValue)
+				if (Video.IsChecked == true)
 				{
 					b_Video_checked = true;
 				}
@@ -382,7 +380,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Email.IsChecked.GetValueOrDefault() && Email.IsChecked.HasValue)
+				if (Email.IsChecked == true)
 				{
 					b_Email_checked = true;
 				}
@@ -401,7 +399,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Others.IsChecked.GetValueOrDefault() && Others.IsChecked.HasValue)
+				if (Others.IsChecked == true)
 				{
 					b_Others_checked = true;
 				}
@@ -419,7 +417,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (RangeCheck.IsChecked.GetValueOrDefault() && RangeCheck.IsChecked.HasValue)
+				if (RangeCheck.IsChecked == true)
 				{
 					StackRange.Visibility = Visibility.Visible;
 					b_Range_checked = true;
@@ -439,7 +437,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (CustomCheck.IsChecked.GetValueOrDefault() && CustomCheck.IsChecked.HasValue)
+				if (CustomCheck.IsChecked == true)
 				{
 					StackRangeOne.Visibility = Visibility.Visible;
 					b_CustomDays_checked = true;
@@ -459,7 +457,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (OneGB.IsChecked.GetValueOrDefault() && OneGB.IsChecked.HasValue)
+				if (OneGB.IsChecked == true)
 				{
 					b_OneGb_checked = true;
 				}
@@ -477,7 +475,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Today.IsChecked.GetValueOrDefault() && Today.IsChecked.HasValue)
+				if (Today.IsChecked == true)
 				{
 					b_Today_checked = true;
 				}
@@ -495,7 +493,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (Yesterday.IsChecked.GetValueOrDefault() && Yesterday.IsChecked.HasValue)
+				if (Yesterday.IsChecked == true)
 				{
 					b_Yesterday_checked = true;
 				}
@@ -513,7 +511,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (LastSvnDays.IsChecked.GetValueOrDefault() && LastSvnDays.IsChecked.HasValue)
+				if (LastSvnDays.IsChecked == true)
 				{
 					b_LastSvnDays_checked = true;
 				}
@@ -531,7 +529,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (LastOneMnth.IsChecked.GetValueOrDefault() && LastOneMnth.IsChecked.HasValue)
+				if (LastOneMnth.IsChecked == true)
 				{
 					b_Onemnth_checked = true;
 				}
@@ -549,7 +547,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (OneMb.IsChecked.GetValueOrDefault() && OneMb.IsChecked.HasValue)
+				if (OneMb.IsChecked == true)
 				{
 					b_Onemb_checked = true;
 				}
@@ -567,7 +565,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (HundMB.IsChecked.GetValueOrDefault() && HundMB.IsChecked.HasValue)
+				if (HundMB.IsChecked == true)
 				{
 					b_HundrMb_checked = true;
 				}
@@ -635,7 +633,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (DeletedFiles.IsChecked.GetValueOrDefault() && DeletedFiles.IsChecked.HasValue)
+				if (DeletedFiles.IsChecked == true)
 				{
 					b_DeletedFIles_checked = true;
 					EvmeraGlobal.ShowDeletedFiles = true;
@@ -655,7 +653,7 @@ namespace brireRo
 		{
 			try
 			{
-				if (ExistingFiels.IsChecked.GetValueOrDefault() && ExistingFiels.IsChecked.HasValue)
+				if (ExistingFiels.IsChecked == true)
 				{
 					b_ExistingFiles_checked = true;
 					EvmeraGlobal.ShowExistingFiles = true;

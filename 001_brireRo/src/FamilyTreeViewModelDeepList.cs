@@ -14,7 +14,7 @@ namespace brireRo
         public FamilyTreeViewModelDeepList(DeepScanNodes rootDeepScanNodes)
         {
             this._rootDeepScanNodes = new ViewModelDeep(rootDeepScanNodes);
-            // Must run after line 16, because it reads the field just assigned; in the other order
+            // Must run after the line above, because it reads the field just assigned; in the other order
             // the list would hold null.
             this._quickscanList = new ObservableCollection<ViewModelDeep>( new[] { _rootDeepScanNodes});
         }

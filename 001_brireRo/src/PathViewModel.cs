@@ -207,7 +207,6 @@ namespace brireRo
 
         public void DoubleClickMethod()
         {
-            UInt64 Value = _PathPerson.ullSize;
         }
 
         public void Submit()

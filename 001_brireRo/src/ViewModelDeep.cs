@@ -77,8 +77,7 @@ namespace brireRo
                         // filters.
                         if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
                         {
-                            Visibility allfilesdeep = AllfilesChecked(_DeepScanNodes);
-                            return allfilesdeep;
+                            return AllfilesChecked(_DeepScanNodes);
                         }
                         else
                         {
@@ -88,8 +87,7 @@ namespace brireRo
 
                 }
 
-                Visibility visible = FiltersCheck(_DeepScanNodes);
-                return visible;
+                return FiltersCheck(_DeepScanNodes);
             }
         }
 
@@ -600,7 +598,6 @@ namespace brireRo
                             }
 
                             ImageSource icon = null;
-                            ulong TullSize = Convert.ToUInt64(_DeepScanNodes.ullSize);
 
                             if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
                                 icon = IconManager.GetLargeIcon(_DeepScanNodes.Name, false, false);
@@ -952,7 +949,6 @@ namespace brireRo
                     }
 
                     ImageSource icon = null;
-                    ulong TullSize = Convert.ToUInt64(_DeepScanNodes.ullSize);
 
                     if (_DeepScanNodes.bStatus == 0 || _DeepScanNodes.bStatus == 1)
                         icon = IconManager.GetLargeIcon(_DeepScanNodes.Name, false, false);
