@@ -17,7 +17,6 @@ namespace brireRo
     /// </summary>
     public partial class App : Application
     {
-        private AppDomain currentDomain = AppDomain.CurrentDomain;
         private static Mutex mutex;
 
         /// <summary>
@@ -113,7 +112,7 @@ namespace brireRo
                     Dispatcher.Invoke(() =>
                     {
                         // PerSplash marshals its UI work back to this dispatcher, which is busy
-                        // until this callback returns. By then line 119 has set mainWindow, so
+                        // until this callback returns. By then mainWindow is set below, so
                         // PerSplash reuses that window instead of creating one.
                         Thread thread = new Thread(PerSplash);
                         thread.Start();
@@ -188,12 +187,9 @@ namespace brireRo
                             try
                             {
                                 Process process = new Process();
-                                string arg = "";
 
                                 // Three fields in fixed order, separated by "$".
-                                arg = "Evmera Data Recovery Software" + "$" + EvmeraGlobal.logfilepath + "$" + str_uid;
-
-                                process.StartInfo.Arguments = arg;
+                                process.StartInfo.Arguments = "Evmera Data Recovery Software" + "$" + EvmeraGlobal.logfilepath + "$" + str_uid;
                                 // The path goes up two levels from filePathNearExe. For example,
                                 // C:\A\B\C\x gives C:\A\B\reporting\rvreport.exe.
                                 string szPathFileExe = System.IO.Directory.GetParent(EvmeraGlobal.filePathNearExe).ToString();
@@ -239,8 +235,7 @@ namespace brireRo
             Scan.initialize();
             Scan.ReadRecoverySession(EvmeraGlobal.szLoadingSessionargs);
 
-            string szsname = "";
-            szsname = Scan.GetScannedPath();
+            string szsname = Scan.GetScannedPath();
             
             // An empty scanned path means the session has no usable disk. A message is shown and
             // loading mode is cleared.

@@ -29,15 +29,15 @@ namespace brireRo
         public override System.Windows.DataTemplate SelectTemplate(object item, System.Windows.DependencyObject container)
         {
             var el = container as System.Windows.FrameworkElement;
-            Drives objPeeps = item as Drives;
+            Drives objDrive = item as Drives;
 
-            if (objPeeps != null)
+            if (objDrive != null)
             {
                 // Headings must match exactly, including case. Any other heading uses template2,
                 // and an item that is not a Drives gets null.
-                if ((objPeeps.Heading == "Select Drive") || (objPeeps.Heading == "External Drives"))
+                if ((objDrive.Heading == "Select Drive") || (objDrive.Heading == "External Drives"))
                     return el.FindResource("template1") as System.Windows.DataTemplate;
-                else if (objPeeps.Heading == "Recovery Session")
+                else if (objDrive.Heading == "Recovery Session")
                     return el.FindResource("template3") as System.Windows.DataTemplate;
                 else
                     return el.FindResource("template2") as System.Windows.DataTemplate;

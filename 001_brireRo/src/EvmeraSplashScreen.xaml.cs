@@ -127,8 +127,7 @@ namespace brireRo
         {
             string appdataPathtemp = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
-            string reviewFolderPath1 = appdataPathtemp + "\\Evmera\\DRS\\";
-            reviewPathtemp = reviewFolderPath1;
+            reviewPathtemp = appdataPathtemp + "\\Evmera\\DRS\\";
         }
         public void EvmeraSltDataRead()
         {

@@ -35,7 +35,6 @@ namespace brireRo
         {
             
       
-            int hei = 22;
         
 
         }
@@ -53,8 +52,7 @@ namespace brireRo
             {
                 CheckBox chk = sender as CheckBox;
                 // IsChecked is nullable; an indeterminate tick is passed on as null, not as false.
-                bool? j = chk.IsChecked;
-                EvmeraGlobal.TreePagexaml.DriveCheckBox(j);
+                EvmeraGlobal.TreePagexaml.DriveCheckBox(chk.IsChecked);
 
             }
             catch(Exception)
@@ -101,7 +99,7 @@ namespace brireRo
                 
              
             }
-            catch(Exception e2)
+            catch(Exception)
             {
                
             }

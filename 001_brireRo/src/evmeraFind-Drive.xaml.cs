@@ -16,7 +16,6 @@ using System.Reflection;
 using brireRo.Dialogs;
 using System.ComponentModel;
 using System.Threading;
-using System.Windows.Data;
 using System.Windows.Shell;
 
 namespace brireRo
@@ -524,27 +523,27 @@ namespace brireRo
                 {
                     string DriveModel = "";
                     if (queryObj.Properties["Caption"].Value != null)
-                        DriveModel = queryObj.Properties["Caption"].Value.ToString().ToString();
+                        DriveModel = queryObj.Properties["Caption"].Value.ToString();
 
                     string DeviceId = "";
                     if (queryObj.Properties["DeviceID"].Value != null)
                         DeviceId = queryObj.Properties["DeviceID"].Value.ToString();
 
-                    UInt64 Driveblzsize = 0;
+                    UInt64 DriveByteSize = 0;
                     // WMI returns Size as a boxed UInt64, so the direct unboxing cast matches that
                     // type.
                     if (queryObj.Properties["Size"].Value != null)
-                        Driveblzsize = (UInt64)queryObj.Properties["Size"].Value;
+                        DriveByteSize = (UInt64)queryObj.Properties["Size"].Value;
 
                     string DriveSize = "";
                     if (queryObj.Properties["Size"].Value != null)
-                        DriveSize = FormatBytes(Driveblzsize);
+                        DriveSize = FormatBytes(DriveByteSize);
 
                     string DriveType = "";
                     if (queryObj.Properties["MediaType"].Value != null)
                         DriveType = queryObj.Properties["MediaType"].Value.ToString();
 
-                    string Drivehdd = "";
+                    string DriveIcon = "";
 
                     int RPMSpeed = 0;
                     // Keeps only the digits of the WMI DeviceID, so a path ending in
@@ -619,16 +618,16 @@ namespace brireRo
                     switch (MediaType)
                     {
                         case "Fixed hard disk media":
-                            Drivehdd = "Hard Disk.png";
+                            DriveIcon = "Hard Disk.png";
                             break;
                         case "External hard disk media":
-                            Drivehdd = "USB Disk.png";
+                            DriveIcon = "USB Disk.png";
                             break;
                         case "SD Card":
-                            Drivehdd = "SD Card Disk.png";
+                            DriveIcon = "SD Card Disk.png";
                             break;
                         default:
-                            Drivehdd = "USB Disk.png";
+                            DriveIcon = "USB Disk.png";
                             break;
                     }
 
@@ -640,7 +639,7 @@ namespace brireRo
                         {
                             Name = DriveModel,
                             Heading = "Physical Disk",
-                            Cover = LoadImage(Drivehdd),
+                            Cover = LoadImage(DriveIcon),
                             Drivetype = DriveType,
                             Drivespace = DriveSize,
                             ProgressColor = "#C64A4A",
@@ -671,7 +670,6 @@ namespace brireRo
             // set on an earlier source are not reused.
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(LostDevices.ItemsSource);
             PropertyGroupDescription groupDescription = new PropertyGroupDescription("Heading");
-            SortDescription sd = new SortDescription("Heading", ListSortDirection.Ascending);
             view.GroupDescriptions.Add(groupDescription);
             view.SortDescriptions.Add(new SortDescription("Heading", ListSortDirection.Ascending));
 
@@ -701,12 +699,7 @@ namespace brireRo
 
         BitmapImage LoadImage(string filename)
         {
-            string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string imageRelativePath = "Images";
-            string imagePath = System.IO.Path.Combine(baseDirectory, imageRelativePath);
-            BitmapImage myBitmapImage = new BitmapImage(new Uri(imagePath + "//" + filename));
-
-            return myBitmapImage;
+            return new BitmapImage(new Uri(EvmeraGlobal.imagePath + "//" + filename));
         }
 
         public Disk dr;
@@ -747,7 +740,6 @@ namespace brireRo
 
             if (LostDevices.SelectedItems.Count != 0)
             {
-                var obj = LostDevices.SelectedItems[0];
                 dr = (Disk)LostDevices.SelectedItems[0];
                 // The scan target is the disk number taken from the WMI DeviceID, not the model
                 // name.
@@ -833,8 +825,7 @@ namespace brireRo
 
         private void FindReload_Click(object sender, RoutedEventArgs e)
         {
-            Style CustomStyle = EvmeraGlobal.mainWindow.FindResource("WhiteButton") as Style;
-            FindDevicePartition.Style = CustomStyle;
+            FindDevicePartition.Style = EvmeraGlobal.mainWindow.FindResource("WhiteButton") as Style;
 
             // The window stays disabled until CallWaitFive re-enables it, so the user can't click
             // during the reload.
@@ -880,8 +871,7 @@ namespace brireRo
         /// </summary>
         private void ListViewItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Style CustomStyle = EvmeraGlobal.mainWindow.FindResource("BlueButton") as Style;
-            FindDevicePartition.Style = CustomStyle;
+            FindDevicePartition.Style = EvmeraGlobal.mainWindow.FindResource("BlueButton") as Style;
         }
         
     }

@@ -82,14 +82,14 @@ namespace brireRo
                     }
                     else
                     {
-                        using ( RegistryKey x64key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\WOW6432Node\\Evmera Software\\Evmera Data Recovery Software [Windows]\\303") )
+                        using ( RegistryKey in32key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\WOW6432Node\\Evmera Software\\Evmera Data Recovery Software [Windows]\\303") )
                         {
-                            if (x64key != null)
+                            if (in32key != null)
                             {
                                 // Check if SUP key exist in Registry
                                 {
                                     // Get Value of support link
-                                    Object o = x64key.GetValue("SUP");
+                                    Object o = in32key.GetValue("SUP");
                                     if (o != null)
                                     {
                                         // Open support link

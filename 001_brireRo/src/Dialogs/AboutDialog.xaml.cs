@@ -28,15 +28,15 @@ namespace brireRo.Dialogs
                 {
                     if (rkey != null)
                     {
-                        var aboutVersion = rkey.GetValue("HTU");
+                        var link = rkey.GetValue("HTU");
 
                         // If the key exists but lacks HTU, WOW6432Node is not checked and the
                         // IDS_UNISTALL link opens instead.
-                        if (aboutVersion != null)
+                        if (link != null)
                         {
                             // A non-string value becomes null through "as", and starting null
                             // fails into the catch below.
-                            System.Diagnostics.Process.Start(aboutVersion as string);
+                            System.Diagnostics.Process.Start(link as string);
                         }
                         else
                         {
@@ -49,11 +49,11 @@ namespace brireRo.Dialogs
                         {
                             if (in32key != null)
                             {
-                                var aboutVersion = in32key.GetValue("HTU");
+                                var link = in32key.GetValue("HTU");
 
-                                if (aboutVersion != null)
+                                if (link != null)
                                 {
-                                    System.Diagnostics.Process.Start(aboutVersion as string);
+                                    System.Diagnostics.Process.Start(link as string);
                                 }
                                 else
                                 {
@@ -86,11 +86,11 @@ namespace brireRo.Dialogs
                 {
                     if (rkey != null)
                     {
-                        var aboutVersion = rkey.GetValue("EUL");
+                        var link = rkey.GetValue("EUL");
 
-                        if (aboutVersion != null)
+                        if (link != null)
                         {
-                            System.Diagnostics.Process.Start(aboutVersion as string);
+                            System.Diagnostics.Process.Start(link as string);
                         }
                         else
                         {
@@ -103,11 +103,11 @@ namespace brireRo.Dialogs
                         {
                             if (in32key != null)
                             {
-                                var aboutVersion = in32key.GetValue("EUL");
+                                var link = in32key.GetValue("EUL");
 
-                                if (aboutVersion != null)
+                                if (link != null)
                                 {
-                                    System.Diagnostics.Process.Start(aboutVersion as string);
+                                    System.Diagnostics.Process.Start(link as string);
                                 }
                                 else
                                 {
@@ -140,11 +140,11 @@ namespace brireRo.Dialogs
                 {
                     if (rkey != null)
                     {
-                        var aboutVersion = rkey.GetValue("PPL");
+                        var link = rkey.GetValue("PPL");
 
-                        if (aboutVersion != null)
+                        if (link != null)
                         {
-                            System.Diagnostics.Process.Start(aboutVersion as string);
+                            System.Diagnostics.Process.Start(link as string);
                         }
                         else
                         {
@@ -157,11 +157,11 @@ namespace brireRo.Dialogs
                         {
                             if (in32key != null)
                             {
-                                var aboutVersion = in32key.GetValue("PPL");
+                                var link = in32key.GetValue("PPL");
 
-                                if (aboutVersion != null)
+                                if (link != null)
                                 {
-                                    System.Diagnostics.Process.Start(aboutVersion as string);
+                                    System.Diagnostics.Process.Start(link as string);
                                 }
                                 else
                                 {
@@ -194,11 +194,11 @@ namespace brireRo.Dialogs
                 {
                     if (rkey != null)
                     {
-                        var aboutVersion = rkey.GetValue("CMP");
+                        var link = rkey.GetValue("CMP");
 
-                        if (aboutVersion != null)
+                        if (link != null)
                         {
-                            System.Diagnostics.Process.Start(aboutVersion as string);
+                            System.Diagnostics.Process.Start(link as string);
                         }
                         else
                         {
@@ -211,11 +211,11 @@ namespace brireRo.Dialogs
                         {
                             if (in32key != null)
                             {
-                                var aboutVersion = in32key.GetValue("CMP");
+                                var link = in32key.GetValue("CMP");
 
-                                if (aboutVersion != null)
+                                if (link != null)
                                 {
-                                    System.Diagnostics.Process.Start(aboutVersion as string);
+                                    System.Diagnostics.Process.Start(link as string);
                                 }
                                 else
                                 {

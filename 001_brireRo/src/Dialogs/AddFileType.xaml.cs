@@ -38,7 +38,6 @@ namespace brireRo.Dialogs
 
         public void ComboboxAdding()
         {
-            int numberOfComboboxItems = EvmeraFileReading.Catagories.Count();
             foreach (KeyValuePair<int, string> citem in EvmeraFileReading.Catagories)
             {
                 Category.Items.Add(citem.Value);
@@ -180,8 +179,7 @@ namespace brireRo.Dialogs
 
         public void SelectedFileReading(string TemPath)
         {
-            EvmeraFileReading.tagFTN st = new EvmeraFileReading.tagFTN();
-            st = EvmeraFileReading.ReadSelectedFile(TemPath);
+            EvmeraFileReading.tagFTN st = EvmeraFileReading.ReadSelectedFile(TemPath);
 
             FileSiganture.Text = System.Text.Encoding.ASCII.GetString(st.m_FileSign);
             FileExtension.Text = st.m_szExtension;

@@ -58,7 +58,6 @@ namespace brireRo.Dialogs
             string appPath = Path.GetFullPath(Path.Combine(Assembly.GetExecutingAssembly().Location, @"../"));
             string dataFileName = appPath + "~st.cfg";
             _parent.IsChecked = tempcheck;
-            EvmeraFileReading.tagFTN tagFileTypeNode = new EvmeraFileReading.tagFTN();
             EvmeraFileReading.WriteSltDat(dataFileName);
           
         }
@@ -134,7 +133,6 @@ namespace brireRo.Dialogs
         }
         public String FileCategory(long CatoegoryNo)
         {
-            int nTotalCategory = EvmeraFileReading.Catagories.Count();
             String sCatName = "";
 
             foreach (KeyValuePair<int, String> item in EvmeraFileReading.Catagories)
@@ -160,8 +158,6 @@ namespace brireRo.Dialogs
         }
         private void Clear_Click(object sender, RoutedEventArgs e)
         {
-            int i = 0;
-
             // j runs over all children of all 12 categories in the same order as the snapshot
             // lists.
             for (int j = 0, k = 0; k < 12; k++)
@@ -252,7 +248,7 @@ namespace brireRo.Dialogs
         }
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
-            SearchtextBox.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#000000"); ;
+            SearchtextBox.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#000000");
             // Focusing clears the box every time, so any text typed earlier is lost when focus
             // comes back.
             SearchtextBox.Text = "";
@@ -583,7 +579,7 @@ namespace brireRo.Dialogs
         }
         private void SearchtextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            SearchtextBox.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#9c9c9c"); ;
+            SearchtextBox.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#9c9c9c");
         }
         private void StackPanel_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
