@@ -752,34 +752,34 @@ namespace brireRo
                             continue;
                         }
                     }
-                    EvmeraGlobal.ms2 = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(CurrentRNODE, typeof(EvmeraNODE));
+                    EvmeraGlobal.CurrentNode = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(CurrentRNODE, typeof(EvmeraNODE));
 
                     IntPtr ptrFore = CurrentRNODE;
-                    pnext = (IntPtr)EvmeraGlobal.ms2.pNext;
+                    pnext = (IntPtr)EvmeraGlobal.CurrentNode.pNext;
 
                     if (CurrentRNODE != IntPtr.Zero)
                     {
-                        IntPtr TpParent = (IntPtr)EvmeraGlobal.ms2.pParent;
+                        IntPtr TpParent = (IntPtr)EvmeraGlobal.CurrentNode.pParent;
 
-                        if ((IntPtr)EvmeraGlobal.ms2.pChild == IntPtr.Zero)
+                        if ((IntPtr)EvmeraGlobal.CurrentNode.pChild == IntPtr.Zero)
                         {
                             EvmeraPerson tempPerson_diff = new EvmeraPerson();
-                            tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.ms2.pwcName);
+                            tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.CurrentNode.pwcName);
                             // In the quick-scan grouping, native 4 and 5 map to 1 (existing)
                             // instead of 0.
                             if(
-                                (EvmeraGlobal.ms2.bStatus == 7)
+                                (EvmeraGlobal.CurrentNode.bStatus == 7)
                                )
                             {
                                 tempPerson_diff.bStatus = (byte)3;
                             }
-                            else if (EvmeraGlobal.ms2.bStatus == 5 || EvmeraGlobal.ms2.bStatus == 4)
+                            else if (EvmeraGlobal.CurrentNode.bStatus == 5 || EvmeraGlobal.CurrentNode.bStatus == 4)
                             {
                                 tempPerson_diff.bStatus = (byte)1;
                             }
                             else
                             {
-                                tempPerson_diff.bStatus = EvmeraGlobal.ms2.bStatus;
+                                tempPerson_diff.bStatus = EvmeraGlobal.CurrentNode.bStatus;
                             }
                             
 
@@ -789,17 +789,17 @@ namespace brireRo
                             if ((tempPerson_diff.bStatus == 2) || (tempPerson_diff.bStatus == 3))
                                 tempPerson_diff.ullSize = 0;
                             else
-                                tempPerson_diff.ullSize = EvmeraGlobal.ms2.ullSize;
+                                tempPerson_diff.ullSize = EvmeraGlobal.CurrentNode.ullSize;
                             tempPerson_diff.IsChecked = false;
 
-                            tempPerson_diff.dwSelfNum = EvmeraGlobal.ms2.dwSelfNum;
-                            tempPerson_diff.dwParentNum = EvmeraGlobal.ms2.dwParentNum;
+                            tempPerson_diff.dwSelfNum = EvmeraGlobal.CurrentNode.dwSelfNum;
+                            tempPerson_diff.dwParentNum = EvmeraGlobal.CurrentNode.dwParentNum;
 
 
                            
                             tempPerson_diff.identity = 1;
-                            tempPerson_diff.wAT = EvmeraGlobal.ms2.wAT;
-                            tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.ms2.ullFilesCount);
+                            tempPerson_diff.wAT = EvmeraGlobal.CurrentNode.wAT;
+                            tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.CurrentNode.ullFilesCount);
                             if ((tempPerson_diff.bStatus == 0) || (tempPerson_diff.bStatus == 1))
                             {
                                 tempPerson_diff.SystemIcon = IconManager.GetLargeIcon(tempPerson_diff.Name, false, false);
@@ -809,25 +809,25 @@ namespace brireRo
                                 tempPerson_diff.SystemIcon = EvmeraGlobal.CommonFolderImage;
                             }
 
-                            if (EvmeraGlobal.ms2.ullSize == 0 && (EvmeraGlobal.ms2.bStatus == 2 || EvmeraGlobal.ms2.bStatus == 3))
+                            if (EvmeraGlobal.CurrentNode.ullSize == 0 && (EvmeraGlobal.CurrentNode.bStatus == 2 || EvmeraGlobal.CurrentNode.bStatus == 3))
                             {
-                                if (EvmeraGlobal.ms2.wCT == 0)
+                                if (EvmeraGlobal.CurrentNode.wCT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ms2.wCT);
-                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ms2.wCT);
+                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.CurrentNode.wCT);
+                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.CurrentNode.wCT);
                             }
                             else
                             {
-                                if (EvmeraGlobal.ms2.wAT == 0)
+                                if (EvmeraGlobal.CurrentNode.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ms2.wAT);
-                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ms2.wAT);
+                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.CurrentNode.wAT);
+                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.CurrentNode.wAT);
                             }
                             //Deleted & Existing group
 
@@ -843,10 +843,10 @@ namespace brireRo
                                     EvmeraGlobal.nExistingSize += tempPerson_diff.ullSize;
                                 }
 
-                                // ms2 is a shared static buffer and is cleared only after a node
+                                // CurrentNode is a shared static buffer and is cleared only after a node
                                 // is added. Anything reading it later sees either an empty node or
                                 // the last node that was skipped.
-                                EvmeraGlobal.ms2 = new EvmeraNODE();
+                                EvmeraGlobal.CurrentNode = new EvmeraNODE();
                                 tempPerson_diff = null;
                             }
                             
@@ -854,7 +854,7 @@ namespace brireRo
                         else
                         {
                             EvmeraPerson tempPerson_diff = new EvmeraPerson();
-                            tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.ms2.pwcName);
+                            tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.CurrentNode.pwcName);
 
                           
                             tempPerson_diff.pParent = TpParent;
@@ -864,18 +864,18 @@ namespace brireRo
 
                             tempPerson_diff.CurrentAddress = ptrFore;
                             if (
-                                (EvmeraGlobal.ms2.bStatus == 7)
+                                (EvmeraGlobal.CurrentNode.bStatus == 7)
                                )
                             {
                                 tempPerson_diff.bStatus = (byte)3;
                             }
-                            else if (EvmeraGlobal.ms2.bStatus == 5 || EvmeraGlobal.ms2.bStatus == 4)
+                            else if (EvmeraGlobal.CurrentNode.bStatus == 5 || EvmeraGlobal.CurrentNode.bStatus == 4)
                             {
                                 tempPerson_diff.bStatus = (byte)1;
                             }
                             else
                             {
-                                tempPerson_diff.bStatus = EvmeraGlobal.ms2.bStatus;
+                                tempPerson_diff.bStatus = EvmeraGlobal.CurrentNode.bStatus;
 
                             }
 
@@ -884,13 +884,13 @@ namespace brireRo
                             if ((tempPerson_diff.bStatus == 2) || (tempPerson_diff.bStatus == 3))
                                 tempPerson_diff.ullSize = 0;
                             else
-                                tempPerson_diff.ullSize = EvmeraGlobal.ms2.ullSize;
+                                tempPerson_diff.ullSize = EvmeraGlobal.CurrentNode.ullSize;
 
 
                             tempPerson_diff.identity = 1;
 
-                            tempPerson_diff.dwSelfNum = EvmeraGlobal.ms2.dwSelfNum;
-                            tempPerson_diff.dwParentNum = EvmeraGlobal.ms2.dwParentNum;
+                            tempPerson_diff.dwSelfNum = EvmeraGlobal.CurrentNode.dwSelfNum;
+                            tempPerson_diff.dwParentNum = EvmeraGlobal.CurrentNode.dwParentNum;
 
                             if ((tempPerson_diff.bStatus == 0) || (tempPerson_diff.bStatus == 1))
                             {
@@ -899,28 +899,28 @@ namespace brireRo
                             else
                                 tempPerson_diff.SystemIcon = EvmeraGlobal.CommonFolderImage;
 
-                            tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.ms2.ullFilesCount);
-                            tempPerson_diff.wAT = EvmeraGlobal.ms2.wAT;
+                            tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.CurrentNode.ullFilesCount);
+                            tempPerson_diff.wAT = EvmeraGlobal.CurrentNode.wAT;
 
-                            if (EvmeraGlobal.ms2.ullSize == 0 && (EvmeraGlobal.ms2.bStatus == 2 || EvmeraGlobal.ms2.bStatus == 3))
+                            if (EvmeraGlobal.CurrentNode.ullSize == 0 && (EvmeraGlobal.CurrentNode.bStatus == 2 || EvmeraGlobal.CurrentNode.bStatus == 3))
                             {
-                                if (EvmeraGlobal.ms2.wCT == 0)
+                                if (EvmeraGlobal.CurrentNode.wCT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ms2.wCT);
-                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ms2.wCT);
+                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.CurrentNode.wCT);
+                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.CurrentNode.wCT);
                             }
                             else
                             {
-                                if (EvmeraGlobal.ms2.wAT == 0)
+                                if (EvmeraGlobal.CurrentNode.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ms2.wAT);
-                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ms2.wAT);
+                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.CurrentNode.wAT);
+                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.CurrentNode.wAT);
                             }
 
 
@@ -938,7 +938,7 @@ namespace brireRo
                                     EvmeraGlobal.nExistingSize += tempPerson_diff.ullSize;
                                 }
 
-                                EvmeraGlobal.ms2 = new EvmeraNODE();
+                                EvmeraGlobal.CurrentNode = new EvmeraNODE();
                             }
                             // The descent happens even when this folder was left out of the tree.
                             // Its children then go under a node that no tree holds, and the check
@@ -1039,32 +1039,32 @@ namespace brireRo
                             continue;
                         }
                     }
-                    EvmeraGlobal.ms2 = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(CurrentRNODE, typeof(EvmeraNODE));
+                    EvmeraGlobal.CurrentNode = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(CurrentRNODE, typeof(EvmeraNODE));
 
                     IntPtr ptrFore = CurrentRNODE;
-                    pnext = (IntPtr)EvmeraGlobal.ms2.pNext;
+                    pnext = (IntPtr)EvmeraGlobal.CurrentNode.pNext;
 
                     if (CurrentRNODE != IntPtr.Zero)
                     {
-                        IntPtr TpParent = (IntPtr)EvmeraGlobal.ms2.pParent;
+                        IntPtr TpParent = (IntPtr)EvmeraGlobal.CurrentNode.pParent;
 
-                        if ((IntPtr)EvmeraGlobal.ms2.pChild == IntPtr.Zero)
+                        if ((IntPtr)EvmeraGlobal.CurrentNode.pChild == IntPtr.Zero)
                         {
                             // A leaf is only added when the status test here holds. Otherwise the
                             // leaf produces no tree node and no change to the totals.
-                            if ((EvmeraGlobal.ms2.bStatus == 0) || (EvmeraGlobal.ms2.bStatus == 1))
+                            if ((EvmeraGlobal.CurrentNode.bStatus == 0) || (EvmeraGlobal.CurrentNode.bStatus == 1))
                             {
                                 EvmeraPerson tempPerson_diff = new EvmeraPerson();
 
                                 if (
-                                    (EvmeraGlobal.ms2.bStatus == 7)
+                                    (EvmeraGlobal.CurrentNode.bStatus == 7)
                                    )
                                 {
                                     tempPerson_diff.bStatus = (byte)3;
                                 }                             
                                 else
                                 {
-                                    tempPerson_diff.bStatus = EvmeraGlobal.ms2.bStatus;
+                                    tempPerson_diff.bStatus = EvmeraGlobal.CurrentNode.bStatus;
                                 }
 
 
@@ -1074,28 +1074,28 @@ namespace brireRo
                                 if ((tempPerson_diff.bStatus == 2) || (tempPerson_diff.bStatus == 3))
                                     tempPerson_diff.ullSize = 0;
                                 else
-                                    tempPerson_diff.ullSize = EvmeraGlobal.ms2.ullSize;
+                                    tempPerson_diff.ullSize = EvmeraGlobal.CurrentNode.ullSize;
                                 tempPerson_diff.IsChecked = false;
 
-                                tempPerson_diff.dwSelfNum = EvmeraGlobal.ms2.dwSelfNum;
-                                tempPerson_diff.dwParentNum = EvmeraGlobal.ms2.dwParentNum;
+                                tempPerson_diff.dwSelfNum = EvmeraGlobal.CurrentNode.dwSelfNum;
+                                tempPerson_diff.dwParentNum = EvmeraGlobal.CurrentNode.dwParentNum;
 
                                 //Deleted & Existing group
 
-                                if (EvmeraGlobal.ms2.bStatus == 0 || EvmeraGlobal.ms2.bStatus == 2)
+                                if (EvmeraGlobal.CurrentNode.bStatus == 0 || EvmeraGlobal.CurrentNode.bStatus == 2)
                                 {
                                   
                                 }
                                 else
                                 {
                                     tempPerson.Children.Add(tempPerson_diff);
-                                    if (EvmeraGlobal.ms2.bStatus == 1)
+                                    if (EvmeraGlobal.CurrentNode.bStatus == 1)
                                     {
                                         EvmeraGlobal.nExistingCount += 1;
-                                        EvmeraGlobal.nExistingSize  += EvmeraGlobal.ms2.ullSize;
+                                        EvmeraGlobal.nExistingSize  += EvmeraGlobal.CurrentNode.ullSize;
                                     }
 
-                                    EvmeraGlobal.ms2 = new EvmeraNODE();
+                                    EvmeraGlobal.CurrentNode = new EvmeraNODE();
                                     tempPerson_diff = null;
                                 }
                             }
@@ -1103,7 +1103,7 @@ namespace brireRo
                         else
                         {
                             EvmeraPerson tempPerson_diff = new EvmeraPerson();
-                            tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.ms2.pwcName);
+                            tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.CurrentNode.pwcName);
 
 
                             tempPerson_diff.pParent = TpParent;
@@ -1115,14 +1115,14 @@ namespace brireRo
                             // Folders in this view map only 7 to 3. Native 4 and 5 stay as they
                             // are, so they fall outside the 0/1 icon and total rules below.
                             if (
-                                (EvmeraGlobal.ms2.bStatus == 7)
+                                (EvmeraGlobal.CurrentNode.bStatus == 7)
                                )
                             {
                                 tempPerson_diff.bStatus = (byte)3;
                             }
                             else
                             {
-                                tempPerson_diff.bStatus = EvmeraGlobal.ms2.bStatus; 
+                                tempPerson_diff.bStatus = EvmeraGlobal.CurrentNode.bStatus; 
                             }
 
 
@@ -1130,13 +1130,13 @@ namespace brireRo
                             if ((tempPerson_diff.bStatus == 2) || (tempPerson_diff.bStatus == 3))
                                 tempPerson_diff.ullSize = 0;
                             else
-                                tempPerson_diff.ullSize = EvmeraGlobal.ms2.ullSize;
+                                tempPerson_diff.ullSize = EvmeraGlobal.CurrentNode.ullSize;
 
 
                             tempPerson_diff.identity = 1;
 
-                            tempPerson_diff.dwSelfNum = EvmeraGlobal.ms2.dwSelfNum;
-                            tempPerson_diff.dwParentNum = EvmeraGlobal.ms2.dwParentNum;
+                            tempPerson_diff.dwSelfNum = EvmeraGlobal.CurrentNode.dwSelfNum;
+                            tempPerson_diff.dwParentNum = EvmeraGlobal.CurrentNode.dwParentNum;
 
                             if ((tempPerson_diff.bStatus == 0) || (tempPerson_diff.bStatus == 1))
                             {
@@ -1145,28 +1145,28 @@ namespace brireRo
                             else
                                 tempPerson_diff.SystemIcon = EvmeraGlobal.CommonFolderImage;
 
-                            tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.ms2.ullFilesCount);
-                            tempPerson_diff.wAT = EvmeraGlobal.ms2.wAT;
+                            tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.CurrentNode.ullFilesCount);
+                            tempPerson_diff.wAT = EvmeraGlobal.CurrentNode.wAT;
 
-                            if (EvmeraGlobal.ms2.ullSize == 0 && (EvmeraGlobal.ms2.bStatus == 2 || EvmeraGlobal.ms2.bStatus == 3))
+                            if (EvmeraGlobal.CurrentNode.ullSize == 0 && (EvmeraGlobal.CurrentNode.bStatus == 2 || EvmeraGlobal.CurrentNode.bStatus == 3))
                             {
-                                if (EvmeraGlobal.ms2.wCT == 0)
+                                if (EvmeraGlobal.CurrentNode.wCT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ms2.wCT);
-                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ms2.wCT);
+                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.CurrentNode.wCT);
+                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.CurrentNode.wCT);
                             }
                             else
                             {
-                                if (EvmeraGlobal.ms2.wAT == 0)
+                                if (EvmeraGlobal.CurrentNode.wAT == 0)
                                 {
                                     tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                 }
                                 else
-                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ms2.wAT);
-                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ms2.wAT);
+                                    tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.CurrentNode.wAT);
+                                tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.CurrentNode.wAT);
                             }
 
 
@@ -1184,7 +1184,7 @@ namespace brireRo
                                     EvmeraGlobal.nExistingSize += tempPerson_diff.ullSize;
                                 }
 
-                                EvmeraGlobal.ms2 = new EvmeraNODE();
+                                EvmeraGlobal.CurrentNode = new EvmeraNODE();
                             }
                             // As in GetQuickScan, the descent runs even when the folder itself was
                             // not added.
@@ -1242,50 +1242,50 @@ namespace brireRo
                 while (CurrentRNODE != IntPtr.Zero)
                 {
 
-                    // ds_ms2 is a static buffer shared by all levels of the recursion. Each
+                    // ds_CurrentNode is a static buffer shared by all levels of the recursion. Each
                     // level's fields are read before the nested call overwrites it.
-                    EvmeraGlobal.ds_ms2 = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(CurrentRNODE, typeof(EvmeraNODE));
+                    EvmeraGlobal.ds_CurrentNode = (EvmeraNODE)System.Runtime.InteropServices.Marshal.PtrToStructure(CurrentRNODE, typeof(EvmeraNODE));
 
 
-                    pnext = (IntPtr)EvmeraGlobal.ds_ms2.pNext;
+                    pnext = (IntPtr)EvmeraGlobal.ds_CurrentNode.pNext;
 
 
                     if (CurrentRNODE != IntPtr.Zero)
                     {
                         try
                         {
-                            if ((IntPtr)EvmeraGlobal.ds_ms2.pChild == IntPtr.Zero)
+                            if ((IntPtr)EvmeraGlobal.ds_CurrentNode.pChild == IntPtr.Zero)
                             {
 
                                 DeepScanNodes tempPerson_diff = new DeepScanNodes();
 
 
 
-                                tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.ds_ms2.pwcName);
+                                tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.ds_CurrentNode.pwcName);
 
-                                tempPerson_diff.pParent = (IntPtr)EvmeraGlobal.ds_ms2.pParent;
-                                tempPerson_diff.ullSize = EvmeraGlobal.ds_ms2.ullSize;
+                                tempPerson_diff.pParent = (IntPtr)EvmeraGlobal.ds_CurrentNode.pParent;
+                                tempPerson_diff.ullSize = EvmeraGlobal.ds_CurrentNode.ullSize;
                                 tempPerson_diff.IsChecked = false;
-                                tempPerson_diff.dwSelfNum = EvmeraGlobal.ds_ms2.dwSelfNum;
-                                tempPerson_diff.dwParentNum = EvmeraGlobal.ds_ms2.dwParentNum;
+                                tempPerson_diff.dwSelfNum = EvmeraGlobal.ds_CurrentNode.dwSelfNum;
+                                tempPerson_diff.dwParentNum = EvmeraGlobal.ds_CurrentNode.dwParentNum;
 
 
                                 if (
-                                     (EvmeraGlobal.ds_ms2.bStatus == 7)
+                                     (EvmeraGlobal.ds_CurrentNode.bStatus == 7)
                                     )
                                 {
                                     tempPerson_diff.bStatus = (byte)3;
                                 }
-                                else if (EvmeraGlobal.ds_ms2.bStatus == 5 || EvmeraGlobal.ds_ms2.bStatus == 4)
+                                else if (EvmeraGlobal.ds_CurrentNode.bStatus == 5 || EvmeraGlobal.ds_CurrentNode.bStatus == 4)
                                 {
                                     tempPerson_diff.bStatus = (byte)1;
                                 }
                                 else
                                 {
-                                    tempPerson_diff.bStatus = EvmeraGlobal.ds_ms2.bStatus;
+                                    tempPerson_diff.bStatus = EvmeraGlobal.ds_CurrentNode.bStatus;
                                 }
 
-                                tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.ds_ms2.ullFilesCount);
+                                tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.ds_CurrentNode.ullFilesCount);
 
                                 if ((tempPerson_diff.bStatus == 0) || (tempPerson_diff.bStatus == 1))
                                 {
@@ -1303,27 +1303,27 @@ namespace brireRo
                                 }
 
 
-                                if (EvmeraGlobal.ds_ms2.ullSize == 0 && (EvmeraGlobal.ds_ms2.bStatus == 2 || EvmeraGlobal.ds_ms2.bStatus == 3))
+                                if (EvmeraGlobal.ds_CurrentNode.ullSize == 0 && (EvmeraGlobal.ds_CurrentNode.bStatus == 2 || EvmeraGlobal.ds_CurrentNode.bStatus == 3))
                                 {
-                                    if (EvmeraGlobal.ds_ms2.wCT == 0)
+                                    if (EvmeraGlobal.ds_CurrentNode.wCT == 0)
                                     {
                                         tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_ms2.wCT);
-                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_ms2.wCT);
+                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_CurrentNode.wCT);
+                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_CurrentNode.wCT);
 
 
                                 }
                                 else
                                 {
-                                    if (EvmeraGlobal.ds_ms2.wAT == 0)
+                                    if (EvmeraGlobal.ds_CurrentNode.wAT == 0)
                                     {
                                         tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_ms2.wAT);
-                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_ms2.wAT);
+                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_CurrentNode.wAT);
+                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_CurrentNode.wAT);
 
                                 }
 
@@ -1340,29 +1340,29 @@ namespace brireRo
                             {
                                 DeepScanNodes tempPerson_diff = new DeepScanNodes();
 
-                                tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.ds_ms2.pwcName);
+                                tempPerson_diff.Name = Marshal.PtrToStringAuto(EvmeraGlobal.ds_CurrentNode.pwcName);
 
-                                tempPerson_diff.pParent = (IntPtr)EvmeraGlobal.ds_ms2.pParent;
+                                tempPerson_diff.pParent = (IntPtr)EvmeraGlobal.ds_CurrentNode.pParent;
                                 tempPerson_diff.IsChecked = false;
-                                tempPerson_diff.ullSize = EvmeraGlobal.ds_ms2.ullSize;
+                                tempPerson_diff.ullSize = EvmeraGlobal.ds_CurrentNode.ullSize;
 
-                                tempPerson_diff.dwSelfNum = EvmeraGlobal.ds_ms2.dwSelfNum;
-                                tempPerson_diff.dwParentNum = EvmeraGlobal.ds_ms2.dwParentNum;
+                                tempPerson_diff.dwSelfNum = EvmeraGlobal.ds_CurrentNode.dwSelfNum;
+                                tempPerson_diff.dwParentNum = EvmeraGlobal.ds_CurrentNode.dwParentNum;
 
 
                                 if (
-                                   (EvmeraGlobal.ds_ms2.bStatus == 7)
+                                   (EvmeraGlobal.ds_CurrentNode.bStatus == 7)
                                   )
                                 {
                                     tempPerson_diff.bStatus = (byte)3;
                                 }
-                                else if (EvmeraGlobal.ds_ms2.bStatus == 5 || EvmeraGlobal.ds_ms2.bStatus == 4)
+                                else if (EvmeraGlobal.ds_CurrentNode.bStatus == 5 || EvmeraGlobal.ds_CurrentNode.bStatus == 4)
                                 {
                                     tempPerson_diff.bStatus = (byte)1;
                                 }
                                 else
                                 {
-                                    tempPerson_diff.bStatus = EvmeraGlobal.ds_ms2.bStatus;
+                                    tempPerson_diff.bStatus = EvmeraGlobal.ds_CurrentNode.bStatus;
                                 }
                                 // Only the direct children of the deep-scan root are bolded,
                                 // because nested calls pass a different parent.
@@ -1381,31 +1381,31 @@ namespace brireRo
                                         tempPerson_diff.SystemIcon = EvmeraGlobal.CommonFolderImage;
                                 }
 
-                                if (EvmeraGlobal.ds_ms2.ullSize == 0 && (EvmeraGlobal.ds_ms2.bStatus == 2 || EvmeraGlobal.ds_ms2.bStatus == 3))
+                                if (EvmeraGlobal.ds_CurrentNode.ullSize == 0 && (EvmeraGlobal.ds_CurrentNode.bStatus == 2 || EvmeraGlobal.ds_CurrentNode.bStatus == 3))
                                 {
-                                    if (EvmeraGlobal.ds_ms2.wCT == 0)
+                                    if (EvmeraGlobal.ds_CurrentNode.wCT == 0)
                                     {
                                         tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_ms2.wCT);
-                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_ms2.wCT);
+                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_CurrentNode.wCT);
+                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_CurrentNode.wCT);
 
 
                                 }
                                 else
                                 {
-                                    if (EvmeraGlobal.ds_ms2.wAT == 0)
+                                    if (EvmeraGlobal.ds_CurrentNode.wAT == 0)
                                     {
                                         tempPerson_diff.ModifiedDate = DateTime.Now.ToString("dd-MM-yyyy");
                                     }
                                     else
-                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_ms2.wAT);
-                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_ms2.wAT);
+                                        tempPerson_diff.ModifiedDate = setdatetime(EvmeraGlobal.ds_CurrentNode.wAT);
+                                    tempPerson_diff.ActualDate = setActualdatetime(EvmeraGlobal.ds_CurrentNode.wAT);
 
                                 }
 
-                                tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.ds_ms2.ullFilesCount);
+                                tempPerson_diff.Count = Convert.ToInt32(EvmeraGlobal.ds_CurrentNode.ullFilesCount);
                                 tempPerson_diff.CurrentAddress = CurrentRNODE;
 
                                 ds_tempPerson.ChildrenDeep.Add(tempPerson_diff);

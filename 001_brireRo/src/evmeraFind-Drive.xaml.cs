@@ -27,8 +27,8 @@ namespace brireRo
         static public SearchViewModel _SearchViewModel;
         static public EvmeraNODE Commontree;
         static public EvmeraNODE DeletedTree;
-        static public EvmeraNODE ms2;
-        static public EvmeraNODE ds_ms2;
+        static public EvmeraNODE CurrentNode;
+        static public EvmeraNODE ds_CurrentNode;
         static public string PathDriveName;
         static public MainWindow mv;
         static public string cltPath;
