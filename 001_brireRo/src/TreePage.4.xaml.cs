@@ -185,7 +185,7 @@ namespace brireRo
                 ListviewPath.Visibility = Visibility.Collapsed;
                 SearchReultText.Visibility = Visibility.Visible;
 
-                SearchView.Content = new Page1();
+                SearchView.Content = new SearchPage();
 
 
                 if (SearchWrk != null)
@@ -315,11 +315,11 @@ namespace brireRo
                     }
                     else
                     {
-                        // With no hits, a fresh Page1 is shown and reset on the UI thread in place
+                        // With no hits, a fresh SearchPage is shown and reset on the UI thread in place
                         // of the result list.
                         Application.Current.Dispatcher.Invoke(new System.Action(() =>
                         {
-                            Page1 resultsPage = new Page1();
+                            SearchPage resultsPage = new SearchPage();
                             SearchView.Content = resultsPage;
                             resultsPage.pagereset();
 

@@ -51,9 +51,9 @@ namespace brireRo
     /// <summary>
     /// Interaction logic for the search page
     /// </summary>
-    public partial class Page1 : System.Windows.Controls.Page
+    public partial class SearchPage : System.Windows.Controls.Page
     {
-        public Page1()
+        public SearchPage()
         {
             InitializeComponent();/// Initialising the component which gets created as a result of xmlns:x = in xml file before the compilation  
             SearchView.DataContext = EvmeraGlobal._SearchViewModel;/// Initialised the entire class object with the page1 overall class 
