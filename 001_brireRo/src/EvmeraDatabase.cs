@@ -44,7 +44,6 @@ namespace brireRo
         public static byte TbStatus;
         public static byte TbMarked;
         public static byte TbNameLength;
-        public static IntPtr kaliptr;
         public static String strParenttemp;
         public static String strChildren;
         public static String Name;

@@ -301,7 +301,7 @@ namespace brireRo
         public static ulong ns_totalfilesize = 0;
         public static short n_renamedialog = 1;
         public static string renamedfile = "";
-        public static bool reference = false;
+        public static bool renamePromptOpen = false;
 
         /// <summary>
         /// The file count, the existing-file option and the node flags must be set in the engine
@@ -363,12 +363,12 @@ namespace brireRo
                     Dll_UI_sectorno = sectorno;
                     eachnodesaved = dll_NodeSaved;
                     Dll_UI_renameDLG = nrenameDialog;
-                    // The reference flag makes sure only one rename prompt is handled at a time.
+                    // The renamePromptOpen flag makes sure only one rename prompt is handled at a time.
                     // It is cleared again only after the answer has been passed back to the
                     // engine.
-                    if (nrenameDialog && reference == false)
+                    if (nrenameDialog && renamePromptOpen == false)
                     {
-                        reference = true;
+                        renamePromptOpen = true;
                         // Invoke (not BeginInvoke) blocks the engine's callback thread until the
                         // rename dialog is closed. The engine therefore waits for the user's
                         // answer before going on.
@@ -396,7 +396,7 @@ namespace brireRo
                             SavingAlreadyExistFileOption(n_renamedialog);
                             SetRenamedFile(renamedfile);
                             n_tempSectorno = sectorno;
-                            reference = false;
+                            renamePromptOpen = false;
                         }
                         ));
                     }

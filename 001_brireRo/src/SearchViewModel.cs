@@ -40,7 +40,7 @@ namespace brireRo
                     _SearchNodes.IsChecked = value;
                     NotifyPropertyChanged("IsChecked");
 
-                    EvmeraGlobal.TreePagexaml.seearchnodechild = false;
+                    EvmeraGlobal.TreePagexaml.searchNodeFound = false;
                     if (_SearchNodes.identity == 1 && EvmeraGlobal.TreePagexaml._familyTree != null)
                         EvmeraGlobal.TreePagexaml.CheckBoxForQuickscan(EvmeraGlobal.TreePagexaml._familyTree._quickscan[0]._children, _SearchNodes);
                     else if (_SearchNodes.identity == 2 && EvmeraGlobal.TreePagexaml._familyTreeDeepSCan != null)

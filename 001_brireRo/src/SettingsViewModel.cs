@@ -120,7 +120,7 @@ namespace brireRo
                     NotifyPropertyChanged("IsSelected");
                 }
                 if (value && EvmeraGlobal.settingsWindow != null)
-                    EvmeraGlobal.settingsWindow._parent = this;
+                    EvmeraGlobal.settingsWindow._selected = this;
             }
         }
 

@@ -498,7 +498,7 @@ namespace brireRo
 
         /// <summary>
         /// Finds the quick-scan node whose dwSelfNum matches person anywhere in the tree and shows
-        /// its children as the result list. The caller must reset seearchnodechild to false first.
+        /// its children as the result list. The caller must reset searchNodeFound to false first.
         /// Once it is true, each level's loop stops at its next node.
         /// </summary>
         public void IsDoubleClickFromQuickScanNode(ObservableCollection<EvmeraPersonViewModel> Temp, EvmeraSearchNodes person)
@@ -514,10 +514,10 @@ namespace brireRo
                         // rsnode.Children is used here while the walk below uses _children. The
                         // two can differ if the getter loads or builds children.
                         IsDoubleClickAddingForQuickScan(rsnode.Children);
-                        seearchnodechild = true;
+                        searchNodeFound = true;
                         break;
                     }
-                    if (seearchnodechild) break;
+                    if (searchNodeFound) break;
                     if (rsnode._children != null)
                         IsDoubleClickFromQuickScanNode(rsnode._children, person);
                 }
@@ -575,7 +575,7 @@ namespace brireRo
 
         /// <summary>
         /// This is the deep-scan version of IsDoubleClickFromQuickScanNode. It relies on the same
-        /// seearchnodechild flag, which the caller must reset first.
+        /// searchNodeFound flag, which the caller must reset first.
         /// </summary>
         public void IsDoubleClickFromDeepScanNode(ObservableCollection<DeepScanViewModel> Temp, EvmeraSearchNodes person)
         {
@@ -588,10 +588,10 @@ namespace brireRo
                     if (rsnode.dwSelfNum == person.dwSelfNum)
                     {
                         IsDoubleClickAddingForDeepScan(rsnode.ChildrenDeep);
-                        seearchnodechild = true;
+                        searchNodeFound = true;
                         break;
                     }
-                    if (seearchnodechild) break;
+                    if (searchNodeFound) break;
                     if (rsnode._ChildrenDeep != null)
                         IsDoubleClickFromDeepScanNode(rsnode._ChildrenDeep, person);
                 }
@@ -648,7 +648,7 @@ namespace brireRo
         /// Pushes a search row's check state back onto the quick-scan node with the same dwSelfNum
         /// and selects that node. Matching uses dwSelfNum only, unlike the deep-scan version, which
         /// also compares CurrentAddress. The return value is always false. Whether a node was found
-        /// is reported through seearchnodechild, which the caller must reset first.
+        /// is reported through searchNodeFound, which the caller must reset first.
         /// </summary>
         public bool CheckBoxForQuickscan(ObservableCollection<EvmeraPersonViewModel> Temp, EvmeraSearchNodes person)
         {
@@ -662,10 +662,10 @@ namespace brireRo
                     {
                         p.IsChecked = person.IsChecked;
                         p.IsSelected = true;
-                        EvmeraGlobal.TreePagexaml.seearchnodechild = true;
+                        EvmeraGlobal.TreePagexaml.searchNodeFound = true;
                         break;
                     }
-                    if (EvmeraGlobal.TreePagexaml.seearchnodechild) break;
+                    if (EvmeraGlobal.TreePagexaml.searchNodeFound) break;
 
                     if (p._children != null)
                         CheckBoxForQuickscan(p._children, person);
@@ -695,10 +695,10 @@ namespace brireRo
                     {
                         p.IsChecked = person.IsChecked;
                         p.IsSelected = true;
-                        EvmeraGlobal.TreePagexaml.seearchnodechild = true;
+                        EvmeraGlobal.TreePagexaml.searchNodeFound = true;
                         break;
                     }
-                    if (EvmeraGlobal.TreePagexaml.seearchnodechild) break;
+                    if (EvmeraGlobal.TreePagexaml.searchNodeFound) break;
 
                     if (p._ChildrenDeep != null)
                         CheckBoxForDeepscan(p._ChildrenDeep, person);
@@ -845,7 +845,7 @@ namespace brireRo
                     if (wmi_HD.Properties["DeviceID"].Value != null)
                     {
                         id = wmi_HD.Properties["DeviceID"].Value.ToString();
-                        if ((id) != EvmeraGlobal.findDrive.dr.DeiviceId)
+                        if ((id) != EvmeraGlobal.findDrive.dr.DeviceId)
                             continue;
 
                     }

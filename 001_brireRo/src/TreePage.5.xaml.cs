@@ -306,7 +306,7 @@ namespace brireRo
         {
 
 
-            i = i + 1;
+            tickCount = tickCount + 1;
             elapsedTime = DateTime.Now - SavestartTime;
 
 

@@ -297,7 +297,7 @@ namespace brireRo {
         /// 00:08:00.
         /// </summary>
         private void dtTicker(object sender, EventArgs e) {
-            i++;
+            tickCount++;
             if (EvmeraGlobal.PauseClick) {
                 // Only the first tick of a pause stamps pausetime; later ticks keep it so
                 // pauseElapsedTime grows from the same start.

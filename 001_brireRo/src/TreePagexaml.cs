@@ -54,7 +54,7 @@ namespace brireRo
         [System.Runtime.InteropServices.DllImport("user32", EntryPoint = "SendMessage")]
         private static extern IntPtr SendMessage(IntPtr handle, int Msg, IntPtr wParam, IntPtr lParam);
         public bool GotNode = false;
-        public bool seearchnodechild = false;
+        public bool searchNodeFound = false;
         public int LostPartitioncount = 0;
         public PathViewModel pathViewModel;
         #endregion
@@ -97,7 +97,7 @@ namespace brireRo
         public bool quickscanGotFullNode = false;
         public bool quickscanGotFullTree = false;
         public bool updateGiff = false;
-        private int i = 0;
+        private int tickCount = 0;
         private int remainingTimerTicks = 0;
         private double totSecRemain = 0;
         private TimeSpan timertRemain = new TimeSpan(0, 0, 0);

@@ -289,7 +289,7 @@ namespace brireRo
         public static string szScanDriveName = "";
         public static string szRSCurrentFile = "";
         public static string pathSource = "";
-        public static string pathSource1 = "";
+        public static string previewFilePath = "";
         public static string oldpathSourcepdf = "";
 
 
@@ -643,7 +643,7 @@ namespace brireRo
                             Drivetype = DriveType,
                             Drivespace = DriveSize,
                             ProgressColor = "#C64A4A",
-                            DeiviceId = mydeviceId.ToString()
+                            DeviceId = mydeviceId.ToString()
                         });
 
                         // Appends one line per listed disk to the same logfile.log that LogFile
@@ -743,7 +743,7 @@ namespace brireRo
                 dr = (Disk)LostDevices.SelectedItems[0];
                 // The scan target is the disk number taken from the WMI DeviceID, not the model
                 // name.
-                EvmeraGlobal.PathDriveName = dr.DeiviceId;
+                EvmeraGlobal.PathDriveName = dr.DeviceId;
                 EvmeraGlobal.szScanDriveName = EvmeraGlobal.PathDriveName;
 
                 //https://stackoverflow.com/questions/29221818/wpf-frame-content-does-not-refresh-when-set-to-the-same-value
@@ -878,12 +878,12 @@ namespace brireRo
 
     /// <summary>
     /// A bound row of the disk list. The XAML uses Name, Drivetype, Drivespace, Cover and
-    /// ProgressColor. DeiviceId holds the disk number passed to the scan.
+    /// ProgressColor. DeviceId holds the disk number passed to the scan.
     /// </summary>
     public class Disk
     {
         public string Name { get; set; }
-        public string DeiviceId { get; set; }
+        public string DeviceId { get; set; }
         public string Heading { get; set; }
         public BitmapImage Cover { get; set; }
         public string Drivetype { get; set; }

@@ -67,11 +67,11 @@ namespace brireRo.Dialogs
                     EvmeraGlobal.bCorruptedfile = true;
                     return;
                 }
-                EvmeraGlobal.pathSource1 = Path.Combine(EvmeraGlobal.SavingPath, name + ext);
-                File.WriteAllBytes(EvmeraGlobal.pathSource1, data);
+                EvmeraGlobal.previewFilePath = Path.Combine(EvmeraGlobal.SavingPath, name + ext);
+                File.WriteAllBytes(EvmeraGlobal.previewFilePath, data);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    DocumentPreview.Navigate(new Uri(EvmeraGlobal.pathSource1));
+                    DocumentPreview.Navigate(new Uri(EvmeraGlobal.previewFilePath));
                 });
             }
             catch (Exception)
@@ -93,11 +93,11 @@ namespace brireRo.Dialogs
                     EvmeraGlobal.bPDFError = true;
                     return;
                 }
-                EvmeraGlobal.pathSource1 = Path.Combine(EvmeraGlobal.SavingPath, "Preview.pdf");
-                File.WriteAllBytes(EvmeraGlobal.pathSource1, data);
+                EvmeraGlobal.previewFilePath = Path.Combine(EvmeraGlobal.SavingPath, "Preview.pdf");
+                File.WriteAllBytes(EvmeraGlobal.previewFilePath, data);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    PDFPreviewer.PdfPath = EvmeraGlobal.pathSource1;
+                    PDFPreviewer.PdfPath = EvmeraGlobal.previewFilePath;
                 });
             }
             catch (Exception)

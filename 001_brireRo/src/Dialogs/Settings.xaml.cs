@@ -18,7 +18,7 @@ namespace brireRo.Dialogs
        
         public EvmeraDatabase db = new EvmeraDatabase();
         public SettingsViewModel _settingsViewModel;
-        public SettingsViewModel _parent;
+        public SettingsViewModel _selected;
         public EvmeraSettingsNode _person;
         public CollectionView viewTemp;
 
@@ -57,7 +57,7 @@ namespace brireRo.Dialogs
         {
             string appPath = Path.GetFullPath(Path.Combine(Assembly.GetExecutingAssembly().Location, @"../"));
             string dataFileName = appPath + "~st.cfg";
-            _parent.IsChecked = tempcheck;
+            _selected.IsChecked = tempcheck;
             EvmeraFileReading.WriteSltDat(dataFileName);
           
         }
@@ -65,22 +65,22 @@ namespace brireRo.Dialogs
         {
             string appPath = EvmeraGlobal.appdataPath;
             string dataFileName = appPath + "~st.cfg";
-            if (_parent == null)
+            if (_selected == null)
             {
             }
-            else if (_parent.FileUserType != 0)
+            else if (_selected.FileUserType != 0)
             {
                 try
                 {
                     // Single throws when no entry or more than one entry matches; the empty catch
                     // turns that into a silent no-op, so nothing is written.
-                    EvmeraFileReading.tagFTNList.Remove(EvmeraFileReading.tagFTNList.Single(S => S.Sno == _parent.Sno));
-                    SettingsViewModel tempSelected = _settingsViewModel._childrenList.Single(X => X.FileName == _parent.FileTitle);
+                    EvmeraFileReading.tagFTNList.Remove(EvmeraFileReading.tagFTNList.Single(S => S.Sno == _selected.Sno));
+                    SettingsViewModel tempSelected = _settingsViewModel._childrenList.Single(X => X.FileName == _selected.FileTitle);
                     // The entry leaves both the file-type list and the tree node of its category,
                     // found by title, before the config file is rewritten.
                     // The applied-state snapshots drop the entry's place too, so they stay in the
                     // tree's order.
-                    SettingsViewModel removed = tempSelected._childrenList.Single(S => S.Sno == _parent.Sno);
+                    SettingsViewModel removed = tempSelected._childrenList.Single(S => S.Sno == _selected.Sno);
                     int place = _settingsViewModel.ChildrenList.SelectMany(c => c.ChildrenList).ToList().IndexOf(removed);
                     tempSelected._childrenList.Remove(removed);
                     _OldsettingsViewModel.RemoveAt(place);
