@@ -10,7 +10,7 @@ using System.Windows.Controls.Primitives;
 namespace brireRo
 {
     /// <summary>
-    /// Interaction logic for EvmeraConnectingDrivePage.xaml
+    /// Interaction logic for ConnectingDrivePage.xaml
     /// </summary>
     public partial class ConnectingDrivePage : Page
     {

@@ -1,1009 +1,800 @@
-using Microsoft.Win32;
-using brireRo.Dialogs;
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Runtime.InteropServices;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Media.Animation;
-using WpfAnimatedGif;
-using brireRo;
-using System.Windows;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Windows.Media.Imaging;
-using System.Windows.Threading;
-using System.Threading;
-using System.Data.SQLite;
-using System.Linq;
-
 namespace brireRo
 {
+    using System;
+    using System.Collections.ObjectModel;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.IO;
+    using System.Resources;
+    using System.Runtime.InteropServices;
+    using System.Threading;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Data;
+    using System.Windows.Documents;
+    using System.Windows.Media;
+    using System.Windows.Media.Animation;
+    using System.Windows.Threading;
+
     public partial class TreePagexaml : Page
+
     {
-        #region Small/Large view button
-        /// <summary>
-        /// The header box of the shown list takes its folder's check; the drive list and the
-        /// search list take the drive's.
-        /// </summary>
-        public void UpdateCheckListValue()
+        #region Initializing Start Values
+        public EvmeraPerson tempperson = new EvmeraPerson();
+        public EvmeraFamilyTreeViewModel _familyTree;
+        public BackgroundWorker SearchWrk;
+        public bool onetime = false;
+        public bool b_SavingCancel = false;
+        private double percentageVdeep = 0;
+        private short perdeep = 0;
+        private short oldPerdeep = 0;
+        public int tempperdeep = 0;
+        public DispatcherTimer PercentageDeepTimer = new DispatcherTimer();
+        private DispatcherTimer SavingElapsedTimer = new DispatcherTimer();
+        public DeepScanFamilyModel _familyTreeDeepSCan;
+        public ViewModel _familyTreeList;
+        public ViewModelDeep _dsfamilyTreeList;
+        public DriveSelectionViewModel _driveSelectionViewModel;
+        public EvmeraPerson rootPerson;
+        public DeepScanNodes ds_TemprootPerson;
+        public EvmeraPerson _previewPerson;
+        public DeepScanNodes _PreviewDeepscanNodes;
+        public DeepScanNodes DeepScanNodes;
+        public DeepScanViewModel parent;
+        public ObservableCollection<DeepScanViewModel> _ChildrenDeep;
+        public EvmeraPerson q_DeepScanNodes;
+        public EvmeraPersonViewModel q_parent;
+        public ObservableCollection<EvmeraPersonViewModel> q_ChildrenDeep;
+        public string searchtext = "";
+        private EvmeraDatabase db = new EvmeraDatabase();
+        public int Identity = 0;
+        [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "FindWindow", SetLastError = true)]
+        private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+
+        [System.Runtime.InteropServices.DllImport("user32", EntryPoint = "SendMessage")]
+        private static extern IntPtr SendMessage(IntPtr handle, int Msg, IntPtr wParam, IntPtr lParam);
+        public bool GotNode = false;
+        public bool searchNodeFound = false;
+        public int LostPartitioncount = 0;
+        public PathViewModel pathViewModel;
+        #endregion
+
+        #region Initializing Global Variables
+        private System.Windows.Controls.GridViewColumnHeader listViewSortCol = null;
+        private EvmeraSortAdorner listViewSortAdorner = null;
+        public string gTotalfile;
+        public Thread SavingThread;
+        public Thread SavingThreadUIUpdate;
+        public Thread SavingFilebyFileThread;
+        public Thread ThreadForFilePreviwe;
+        public System.Threading.Thread ImageThread;
+        public System.Threading.Thread LoadSessionThread;
+        public System.Threading.Thread StopScanThread;
+        private DateTime startTime = new DateTime();
+        private DateTime pausetime = new DateTime();
+        private DateTime SavestartTime = new DateTime();
+        private DateTime emptytime = new DateTime();
+        private DateTime SectorStarttime = new DateTime();
+        private DateTime SectorEndtime = new DateTime();
+        private TimeSpan Sectortimegap = new TimeSpan(0, 0, 0);
+        private TimeSpan OldSectortimegap = new TimeSpan(0, 0, 0);
+        private TimeSpan SectortimegapSave = new TimeSpan(0, 0, 0);
+        private TimeSpan OldSectortimegapSave = new TimeSpan(0, 0, 0);
+        private TimeSpan elapsedTime = new TimeSpan(0, 0, 0);
+        private TimeSpan pauseElapsedTime = new TimeSpan(0, 0, 0);
+        private TimeSpan temppauseElapsedTime = new TimeSpan(0, 0, 0);
+        public DispatcherTimer dt = new DispatcherTimer();
+
+        public DispatcherTimer dtRemaining = new DispatcherTimer();
+
+        public DispatcherTimer DynamicAlignTimer = new DispatcherTimer();
+
+        public DispatcherTimer CollectingGCTimer = new DispatcherTimer();
+
+        public DispatcherTimer ChangeText = new DispatcherTimer();
+        public bool searchstop = false;
+        public bool quickscanstart = false;
+        public bool quickscanGotFullNode = false;
+        public bool quickscanGotFullTree = false;
+        public bool updateGiff = false;
+        private int tickCount = 0;
+        private int remainingTimerTicks = 0;
+        private double totSecRemain = 0;
+        private TimeSpan timertRemain = new TimeSpan(0, 0, 0);
+        private TimeSpan temprtRemain = new TimeSpan(0, 0, 0);
+        private string strrtRemain = "";
+
+        private System.Drawing.SizeF Lastsize;
+        private System.Drawing.SizeF NewSize;
+        private System.Drawing.SizeF OldBigsize;
+        private System.Drawing.Graphics graphicsK = System.Drawing.Graphics.FromImage(new System.Drawing.Bitmap(1, 1));
+        private System.Drawing.FontFamily ff = new System.Drawing.FontFamily("Verdana");
+        private BindingListCollectionView blcv = null;
+        private string tmpcheck = "";
+        public bool bStopDAT = false;
+        private GridViewColumnHeader _lastHeaderClicked = null;
+        private ListSortDirection _lastDirection = ListSortDirection.Ascending;
+        #endregion
+       
+        #region Initializing Page Elements         
+        public TreePagexaml()
         {
-            if (SearchView.Visibility == Visibility.Visible || ListViewDriveSelection.Visibility == Visibility.Visible)
-                UpdateCheckListValue(TreeViewD.DriveCheckBox.IsChecked);
-            else if (ListViewQuick.Visibility == Visibility.Visible)
-                UpdateCheckListValue(q_ChildrenDeep[0].Parent.IsChecked);
-            else if (ListViewDeep.Visibility == Visibility.Visible)
-                UpdateCheckListValue(_ChildrenDeep[0].Parent.IsChecked);
+            this.InitializeComponent();
         }
+        #endregion
 
-        /// <summary>
-        /// Brings the "select all" header box of whichever list is visible in line with
-        /// UpdatedValue, then recomputes the preview window's mark-all box and Recover button from
-        /// how many recoverable items are checked. Only one branch runs, picked by visibility in
-        /// the order search, quick, deep, drive selection, large view.
-        /// </summary>
-        public void UpdateCheckListValue(bool? UpdatedValue)
+        #region Initialing TreeView Page
+        //function to Start the TreePage
+        public void StartTreepage()
         {
-            // The search view's header box lives in the drive-selection column header
-            // (HeaderNameGridViewDRS), the same one the drive-selection branch uses.
-            if (SearchView.Visibility == Visibility.Visible)
+            //set drive name
+            if (EvmeraGlobal.PhysicalDriveScan)
             {
-                CheckBox chkHeader = ((CheckBox)HeaderNameGridViewDRS.Template.FindName("CheckallName", HeaderNameGridViewDRS));
-                chkHeader.IsChecked = UpdatedValue;
-
-                if (EvmeraGlobal.Preview_Window != null)
+                // When PathDriveName is longer than three characters, the label shows
+                // SelectedSpecialFolder instead of a "Physical Disk" label.
+                if (EvmeraGlobal.PathDriveName.Length > 3)
                 {
-                    // bClickPreviewcheck is a one-shot flag. When it is set, this pass leaves the
-                    // preview window alone and only clears the flag, so the next update recomputes
-                    // as usual.
-                    if (!EvmeraGlobal.bClickPreviewcheck)
-                    {
-                        int count = 0;
-                        int checkcount = 0;
-
-                        // checkcount is the number of items that can be recovered, meaning the
-                        // size text is neither empty nor "0.00 bytes". count below is how many of
-                        // those are checked, so count never exceeds checkcount.
-                        foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                        {
-                            if (item.Size != "0.00 bytes" && item.Size!="")
-                            {
-                                checkcount = checkcount + 1;
-                            }
-                        }
-
-                        foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                        {
-                            if (item.IsChecked == true && item.Size != "0.00 bytes" && item.Size != "")
-                            {
-                                count = count + 1;
-                            }
-                        }
-                        // Maps the tally to a tri-state box. With 5 eligible items: 5 checked
-                        // gives true and Recover on, 0 checked gives false and Recover off, 2
-                        // checked gives null (indeterminate) and Recover on. With no eligible
-                        // items, both counts are 0, so the first test wins and the box shows
-                        // checked.
-                        if (checkcount == count)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = true;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                        else if (count == 0)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = false;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = false;
-                        }
-                        else
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = null;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                    }
-                    else
-                    {
-                        EvmeraGlobal.bClickPreviewcheck = false;
-                    }
-                }
-            }
-            else if (ListViewQuick.Visibility == Visibility.Visible)
-            {
-                CheckBox chkHeader = ((CheckBox)HeaderNameGridView.Template.FindName("CheckallName", HeaderNameGridView));
-                chkHeader.IsChecked = UpdatedValue;
-                if (EvmeraGlobal.Preview_Window != null)
-                {
-                    if (!EvmeraGlobal.bClickPreviewcheck)
-                    {
-                        int count = 0;
-                        int checkcount = 0;
-                        // The source list follows which preview was launched, not which view is
-                        // showing. Deep preview reads the deep tree, quick preview reads the quick
-                        // tree, and otherwise the search results are used. Both loops must use the
-                        // same branch so that count and checkcount describe the same list.
-                        if (EvmeraGlobal.DS_PreviewLaunched)
-                        {
-                            foreach (ViewModelDeep item in _dsfamilyTreeList.ChildrenList)
-                            {
-                                if (item.Size != "0.00 bytes" && item.Size!="")
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        else if (EvmeraGlobal.QS_PreviewLaunched)
-                        {
-                            foreach (ViewModel item in _familyTreeList.ChildrenList)
-                            {
-                                // Quick-scan items count as recoverable by Status 0 or 1 rather
-                                // than by their size text.
-                                if (item.Status == 0 || item.Status == 1)
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        else
-                        {
-                            foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                            {
-                                if (item.Size != "0.00 bytes" && item.Size!="")
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        if (EvmeraGlobal.DS_PreviewLaunched)
-                        {
-                            foreach (ViewModelDeep item in _dsfamilyTreeList.ChildrenList)
-                            {
-                                if (item.IsChecked == true && item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        else if (EvmeraGlobal.QS_PreviewLaunched)
-                        {
-                            foreach (ViewModel item in _familyTreeList.ChildrenList)
-                            {
-                                if (item.IsChecked == true && (item.Status == 0 || item.Status == 1))
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        else
-                        {
-                            foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                            {
-                                if (item.IsChecked == true && item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        // Same tri-state mapping as in the search branch: all checked gives true,
-                        // none gives false with Recover disabled, and a mix gives null.
-                        if (checkcount == count)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = true;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                        else if (count == 0)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = false;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = false;
-                        }
-                        else
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = null;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                    }
-                    else
-                    {
-                        EvmeraGlobal.bClickPreviewcheck = false;
-                    }
-                }
-            }
-            else if (ListViewDeep.Visibility == Visibility.Visible)
-            {
-                CheckBox chkHeader = ((CheckBox)HeaderNameGridViewDS.Template.FindName("CheckallName", HeaderNameGridViewDS));
-                chkHeader.IsChecked = UpdatedValue;
-                if (EvmeraGlobal.Preview_Window != null)
-                {
-                    if (!EvmeraGlobal.bClickPreviewcheck)
-                    {
-                        int count = 0;
-                        int checkcount = 0;
-                        // Same selection of source list as the quick-list branch, reached through
-                        // the EvmeraGlobal.TreePagexaml reference instead of this instance's
-                        // fields.
-                        if (EvmeraGlobal.DS_PreviewLaunched)
-                        {
-                            foreach (ViewModelDeep item in EvmeraGlobal.TreePagexaml._dsfamilyTreeList.ChildrenList)
-                            {
-                                if (item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        else if (EvmeraGlobal.QS_PreviewLaunched)
-                        {
-                            foreach (ViewModel item in EvmeraGlobal.TreePagexaml._familyTreeList.ChildrenList)
-                            {
-                                if (item.Status == 0 || item.Status == 1)
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        else
-                        {
-                            foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                            {
-                                if (item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        if (EvmeraGlobal.DS_PreviewLaunched)
-                        {
-                            foreach (ViewModelDeep item in EvmeraGlobal.TreePagexaml._dsfamilyTreeList.ChildrenList)
-                            {
-                                if (item.IsChecked == true && item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        else if (EvmeraGlobal.QS_PreviewLaunched)
-                        {
-                            foreach (ViewModel item in EvmeraGlobal.TreePagexaml._familyTreeList.ChildrenList)
-                            {
-                                if (item.IsChecked == true && (item.Status == 0 || item.Status == 1))
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        else
-                        {
-                            foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                            {
-                                if (item.IsChecked == true && item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        if (checkcount == count)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = true;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                        else if (count == 0)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = false;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = false;
-                        }
-                        else
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = null;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                    }
-                    else
-                    {
-                        EvmeraGlobal.bClickPreviewcheck = false;
-                    }
-                }
-            }
-            else if (ListViewDriveSelection.Visibility == Visibility.Visible)
-            {
-                CheckBox chkHeader = ((CheckBox)HeaderNameGridViewDRS.Template.FindName("CheckallName", HeaderNameGridViewDRS));
-                chkHeader.IsChecked = UpdatedValue;
-                // In the drive-selection view the preview's mark-all box copies UpdatedValue
-                // directly, with no counting and no change to the Recover button.
-                if (EvmeraGlobal.Preview_Window != null)
-                    EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = UpdatedValue;
-            }
-            else if (QuickScanLargeView.Visibility == Visibility.Visible)
-            {
-                // The large-icon view has no header box to update. Only the preview window's
-                // mark-all box and Recover button are recomputed, using the same rules as the list
-                // views.
-                if (EvmeraGlobal.Preview_Window != null)
-                {
-                    if (!EvmeraGlobal.bClickPreviewcheck)
-                    {
-                        int count = 0;
-                        int checkcount = 0;
-
-                        if (EvmeraGlobal.DS_PreviewLaunched)
-                        {
-                            foreach (ViewModelDeep item in EvmeraGlobal.TreePagexaml._dsfamilyTreeList.ChildrenList)
-                            {
-                                if (item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        else if (EvmeraGlobal.QS_PreviewLaunched)
-                        {
-                            foreach (ViewModel item in EvmeraGlobal.TreePagexaml._familyTreeList.ChildrenList)
-                            {
-                                if (item.Status == 0 || item.Status == 1)
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        else
-                        {
-                            foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                            {
-                                if (item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    checkcount = checkcount + 1;
-                                }
-                            }
-                        }
-                        if (EvmeraGlobal.DS_PreviewLaunched)
-                        {
-                            foreach (ViewModelDeep item in EvmeraGlobal.TreePagexaml._dsfamilyTreeList.ChildrenList)
-                            {
-                                if (item.IsChecked == true && item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        else if (EvmeraGlobal.QS_PreviewLaunched)
-                        {
-                            foreach (ViewModel item in EvmeraGlobal.TreePagexaml._familyTreeList.ChildrenList)
-                            {
-                                if (item.IsChecked == true && (item.Status == 0 || item.Status == 1))
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        else
-                        {
-                            foreach (SearchViewModel item in EvmeraGlobal._SearchViewModel.ChildrenList)
-                            {
-                                if (item.IsChecked == true && item.Size != "0.00 bytes" && item.Size != "")
-                                {
-                                    count = count + 1;
-                                }
-                            }
-                        }
-                        if (checkcount == count)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = true;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                        else if (count == 0)
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = false;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = false;
-                        }
-                        else
-                        {
-                            EvmeraGlobal.Preview_Window.MarkallCheck.IsChecked = null;
-                            EvmeraGlobal.Preview_Window.RecoverButton.IsEnabled = true;
-                        }
-                    }
-                    else
-                    {
-                        EvmeraGlobal.bClickPreviewcheck = false;
-                    }
-                }
-            }
-        }
-        /// <summary>
-        /// Pushes the header box state down to the items of the visible list. Anything other than
-        /// true, including an indeterminate null, is treated as "uncheck all".
-        /// </summary>
-        private void CheckallName_Click(object sender, RoutedEventArgs e)
-        {
-            if (ListViewQuick.Visibility == Visibility.Visible)
-            {
-                CheckBox chkHeader = ((CheckBox)HeaderNameGridView.Template.FindName("CheckallName", HeaderNameGridView));
-                if (chkHeader.IsChecked == true)
-                {
-                    QuickAllcheckList(q_parent, true);
+                    TreeViewD.DriveNameText.Text = EvmeraGlobal.SelectedSpecialFolder;
                 }
                 else
                 {
-                    QuickAllcheckList(q_parent, false);
+                    TreeViewD.DriveNameText.Text = "Physical Disk (" + EvmeraGlobal.PathDriveName + ")";
                 }
             }
-            else if (ListViewDeep.Visibility == Visibility.Visible)
+
+            EvmeraPathPerson _PathPerson = new EvmeraPathPerson();
+            pathViewModel = new PathViewModel(_PathPerson);
+            // ItemsSource is set through the application dispatcher so the binding is made on the
+            // UI thread, even when this method is called from elsewhere.
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                CheckBox chkHeader = ((CheckBox)HeaderNameGridViewDS.Template.FindName("CheckallName", HeaderNameGridViewDS));
-                if (chkHeader.IsChecked == true)
+                ListviewPath.ItemsSource = pathViewModel.ChildrenList;
+            }));
+
+            b_SavingCancel = false;
+            updateGiff = false;
+            // When a session is being loaded, the data contexts are cleared and the session loads
+            // on its own thread. The scan progress controls are hidden because no live scan is
+            // running.
+            if (EvmeraGlobal.LoadRecoverySession)
+            {
+                ListViewDriveSelection.DataContext = null;
+                ListViewQuick.DataContext = null;
+                ListViewDeep.DataContext = null; //while loading session
+                // The counters are zeroed before a new scan or session, so totals do not carry
+                // over from a previous run.
+                resetQuickscanPercentage();
+                Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    DeepAllcheckList(parent, true);
+                    FilesFoundStack.Visibility = Visibility.Collapsed;
+                }));
+                LoadSessionThread = new Thread(() => LoadSessionTreePage());
+                LoadSessionThread.Start();
+                GiffStackPanel.Visibility = Visibility.Hidden;
+                ScanningButtonStack.Visibility = Visibility.Hidden;
+                ScanName.Visibility = Visibility.Collapsed;
+                TimePanel.Visibility = Visibility.Hidden;
+                EvmeraGlobal.TreeViewPageVisible = true;
+                RecoverSaveOriginal.IsEnabled = false;
+            }
+            else
+            {
+                if (EvmeraGlobal.PhysicalDriveScan)
+                {
+                    resetQuickscanPercentage();
+                    EvmeraGlobal.ChangeDriveSelected = false;
+                    GiffStackPanel.Visibility = Visibility.Visible;
+                    ScanningButtonStack.Visibility = Visibility.Visible;
+                    ScanName.Visibility = Visibility.Visible;
+                    TimePanel.Visibility = Visibility.Visible;
+                    TreeViewD.FirstTree.Visibility = Visibility.Collapsed;
+                    string drivename = "";
+                    EvmeraGlobal.StopClick = false;
+                    drivename = "Physical Disk (" + EvmeraGlobal.PathDriveName + ")";
+                    PathDriveName.Text = drivename;
+                    // The taskbar stays indeterminate for a deep scan. The quick-scan path later
+                    // sets concrete progress values.
+                    EvmeraGlobal.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+                    ScanName.Text = "Deep Scan in progress...";
+
+                    Tree_Tooltip.Visibility = Visibility.Visible;
+                    TreeViewD.Secondtree.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    DeepAllcheckList(parent, false);
+                    resetQuickscanPercentage();
+                    EvmeraGlobal.ChangeDriveSelected = false;
+                    GiffStackPanel.Visibility = Visibility.Visible;
+                    ScanningButtonStack.Visibility = Visibility.Visible;
+                    ScanName.Visibility = Visibility.Visible;
+                    TimePanel.Visibility = Visibility.Visible;
+                    string drivename = "";
+                    EvmeraGlobal.StopClick = false;
+                    if (EvmeraGlobal.SelectedSpecialFolder == "")
+                    {
+                        drivename = "Local Disk (" + EvmeraGlobal.PathDriveName + ")";
+                        PathDriveName.Text = drivename;
+                    }
+                    else
+                    {
+                        drivename = EvmeraGlobal.SelectedSpecialFolder;
+                        PathDriveName.Text = EvmeraGlobal.SelectedSpecialFolder;
+                    }
+                    EvmeraGlobal.mainWindow.TaskBarProgress.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Indeterminate;
+                    Thread t = new Thread(() => ImageTimeUpdate());
+                    t.Start();
+                    TreeViewD.Secondtree.Visibility = Visibility.Collapsed;
+                }            
+            }
+        }
+        #endregion
+
+        #region Timer for Scanning/Saving Progress
+        //function to reset scanned files
+        public void resetQuickscanPercentage()
+        {
+            Scan.g_bCloseWindow = false;
+            EvmeraGlobal.bAbortScan = false;
+            Scan.TotalScanFilecount = 0;
+            Scan.QuickScanFilecount = 0;
+            Scan.DeepScanFilecount = 0;
+            Scan.DeepScanFileSize = 0;
+            Scan.QuickScanFileSize = 0;
+        }
+
+        //function to update time in UI
+        public void ImageTimeUpdate()
+        {
+            dispatcherTimer_Tick();
+        }
+        //thread function to increment progress percentage for quick scan
+        /// <summary>
+        /// Time mainting for quick scan
+        /// </summary>
+        public void TimerforPercentage()
+        {
+
+            
+            // The tooltips appear only once. The flag is cleared first, and the second tooltip
+            // follows the first after two seconds.
+            if (EvmeraGlobal.bShowTooltip)
+            {
+                EvmeraGlobal.bShowTooltip = false;
+                if (EvmeraGlobal.ScanningPageObj != null)
+                {
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
+                        EvmeraGlobal.ScanningPageObj.Scan_Tooltip_1.Visibility = Visibility.Visible;
+                    }));
+                }
+                Thread.Sleep(2000);
+                if (EvmeraGlobal.ScanningPageObj != null)
+                {
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
+                        EvmeraGlobal.ScanningPageObj.Scan_Tooltip_2.Visibility = Visibility.Visible;
+                        EvmeraGlobal.ScanningPageObj.Scan_Tooltip_2_Triangle.Visibility = Visibility.Visible;
+                    }));
                 }
             }
-            else if (ListViewDriveSelection.Visibility == Visibility.Visible)
+            // The loop runs at most 18 steps of 10 seconds each, so the estimated quick-scan
+            // percentage rises by at most 18 over three minutes. It stops early once the scan
+            // reports a full node or tree.
+            for (int i = 0; i < 18; i++)
             {
-                CheckBox chkHeader = ((CheckBox)HeaderNameGridViewDRS.Template.FindName("CheckallName", HeaderNameGridViewDRS));
-                if (chkHeader.IsChecked == true)
+                if (quickscanGotFullNode || quickscanGotFullTree)
+                    return;
+                Thread.Sleep(10000);
+                // Check again after the sleep, so a finished scan is not followed by one more
+                // increment.
+                if (quickscanGotFullNode || quickscanGotFullTree)
+                    return;
+                EvmeraGlobal.QuickScanper++;
+                if (quickscanstart)
                 {
-                    // In drive selection, checking or unchecking _quickscan[0] of each tree that
-                    // exists stands for the whole tree. Either tree may be null when that scan has
-                    // not been created.
-                    if (_familyTree != null)
-                        _familyTree._quickscan[0].IsChecked = true;
-                    if (_familyTreeDeepSCan != null)
-                        _familyTreeDeepSCan._quickscan[0].IsChecked = true;
+
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
+                                                
+                        if (EvmeraGlobal.ScanningPageObj != null)
+                        {
+                            // A percentage maps to degrees of the progress arc at 3.6 per percent.
+                            // For example, 50 gives an EndAngle of 180.
+                            EvmeraGlobal.ScanningPageObj.ScanningPageProgress.EndAngle = EvmeraGlobal.QuickScanper * 3.6;
+                        }
+                        TreePageProgress.EndAngle = EvmeraGlobal.QuickScanper * 3.6;
+
+                        // The taskbar progress expects a value from 0 to 1, so 50 becomes 0.5. The
+                        // d suffix forces floating-point division.
+                        EvmeraGlobal.mainWindow.TaskBarProgress.ProgressValue = EvmeraGlobal.QuickScanper / 100d;
+                        percentage.Text = EvmeraGlobal.QuickScanper.ToString() + "%";
+
+                        percentageTB.Margin = new Thickness(10, 0, 0, 0);
+                        percentageTB1.Margin = new Thickness(10, 0, 0, 0);
+
+                        if (EvmeraGlobal.ScanningPageObj != null)
+                        {
+                            EvmeraGlobal.ScanningPageObj.Scanpercentage.Text = EvmeraGlobal.QuickScanper.ToString();
+                            EvmeraGlobal.ScanningPageObj.Scanpercentage.FontWeight = FontWeights.Regular;
+                            EvmeraGlobal.ScanningPageObj.Scanpercentage.FontSize = 20;
+                            EvmeraGlobal.ScanningPageObj.Scanpercentage.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#c6c6c6");
+                        }
+                        // One-digit values get different margins than two-digit ones so the
+                        // percent text stays visually aligned.
+                        if (EvmeraGlobal.QuickScanper < 10)
+                        {
+                            percentageTB.Margin = new Thickness(10, 0, 0, 0);
+                            percentageTB1.Margin = new Thickness(10, 0, 0, 0);
+                            if (EvmeraGlobal.ScanningPageObj != null)
+                                EvmeraGlobal.ScanningPageObj.ScanpercentageTB.Margin = new Thickness(10, 0, 0, 0);
+                        }
+                        else
+                        {
+                            percentageTB.Margin = new Thickness(5, 0, 0, 0);
+                            percentageTB1.Margin = new Thickness(16, 0, 0, 0);
+                            if (EvmeraGlobal.ScanningPageObj != null)
+                            {
+                                EvmeraGlobal.ScanningPageObj.ScanpercentageTB.Margin = new Thickness(5, 0, 0, 0);
+                                EvmeraGlobal.ScanningPageObj.ScanpercentageTB1.Margin = new Thickness(8, 0, 0, 0);
+                            }
+                        }
+                    }));
+
+                }
+                if (quickscanGotFullNode || quickscanGotFullTree)
+                    return;
+            }
+        }
+        #endregion
+
+        #region Staring Process
+        //function to Start the QuickScan and Deep Scanning Process
+        public void ProcessStart()
+        {                       
+            EvmeraGlobal.DetailView = true;
+            AllFiles.IsChecked = true;
+
+            TreeViewD.DataContext = _familyTree; //in order to maintain both the treeviews to bind same Original List
+
+            //Quick Scan Selected 
+            if (EvmeraGlobal.PathDriveName.Length > 3)
+            {
+                TreeViewD.DriveNameText.Text = EvmeraGlobal.SelectedSpecialFolder;
+            }
+            else
+            {
+                if (EvmeraGlobal.PhysicalDriveScan)
+                {
+                    TreeViewD.DriveNameText.Text = "Physical Disk (" + EvmeraGlobal.PathDriveName + ")";
                 }
                 else
                 {
-                    if (_familyTree != null)
-
-                        _familyTree._quickscan[0].IsChecked = false;
-                    if (_familyTreeDeepSCan != null)
-                        _familyTreeDeepSCan._quickscan[0].IsChecked = false;
+                    TreeViewD.DriveNameText.Text = "Local Disk (" + EvmeraGlobal.PathDriveName + ")";
                 }
             }
-        }
-        #endregion
+            ListViewQuick.DataContext = _familyTreeList;
+            DriveSelectionNodes _DriveSelectionNodes = new DriveSelectionNodes();
+            _driveSelectionViewModel = new DriveSelectionViewModel(_DriveSelectionNodes);
+            ListViewDriveSelection.DataContext = _driveSelectionViewModel;
 
-        #region Back Buttons/Search Bar Events
-        /// <summary>
-        /// Handles a request to cancel saving. If bSaveStop is set, the Abort_Saving dialog is
-        /// shown modally and bMessageresult is read after it closes. Otherwise bMessageresult is
-        /// forced true so the cancel goes ahead without asking.
-        /// </summary>
-        public void Cancelling_Save()
-        {
-            if (EvmeraGlobal.bSaveStop)
+            // Non-physical drives get a quick scan with a time-based percentage thread. Physical
+            // drives get a deep scan only.
+            if (!EvmeraGlobal.PhysicalDriveScan)
             {
-                EvmeraGlobal.BorderLogoDB = new BorderLogo("Abort_Saving");
-                EvmeraGlobal.BorderLogoDB.Owner = EvmeraGlobal.mainWindow;
-                EvmeraGlobal.BorderLogoDB.ShowDialog();
+                //performing quick scan
+                EvmeraGlobal.TreeViewPageVisible = false;
+                BackgroundWorker QuickScanWorker = new BackgroundWorker();
+                QuickScanWorker.WorkerReportsProgress = true;
+                QuickScanWorker.DoWork += new DoWorkEventHandler(QuickScanWorker_DoWork);
+                QuickScanWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(QuickScanWorker_RunWorkerCompleted);
+                QuickScanWorker.RunWorkerAsync();                
+                updateGiff = true;
+                System.Threading.Thread percentageThread = new System.Threading.Thread(() => TimerforPercentage());
+                percentageThread.Start();
             }
             else
             {
-                EvmeraGlobal.bMessageresult = true;
+                //Perfoming Deep Scan
+                EvmeraGlobal.TreeViewPageVisible = false;
+                BackgroundWorker DeepScanWorker = new BackgroundWorker();
+                DeepScanWorker.WorkerReportsProgress = true;
+                DeepScanWorker.DoWork += new DoWorkEventHandler(DeepScanWorker_DoWork);
+                DeepScanWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DeepScanWorker_RunWorkerCompleted);
+                DeepScanWorker.RunWorkerAsync();
             }
+        }
+        #endregion
 
-            // On confirm: flag the cancel, stop the save, close any dialog, finish up on a
-            // background thread and reset the saving view. The order matters because StopSaving
-            // runs before the completion thread starts.
-            if (EvmeraGlobal.bMessageresult)
+        #region Total Files Found Label
+        //function to update total count in UI
+        public void CallFileCalculation()
+        {
+            // The displayed total adds common-tree, existing and deleted counts and sizes. For
+            // example, 10 + 200 + 35 shows 245 files.
+            EvmeraGlobal.nTotCalculateCount = EvmeraGlobal.Commontree.ullFilesCount + EvmeraGlobal.nExistingCount + EvmeraGlobal.nDeletedCount;
+            EvmeraGlobal.nTotCalculateSize = EvmeraGlobal.Commontree.ullSize + EvmeraGlobal.nExistingSize + EvmeraGlobal.nDeletedSize;
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                b_SavingCancel = true;
-                Scan.StopSaving(true);
-                if (EvmeraGlobal.BorderLogoDB != null)
-                {
-                    EvmeraGlobal.BorderLogoDB.Close();
-                }
-                // The completion work runs on its own thread so the UI thread is not held while it
-                // finishes.
-                Thread ThSave = new Thread(() => CallSaveCompletedDB());
-                ThSave.Start();
-                resetSavingView();
-            }
-            else
+                // The scanning page may not exist, so it is updated only when present. The tree
+                // page labels are always updated.
+                if (EvmeraGlobal.ScanningPageObj != null) EvmeraGlobal.ScanningPageObj.ScanningFoundFiles.Content = EvmeraGlobal.nTotCalculateCount + "(" + FormatBytes(EvmeraGlobal.nTotCalculateSize) + ")";
+                TreeViewD.TotalFileCount.Text = "(" + EvmeraGlobal.nTotCalculateCount + ")";
+                FilesSize.Text = EvmeraGlobal.nTotCalculateCount + " files (" + FormatBytes(EvmeraGlobal.nTotCalculateSize) + ")";
+            }));
+        }
+        #endregion
+
+        #region Showing Scanning Time
+
+        #region Scanning Time Label
+        public void dispatcherTimer_Tick()
+        {
+        }
+        #endregion
+
+        #region Animation on treepage startup
+        //function to do animation on treepage startup 
+        public void Animationcall(Grid GridUI, String GridName)
+        {
+            Animation(GridUI, GridName);            
+            // The forced double collection also reclaims objects whose finalizers ran in between.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                // When the cancel is declined, the dialog is closed and CallSaveDB is started on a
-                // new thread so saving carries on.
-                if (EvmeraGlobal.BorderLogoDB != null)
-                {
-                    EvmeraGlobal.BorderLogoDB.Close();
-                }
-                Thread ThSave = new Thread(() => CallSaveDB());
-                ThSave.Start();
-            }
-        }
-        /// <summary>
-        /// Restores the grey placeholder when the box is left empty. The placeholder text begins
-        /// with a space, and this comparison and any other check of it must use exactly that
-        /// string.
-        /// </summary>
-        private void SearchtextBox_LostFocus(object sender, RoutedEventArgs e)
-        {
-            SearchtextBox.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#9c9c9c");
-            if (SearchtextBox.Text == "" || SearchtextBox.Text == " Search files or folders")
+                // The elapsed-time timer is created on the UI thread and startTime is recorded at
+                // the moment it starts.
+                dt.Interval = TimeSpan.FromSeconds(1);
+                dt.Tick += new EventHandler(dtTicker);
+                dt.Start();
+                startTime = System.DateTime.Now;
+            }));
+            // Pause two seconds, letting the start-up animation play, before the scan begins on
+            // the UI thread.
+            System.Threading.Thread.Sleep(2000);
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                SearchtextBox.Text = " Search files or folders";
-            }
+                ProcessStart();
+            }));
         }
         #endregion
 
-        #region Tree Tooltip
-        private void Tree_TooltipClick(object sender, RoutedEventArgs e)
-        {
-            Tree_Tooltip.Visibility = Visibility.Collapsed;
-        }
         #endregion
 
-        #region Media Control
+        #region Abort Scanning
 
-        /// <summary>
-        /// The media buttons swap between normal and hover images on focus. OnLoad caching reads
-        /// the whole image at EndInit, so the bitmap does not depend on the stream afterwards.
-        /// </summary>
-        private void Pause_GotFocus(object sender, RoutedEventArgs e)
+        #region Quick Scan Method
+        //function to perform Quick scanning Process
+        private void QuickScanWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            BitmapImage image = new BitmapImage();
-            image.BeginInit();
-            image.UriSource = new Uri(@"pack://application:,,,/Images/Pause_Mouse Hover.png");
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.EndInit();
-            PauseImg.Source = image;
-        }
-
-        private void Pause_LostFocus(object sender, RoutedEventArgs e)
-        {
-            BitmapImage image = new BitmapImage();
-            image.BeginInit();
-            image.UriSource = new Uri(@"pack://application:,,,/Images/pause.png");
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.EndInit();
-            PauseImg.Source = image;
-        }
-
-        private void Stop_GotFocus(object sender, RoutedEventArgs e)
-        {
-            BitmapImage image = new BitmapImage();
-            image.BeginInit();
-            image.UriSource = new Uri(@"pack://application:,,,/Images/Stop_Mouse Hover.png");
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.EndInit();
-            StopImg.Source = image;
-        }
-
-        private void Stop_LostFocus(object sender, RoutedEventArgs e)
-        {
-            BitmapImage image = new BitmapImage();
-            image.BeginInit();
-            image.UriSource = new Uri(@"pack://application:,,,/Images/stop.png");
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.EndInit();
-            StopImg.Source = image;
-        }
-
-        private void Play_GotFocus(object sender, RoutedEventArgs e)
-        {
-            BitmapImage image = new BitmapImage();
-            image.BeginInit();
-            image.UriSource = new Uri(@"pack://application:,,,/Images/Play_Mouse Hover.png");
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.EndInit();
-            PlayImg.Source = image;
-        }
-        private void Play_LostFocus(object sender, RoutedEventArgs e)
-        {
-            BitmapImage image = new BitmapImage();
-            image.BeginInit();
-            image.UriSource = new Uri(@"pack://application:,,,/Images/Play.png");
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.EndInit();
-            PlayImg.Source = image;
-        }
-
-        #endregion
-
-        #region Double Click events
-        /// <summary>
-        /// Header double-clicks set bSkipDoubleClick so the double-click is not treated as opening
-        /// a list item.
-        /// </summary>
-        private void HeaderNameGridView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            EvmeraGlobal.bSkipDoubleClick = true;
-        }
-
-        private void HeaderTypeGridview_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            EvmeraGlobal.bSkipDoubleClick = true;
-        }
-
-        private void GridViewColumnHeader_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            EvmeraGlobal.bSkipDoubleClick = true;
-        }
-
-        // A double-clicked row opens its folder or previews its file. With no row selected a
-        // header's double-click has no row to skip, so its flag is cleared.
-        private void List_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            object item = ((ListView)sender).SelectedItem;
-            if (item is ViewModel)
-                ((ViewModel)item).DoubleClickMethod();
-            else if (item is ViewModelDeep)
-                ((ViewModelDeep)item).DoubleClickMethod();
-            else if (item is DriveSelectionViewModel)
-                ((DriveSelectionViewModel)item).DoubleClickMethod();
-            else
-                EvmeraGlobal.bSkipDoubleClick = false;
-        }
-
-        /// <summary>
-        /// Starting a splitter drag sets bStopDAT.
-        /// </summary>
-        private void gridsplitter_DragStarted(object sender, DragStartedEventArgs e)
-        {
-            bStopDAT = true;
-        }
-        #endregion
-
-        #region Saving View Close/Open bool values
-        /// <summary>
-        /// Clears the saving counters and shows the zeroed progress line, for example "0 (0.00 GB)
-        /// / 12 (3.40 MB) files" when 12 files totalling 3.40 MB are selected.
-        /// </summary>
-        public void resetSavingView()
-        {
-            Scan.ResetSavingValues();
-            string sSize2 = FormatBytes(Scan.SelectedFilesSize);
-            EvmeraGlobal.NoofFilesSaved =  "0" + " (0.00 GB) " + "/ " + Scan.SelectedFileCount + " (" + sSize2 + ")" + " files";
-
-            // The elapsed-time timer and the scan's file and sector counters are reset together so
-            // the next save starts from zero.
-            SavingElapsedTimer.Stop();
-            Scan.Dll_UI_Filecount = 0;
-            Scan.Dll_UI_sectorno = 0;
-        }
-        #endregion
-
-        #region Thumbnail
-
-        /// <summary>
-        /// Preview of the file for list icons.
-        /// </summary>
-        public void ThumbnailLoad(List<ViewModel> item, int FileCount)
-        {
-            // LoadThumbnail is set true on entry, and ShowVisibleItems clears it to ask this loop
-            // to stop. The check runs once per eligible item, so a stop takes effect at the next
-            // item.
-            EvmeraGlobal.LoadThumbnail = true;
-            byte[] imageBytes;
-            Scan.RawImage rawImage = new Scan.RawImage();
+            // Exceptions from the quick scan are swallowed, so the worker always completes
+            // normally.
             try
             {
-                for (int i = 0; i < FileCount; i++)
+                scanDone();
+            }
+            catch (Exception)
+            { }
+        }
+
+        //function to check whether scanned fully or not
+        public void scanDone()
+        {
+            try
+            {
+                QUickScanProcess();
+            }
+            catch (Exception)
+            { }
+        }
+        #endregion
+
+        #endregion
+       
+        #region Run File PReview
+
+         #region Function to Get Preview Image & Long Video Format
+        /// <summary>
+        /// update image preview pane
+        /// </summary>
+        /// <param name="FileType"></param>
+        /// <param name="extension"></param>
+        /// <param name="CurrentAddress"></param>
+        /// <param name="Filename"></param>
+        /// <param name="nBytesize"></param>
+        public void ImageUpdate(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
+        {
+            try
+            {
+                // Only one preview thread is kept. A preview still running for a previously
+                // selected file is aborted before the new one starts.
+                if (ThreadForFilePreviwe != null)
                 {
-                    // Only items still showing the generic large icon for their name (that is, not
-                    // yet given a thumbnail) and no larger than 10485760 bytes (10 MiB) are
-                    // processed.
-                    if (item[i].ListIconTemp == IconManager.GetLargeIcon(item[i].Name, false, false) && item[i]._person.ullSize <= 10485760)
+                    if (ThreadForFilePreviwe.IsAlive)
                     {
-                        if (!EvmeraGlobal.LoadThumbnail)
+                        ThreadForFilePreviwe.Abort();
+                    }
+                }
+                // The arguments are captured by the lambda, so the new thread works on this call's
+                // values.
+                ThreadForFilePreviwe = new Thread(() => fileUpdate(FileType,extension, CurrentAddress, Filename,nBytesize));
+                ThreadForFilePreviwe.Start();
+
+            }
+            catch (Exception)
+            {
+            }
+        }
+        #endregion
+        
+        #region Function to Save Media Files
+        /// <summary>
+        /// function to save video/pdf/Doc/Excel/PPT ; take bitmap for other formats
+        /// </summary>
+        /// <param name="FileType"></param>
+        /// <param name="extension"></param>
+        /// <param name="CurrentAddress"></param>
+        /// <param name="Filename"></param>
+        /// <param name="nBytesize"></param>
+        /// <returns></returns>
+        public byte[] TakeMemory(string FileType, string extension, IntPtr CurrentAddress, string Filename, ulong nBytesize)
+        {
+            byte[] data = null;
+            try
+            {
+                //video formats                
+                if (FileType.Equals("Media") || extension.Equals(".doc") || extension.Equals(".docx") || extension.Equals(".rtf") || extension.Equals(".ppt") || extension.Equals(".pptx") || extension.Equals(".xls") || extension.Equals(".xlsx") || extension.Equals(".csv") || extension.Equals(".pdf"))
+                {
+                    // Start saving session
+                    EvmeraGlobal.SavingPath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\~Evmera";
+
+                    // Images never get their earlier saved files cleared.
+                    if (!FileType.Equals("Images"))
+                        ClearSavedFiles(FileType, extension);
+
+                    // If another preview save is still flagged as running, give it two seconds
+                    // before starting a new one.
+                    if (EvmeraGlobal.bSavingPreviewing)
+                    {
+                        Thread.Sleep(2000);
+                    }
+                    // Set the flags before the saving threads start, so the wait loop below cannot
+                    // see a stale "completed" value.
+                    EvmeraGlobal.bSavingPreviewing = true;
+                    EvmeraGlobal.bPreviewSavingCompleted = false;
+                    // Only the node at CurrentAddress is queued. ClearSavedFiles empties this
+                    // list, so each preview saves a single file.
+                    EvmeraGlobal.SavingPreviewNodesList.Add(CurrentAddress);
+                    Scan.Dll_UI_Filecount = 0;
+                    Scan.Dll_UI_sectorno = 0;
+                    Scan.SaveNodeCheck(true);
+                    Scan.StopScanning(false);
+                    Scan.StopSaving(false);
+                    Scan.SetDestinationPath(EvmeraGlobal.SavingPath);
+                    // Only one buffer-saving thread and one file-by-file thread run at a time. Any
+                    // earlier ones are aborted before new ones start.
+                    if (SavingThread != null)
+                    {
+                        SavingThread.Abort();
+                    }
+                    b_SavingCancel = false;
+                    SavingThread = new Thread(() => Scan.SavingBufferCallback());
+                    SavingThread.Start();
+                    if (SavingFilebyFileThread != null)
+                    {
+                        SavingFilebyFileThread.Abort();
+                    }
+                    SavingFilebyFileThread = new Thread(() => SavingFilebyFile());
+                    SavingFilebyFileThread.Start();
+                    // Give the saving threads a second to start before polling the completion
+                    // flag.
+                    System.Threading.Thread.Sleep(1000);
+                    // Block until the saving threads report that the preview file is written.
+                    // There is no timeout, so this waits as long as saving runs.
+                    while (!EvmeraGlobal.bPreviewSavingCompleted)
+                    {
+                        System.Threading.Thread.Sleep(10);
+                    }
+
+                    // Search the whole temporary folder, subfolders included, because the saver
+                    // may place the file below SavingPath.
+                    string[] files = System.IO.Directory.GetFiles(EvmeraGlobal.SavingPath, "*", System.IO.SearchOption.AllDirectories);
+                    int size = files.Length;
+                    for (int i = 0; i < size; i++)
+                    {
+                        // The first path containing Filename wins. If none matches, pathSource
+                        // keeps whatever value it had before.
+                        if (files[i].Contains(Filename))
                         {
+                            EvmeraGlobal.pathSource = files[i];
                             break;
                         }
-                        // ARW and TIFF files are skipped and keep their generic icon.
-                        if (!item[i].Name.Contains(".arw") && !item[i].Name.ToLower().Contains(".tif") && !item[i].Name.ToLower().Contains(".tiff"))
+                    }
+                    using (FileStream fs = new FileStream(EvmeraGlobal.pathSource, FileMode.Open, FileAccess.Read))
+                    {
+                        Microsoft.Win32.SafeHandles.SafeFileHandle sfh = fs.SafeFileHandle;
+                        // The buffer is sized from the caller's nBytesize and not from the saved
+                        // file's length. If the file turns out shorter, the remaining bytes stay
+                        // zero.
+                        byte[] fileData = new byte[nBytesize];
+                        // The size is cast to int, so this path assumes nBytesize fits in an int.
+                        int bufferSize = (int)nBytesize;
+                        int readPos = 0;
+                        // FileStream.Read may return fewer bytes than requested, so keep reading
+                        // until the buffer is full or the file ends.
+                        while (bufferSize > 0)
                         {
-
-                            // Pauses 100 ms between items before sending each file for preview.
-                            Thread.Sleep(100);
-                            Scan.SendFileForPreview(item[i].CurrentAddress);
-                            Scan.GetThumbnail(ref rawImage);
-                            // The copy reads ullSize bytes from pBitmap, so it runs only when the
-                            // returned buffer holds at least that many bytes. Otherwise the item
-                            // keeps its icon.
-                            if (!(rawImage.nsize < item[i]._person.ullSize))
-                            {
-                                imageBytes = new byte[item[i]._person.ullSize];
-                                System.Runtime.InteropServices.Marshal.Copy(rawImage.pBitmap, imageBytes, 0, (int)item[i]._person.ullSize);
-                                ImageSource imgS = ByteToImage(imageBytes);
-                                byte[] newBuffer = null;
-                                if (imgS != null)
-                                {
-                                    // Images of at least 127×88 are reduced to a 127×88 thumbnail.
-                                    // Smaller images are shown as decoded.
-                                    if (imgS.Height >= 88 && imgS.Width >= 127)
-                                    {
-                                        newBuffer = Scan.MakeThumbnail(imageBytes, 127, 88);
-                                        imgS = null;
-                                        imgS = ByteToImage(newBuffer);
-                                    }
-                                }
-                                if (imgS != null)
-                                {
-                                    // Freezing lets an image built on this worker thread be used
-                                    // by the UI thread.
-                                    imgS.Freeze();
-                                    item[i].ListIconTemp = imgS;
-                                }
-                                newBuffer = null;
-                                imageBytes = null;
+                            int bytesRead = fs.Read(fileData, readPos, bufferSize);
+                            // A zero-byte read means end of file. Stop here rather than loop
+                            // forever on a file shorter than nBytesize.
+                            if (bytesRead == 0)
+                            { // end of file
+                                break;
                             }
-                            // The engine's thumbnail buffer is released once it has been read.
-                            Scan.DeleteThumbnail(ref rawImage);
-                            // A fresh RawImage is used for each file so that one file's result
-                            // does not carry over to the next.
-                            rawImage = new Scan.RawImage();
+                            readPos += bytesRead;
+                            bufferSize -= bytesRead;
                         }
-
+                        data = fileData;
+                        fs.Close();
                     }
                 }
-                // bThreadWaittoDone tells ShowVisibleItems that this worker has finished. It is
-                // set on normal completion and on ordinary errors, but not when the thread is
-                // aborted.
-                EvmeraGlobal.bThreadWaittoDone = true;
+                else
+                {
+                    // Wait two seconds before asking for the thumbnail of the selected node.
+                    System.Threading.Thread.Sleep(2000);
+                    Scan.SendFileForPreview(CurrentAddress);
+                    Scan.RawImage Rimage = new Scan.RawImage();
+                    Scan.GetThumbnail(ref Rimage);
+                    // Copy no more than the thumbnail buffer actually holds. For example, a
+                    // 500000-byte file with a 20000-byte thumbnail yields a 20000-byte array, so
+                    // Marshal.Copy never reads past the end of pBitmap.
+                    if ((long)Rimage.nsize < (int)nBytesize)
+                    {
+                        nBytesize = Rimage.nsize;
+                    }
+
+                    data = new byte[nBytesize];
+                    // pBitmap is unmanaged memory filled by GetThumbnail, so the managed array
+                    // receives a copy of it.
+                    Marshal.Copy(Rimage.pBitmap, data, 0, (int)nBytesize);
+                    // The engine's thumbnail buffer is released once it has been copied.
+                    Scan.DeleteThumbnail(ref Rimage);
+                }
             }
-            catch (ThreadAbortException ThExc)
+            catch (Exception)
             {
+
             }
-            catch (Exception ex)
-            {
-                EvmeraGlobal.bThreadWaittoDone = true;
-            }
+            // This is null when any step threw, because exceptions are swallowed above.
+            return data;
+
         }
         /// <summary>
-        /// Showing items on the scroll - Quickscan
+        /// Method to reSave current selection to new folder;
         /// </summary>
-        private void ShowVisibleItems(object sender)
-        {
-            bool isImage = false;
-            // Quick-scan large view. The deep-scan branch below does the same work over
-            // ViewModelDeep items.
-            if (EvmeraGlobal.LargeView && EvmeraGlobal.QuickScanView)
-            {
-                FrameworkElement parent = (FrameworkElement)sender;
-                bool starttoLoad = false;
-                bool stoptoLoad = false;
-                int countafterone = 0;
-                List<ViewModel> ItemLists = new List<ViewModel>();
-                foreach (ViewModel item in QuickScanLargeView.Items)
-                {
-                    // ContainerFromItem returns null for items whose container was not generated.
-                    // The visibility test then returns false for them.
-                    FrameworkElement child = (FrameworkElement)QuickScanLargeView.ItemContainerGenerator.ContainerFromItem(item);
-                    // Once an invisible item follows a visible one, stoptoLoad is set, so only the
-                    // first contiguous visible block is collected.
-                    if (!stoptoLoad && IsFullyOrPartiallyVisible(child, parent))
-                    {
-                        isImage = false;
-                        string extension = System.IO.Path.GetExtension(item.Name.ToLower());
-                        // Folders and empty entries are never thumbnailed. Others qualify when
-                        // their lowercased extension contains one of ImagesFilter's entries.
-                        if (item.Size != "0.00 Bytes" && item.Size != "")
-                        {
-                            isImage = EvmeraGlobal.ImagesFilter.Any(x => extension.Contains(x));
-                        }
-                        if (isImage)
-                        {
-                            ItemLists.Add(item);
-                        }
-                        starttoLoad = true;
-                    }
-                    else if (starttoLoad)
-                    {
-                        stoptoLoad = true;
-                    }
-                    if (starttoLoad)
-                    {
-                        if (stoptoLoad)
-                        {
-                            if (++countafterone > 1)
-                            {
-                            }
-                        }
-                    }
-                    // Items scrolled out of view go back to the generic icon, or to the folder
-                    // image for sizeless entries, on the UI thread. They then match the icon test
-                    // in ThumbnailLoad again and are reloaded when they come back into view.
-                    if (!IsFullyOrPartiallyVisible(child, parent))
-                    {
-                        Application.Current.Dispatcher.Invoke(() =>
-                        {
-                            if (item.Size != "0.00 Bytes" && item.Size != "")
-                            {
-                                item.ListIconTemp = IconManager.GetLargeIcon(item.Name, false, false);
-                            }
-                            else
-                                item.ListIconTemp = EvmeraGlobal.CommonFolderImage;
-                        });
-                    }
-                }
-              
-                try
-                {
-                    if (ItemLists.Count > 0)
-                    {
-
-                        // Clearing LoadThumbnail tells the running worker to stop at its next
-                        // item. The loop below waits on bThreadWaittoDone before a new worker is
-                        // started.
-                        EvmeraGlobal.LoadThumbnail = false;
-                        if (ImageThread != null)
-                        {
-                            do
-                            {
-                            }
-                            while (!EvmeraGlobal.bThreadWaittoDone);
-                            if (!ImageThread.IsAlive)
-                                ImageThread.Abort();
-                        }
-                        // bThreadWaittoDone is cleared before the new worker starts, and the
-                        // worker sets it again when it ends.
-                        EvmeraGlobal.bThreadWaittoDone = false;
-                        ImageThread = new Thread(() => ThumbnailLoad(ItemLists, ItemLists.Count));
-                        ImageThread.Start();
-                    }
-                }
-                catch (Exception ex)
-                {
-                }
-            }
-            else if (EvmeraGlobal.LargeView && EvmeraGlobal.DeepScanView)
-            {
-                FrameworkElement parent = (FrameworkElement)sender;
-                bool starttoLoad = false;
-                bool stoptoLoad = false;
-                int countafterone = 0;
-                List<ViewModelDeep> ItemLists = new List<ViewModelDeep>();
-                foreach (ViewModelDeep item in QuickScanLargeView.Items)
-                {
-                    FrameworkElement child = (FrameworkElement)QuickScanLargeView.ItemContainerGenerator.ContainerFromItem(item);
-                    if (!stoptoLoad && IsFullyOrPartiallyVisible(child, parent))
-                    {
-                        bool imagelogo = false;
-                        string extension ="";
-                        try
-                        {
-
-                            // GetExtension is skipped for folders, and an ArgumentException from
-                            // an unusual name leaves the extension empty, which matches no image
-                            // filter.
-                            if (item.Type != "Folder")
-                                extension = System.IO.Path.GetExtension(item.Name.ToLower());
-                         }
-                        catch (ArgumentException argex)
-                        {
-                        }
-
-                      
-                        if (item.Size != "0.00 Bytes" && item.Size != "")
-                        {
-                            imagelogo = EvmeraGlobal.ImagesFilter.Any(x => extension.Contains(x));
-                        }
-                        if (imagelogo)
-                        {
-                            ItemLists.Add(item);
-                        }
-                        starttoLoad = true;
-                    }
-                    else if (starttoLoad)
-                    {
-                        stoptoLoad = true;
-                    }
-                    if (starttoLoad)
-                    {
-                        if (stoptoLoad)
-                        {
-                            if (++countafterone > 1)
-                            {
-                            }
-                        }
-                    }
-                    if (!IsFullyOrPartiallyVisible(child, parent))
-                    {
-                    }
-                }
-                try
-                {
-                    if (ItemLists.Count > 0)
-                    {
-                        EvmeraGlobal.LoadThumbnail = false;
-                        if (ImageThread != null)
-                        {
-                            do
-                            {
-                            }
-                            while (!EvmeraGlobal.bThreadWaittoDone);
-                            ImageThread.Abort();
-                        }
-                        EvmeraGlobal.bThreadWaittoDone = false;
-                        ImageThread = new Thread(() => ThumbnailLoadDeep(ItemLists, ItemLists.Count));
-                        ImageThread.Start();
-                    }
-
-                }
-                catch (Exception ex)
-                {
-                }
-            }
-        }
-        /// <summary>
-        /// Deep-scan version of ThumbnailLoad. It follows the same rules: skip items that already
-        /// have a thumbnail, skip files over 10 MiB and ARW or TIFF files, copy only when the
-        /// buffer is large enough, reduce images of at least 127×88, and freeze before handing
-        /// over.
-        /// </summary>
-        public void ThumbnailLoadDeep(List<ViewModelDeep> item, int FileCount)
-        {
-            EvmeraGlobal.LoadThumbnail = true;
-            try
-            {
-                for (int i = 0; i < FileCount; i++)
-                {
-                    if (item[i].ListIconTemp == IconManager.GetLargeIcon(item[i].Name, false, false) && item[i]._DeepScanNodes.ullSize <= 10485760)
-                    {
-                        if (!EvmeraGlobal.LoadThumbnail)
-                        {
-                            break;
-                        }
-                        if (!item[i].Name.Contains(".arw") && !item[i].Name.ToLower().Contains(".tif") && !item[i].Name.ToLower().Contains(".tiff"))
-                        {
-                            Thread.Sleep(100);
-                            Scan.SendFileForPreview(item[i].CurrentAddress);
-                            Scan.RawImage rawImage = new Scan.RawImage();
-                            Scan.GetThumbnail(ref rawImage);
-                            // ullSize bytes are copied from pBitmap only when nsize is at least
-                            // ullSize.
-                            if (!(rawImage.nsize < item[i]._DeepScanNodes.ullSize))
-                            {
-                                byte[] imageBytes = new byte[item[i]._DeepScanNodes.ullSize];
-                               System.Runtime.InteropServices.Marshal.Copy(rawImage.pBitmap, imageBytes, 0, (int)item[i]._DeepScanNodes.ullSize);
-                                ImageSource imgS = ByteToImage(imageBytes);
-                                byte[] newBuffer = null;
-                                if (imgS != null)
-                                {
-                                    if (imgS.Height >= 88 && imgS.Width >= 127)
-                                    {
-                                        newBuffer = Scan.MakeThumbnail(imageBytes, 127, 88);
-                                        imgS = ByteToImage(newBuffer);
-                                    }
-                                }
-                                if (imgS != null)
-                                {
-                                    imgS.Freeze();
-                                    item[i].ListIconTemp = imgS;
-                                }
-                            }
-                            Scan.DeleteThumbnail(ref rawImage);
-                        }
-                    }
-                }
-                // Signals completion to ShowVisibleItems. An abort leaves the flag unset.
-                EvmeraGlobal.bThreadWaittoDone = true;
-            }
-            catch (ThreadAbortException ThExc)
-            {
-            }
-            catch (Exception ex)
-            {
-                EvmeraGlobal.bThreadWaittoDone = true;
-            }
-        }
-        /// <summary>
-        /// True when any part of the child's rendered bounds overlaps the viewer's own area. A null
-        /// child, or one that is not a descendant of the viewer, throws inside the try and is
-        /// reported as not visible.
-        /// </summary>
-        protected bool IsFullyOrPartiallyVisible(FrameworkElement child, FrameworkElement scrollViewer)
+        /// <param name="FileType"></param>
+        /// <param name="extension"></param>
+        public void ClearSavedFiles(string FileType, string extension)
         {
             try
             {
-                var ttv = child.TransformToAncestor(scrollViewer);
-                Rect bounds = ttv.TransformBounds(new Rect(new Point(0, 0), child.RenderSize));
-                var viewport = new Rect(new Point(0, 0), scrollViewer.RenderSize);
-                return viewport.IntersectsWith(bounds);
+                try
+                {
+                    if (FileType.Equals("Media"))
+                    {
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            // The media player must drop its Source before the video file it plays
+                            // can be deleted.
+                            if (EvmeraGlobal.Preview_Window != null && EvmeraGlobal.Preview_Window.mePlayer.Source != null)
+                            {
+                                EvmeraGlobal.Preview_Window.mePlayer.Stop();
+                                EvmeraGlobal.Preview_Window.mePlayer.Source = null;
+                            }
+                        }));
+                    }
+                    else if (!extension.Equals(".pdf"))
+                    {
+                        if (System.IO.File.Exists(EvmeraGlobal.pathSource))
+                        {//remove already saved file
+                            // Quit and release the Excel instance that may still hold the saved
+                            // file open. Otherwise the Delete below can fail on a locked file.
+                            if (EvmeraGlobal.excelapplication != null)
+                            {
+                                EvmeraGlobal.excelapplication.Quit();
+                                System.Runtime.InteropServices.Marshal.ReleaseComObject(EvmeraGlobal.excelapplication);
+                                EvmeraGlobal.excelapplication = null;
+                            }
+                            // Collect and run finalizers so that released COM objects and any
+                            // unreferenced streams let go of their file handles before deletion.
+                            GC.Collect();
+                            GC.WaitForPendingFinalizers();
+                            System.IO.File.Delete(EvmeraGlobal.pathSource);
+                        }
+                    }
+                    else if (extension.Equals(".pdf"))
+                    {
+                        if (EvmeraGlobal.Preview_Window != null)
+                        {
+                            Application.Current.Dispatcher.Invoke((System.Action)(() =>
+                            {
+                                // Clear the PDF viewer's path so it stops holding the previous PDF
+                                // before that file is deleted.
+                                EvmeraGlobal.Preview_Window.PDFPreviewer.PdfPath = "";
+                            }));
+                        }
+                        // An empty pathSource means nothing was previewed yet, so there is nothing
+                        // to delete.
+                        if (EvmeraGlobal.pathSource != "")
+                        {
+                            GC.Collect();
+                            GC.WaitForPendingFinalizers();
+                            System.IO.File.Delete(EvmeraGlobal.pathSource);
+                        }
+                    }
+                    // Whichever branch runs, SavingPath ends up existing and empty.
+                    if (!System.IO.Directory.Exists(EvmeraGlobal.SavingPath))
+                        System.IO.Directory.CreateDirectory(EvmeraGlobal.SavingPath);
+                    else
+                    {
+                        System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(EvmeraGlobal.SavingPath);
+                        // Attributes are reset to Normal first, because read-only entries would
+                        // make the recursive delete fail.
+                        setAttributesNormal(di);
+                        if (FileType.Equals("Media"))
+                        {
+                            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                if (EvmeraGlobal.Preview_Window != null && EvmeraGlobal.Preview_Window.mePlayer.Source != null)
+                                {
+                                    EvmeraGlobal.Preview_Window.mePlayer.Stop();
+                                    EvmeraGlobal.Preview_Window.mePlayer.Source = null;
+                                }
+                            }));
+                        }
+                        GC.Collect();
+                        GC.WaitForPendingFinalizers();
+                        // The whole folder is deleted recursively and then recreated, which
+                        // discards every file from earlier previews.
+                        di.Delete(true);
+                        System.IO.Directory.CreateDirectory(EvmeraGlobal.SavingPath);
+                    }
+                }
+                catch (Exception)
+                {
+                }
             }
-            catch (Exception ex)
+            finally
             {
-                return false;
+
+                // This runs even when clearing threw, so the queued preview node list and the
+                // saving state in Scan are always reset.
+                if (EvmeraGlobal.SavingPreviewNodesList.Count > 0)
+                {
+                    EvmeraGlobal.SavingPreviewNodesList.Clear();
+                }
+                Scan.ResetSavingValues();
+            }
+        }
+
+        /// <summary>
+        /// Recursively set Normal on every subfolder and file beneath dir. The root folder's own
+        /// attributes are left unchanged.
+        /// </summary>
+        public void setAttributesNormal(DirectoryInfo dir)
+        {
+            foreach (var subDir in dir.GetDirectories())
+            {
+                subDir.Attributes = FileAttributes.Normal;
+                setAttributesNormal(subDir);
+            }
+            foreach (var file in dir.GetFiles())
+            {
+                file.Attributes = FileAttributes.Normal;
             }
         }
         #endregion
-    }
+        #endregion
+    }        
 }

@@ -4,7 +4,7 @@ namespace brireRo
 {
     /// <summary>
     /// Reads or writes a file in blocks of raw bytes, as the category and file-type readers and
-    /// writer in fileReading.cs.cs use it.
+    /// writer in EvmeraFileReading.cs use it.
     /// </summary>
     public class WinApiFile
     {

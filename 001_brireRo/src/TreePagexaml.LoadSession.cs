@@ -22,7 +22,7 @@ using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 namespace brireRo
 {
 	/// <summary>
-	/// Interaction logic for TreePage.xaml
+	/// Interaction logic for TreePagexaml.xaml
 	/// </summary>
 	public partial class TreePagexaml : Page
 	{

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace brireRo
 {
     /// <summary>
-    /// Interaction logic for evmeraSavingPage.xaml
+    /// Interaction logic for SavingPage.xaml
     /// </summary>
     public partial class SavingPage : Page
     {

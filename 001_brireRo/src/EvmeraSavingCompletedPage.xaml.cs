@@ -13,7 +13,7 @@ using System.Windows.Controls;
 namespace brireRo
 {
     /// <summary>
-    /// Interaction logic for evmeraSavingCompletedPage.xaml
+    /// Interaction logic for EvmeraSavingCompletedPage.xaml
     /// </summary>
     public partial class EvmeraSavingCompletedPage : Page
     {

@@ -11,7 +11,7 @@ using System.Windows.Media.Animation;
 namespace brireRo
 {
     /// <summary>
-    /// Interaction logic for TreePage.xaml
+    /// Interaction logic for TreePagexaml.xaml
     /// </summary>
     public partial class TreePagexaml : Page
     {
